@@ -9,7 +9,7 @@ using System.Reflection;
 
 using framework_business;
 using framework_library;
-using framework_business.pNums;
+using static framework_business.pNums;
 
 public partial class controls_surface_surface : ISurfaceBase
 {

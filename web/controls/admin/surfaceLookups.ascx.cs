@@ -1,0 +1,169 @@
+using System;
+using System.Reflection;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using framework_business;
+using framework_library;
+
+/// <summary>
+/// The designer's picklists: adds and renames lookup categories (oSurfaceLookupCategory) and adds
+/// and changes the values of the chosen category (oSurfaceLookup). Lookup fields pick their
+/// category by id, so categories are shared by every surface.
+/// </summary>
+public partial class controls_admin_surfaceLookups : UserControl, IControlBase
+{
+    protected DropDownList ddCategory;
+    protected TextBox txtCategory;
+    protected Button btnSaveCategory;
+    protected Button btnAddCategory;
+    protected Repeater rptLookups;
+    protected Button btnSaveLookups;
+    protected TextBox txtNewDisplay;
+    protected TextBox txtNewCustomCode;
+    protected Button btnAddLookup;
+    protected Label lblLookupResult;
+
+    public void ReloadControl()
+    {
+        lblLookupResult.Text = "";
+        BindCategories(ddCategory.SelectedValue);
+        BindLookups();
+    }
+
+    private void BindCategories(string selectedId)
+    {
+        ddCategory.Items.Clear();
+        foreach (oSurfaceLookupCategory category in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "isActive", "1", "lookupCategory", "pal_", false))
+        {
+            ddCategory.Items.Add(new ListItem(category.lookupCategory, category.recId.ToString()));
+        }
+        if (ddCategory.Items.FindByValue(selectedId) != null)
+        {
+            ddCategory.SelectedValue = selectedId;
+        }
+        txtCategory.Text = ddCategory.SelectedItem != null ? ddCategory.SelectedItem.Text : "";
+    }
+
+    private void BindLookups()
+    {
+        // An empty category list leaves "" selected, which matches no lookup.
+        rptLookups.DataSource = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId", ddCategory.SelectedValue, "display", "pal_", false);
+        rptLookups.DataBind();
+    }
+
+    protected void ddCategory_SelectedIndexChanged(object sender, EventArgs e)
+    {
+        try
+        {
+            lblLookupResult.Text = "";
+            txtCategory.Text = ddCategory.SelectedItem.Text;
+            BindLookups();
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    protected void btnSaveCategory_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            string name = txtCategory.Text.Trim();
+            if (name == "")
+            {
+                return;
+            }
+            foreach (oSurfaceLookupCategory category in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "recId", ddCategory.SelectedValue, "", "pal_", false))
+            {
+                category.lookupCategory = name;
+                xData.UpdateTyped("recId", category.recId.ToString(), typeof(oSurfaceLookupCategory), category, "pal_", false);
+            }
+            BindCategories(ddCategory.SelectedValue);
+            lblLookupResult.Text = "The category was saved.";
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    protected void btnAddCategory_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            string name = txtCategory.Text.Trim();
+            if (name == "")
+            {
+                return;
+            }
+            oSurfaceLookupCategory category = new oSurfaceLookupCategory();
+            category.lookupCategory = name;
+            category.isActive = true;
+            category.recId = xData.SaveTyped("recId", typeof(oSurfaceLookupCategory), category, "pal_", false);
+            BindCategories(category.recId.ToString());
+            BindLookups();
+            lblLookupResult.Text = "The category was added.";
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    protected void btnSaveLookups_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            foreach (RepeaterItem row in rptLookups.Items)
+            {
+                string lookupId = ((HiddenField)row.FindControl("hfLookupId")).Value;
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_", false))
+                {
+                    lookup.display = ((TextBox)row.FindControl("txtDisplay")).Text.Trim();
+                    lookup.customCode = ((TextBox)row.FindControl("txtCustomCode")).Text.Trim();
+                    lookup.isActive = ((CheckBox)row.FindControl("chkActive")).Checked;
+                    xData.UpdateTyped("recId", lookup.recId.ToString(), typeof(oSurfaceLookup), lookup, "pal_", false);
+                }
+            }
+            BindLookups();
+            lblLookupResult.Text = "The values were saved.";
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    protected void btnAddLookup_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            string display = txtNewDisplay.Text.Trim();
+            if (display == "" || ddCategory.SelectedItem == null)
+            {
+                return;
+            }
+            oSurfaceLookup lookup = new oSurfaceLookup();
+            lookup.categoryId = int.Parse(ddCategory.SelectedValue);
+            lookup.display = display;
+            lookup.customCode = txtNewCustomCode.Text.Trim();
+            lookup.isActive = true;
+            lookup.recId = xData.SaveTyped("recId", typeof(oSurfaceLookup), lookup, "pal_", false);
+
+            txtNewDisplay.Text = "";
+            txtNewCustomCode.Text = "";
+            BindLookups();
+            lblLookupResult.Text = "The value was added.";
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+}

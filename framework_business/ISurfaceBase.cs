@@ -123,6 +123,24 @@ namespace framework_business
 
         #endregion
 
+        public oUser User
+        {
+            get
+            {
+                return handler.ReturnUser();
+            }
+            set
+            {
+                // The getter reads through the handler, not from this session key.
+                Session["user"] = value;
+            }
+        }
+
+        protected ASP.global_asax ApplicationInstance
+        {
+            get { return (ASP.global_asax)this.Context.ApplicationInstance; }
+        }
+
         // Virtual with empty bodies: the form control overrides neither.
         public virtual void ReloadControl(oSurfaceItem item, bool isView, bool isNew, bool isPersisting = false)
         {

@@ -241,7 +241,7 @@ public partial class controls_surface_surface : ISurfaceBase
         }
         return sReturn;
     }
-    private void BindSurfaceGridColumnFilters(bool retainSelections)
+    private void BindSurfaceGridColumnFilters(bool retainSelections = true)
     {
         bool isGridVisible = false;
         try

@@ -130,17 +130,5 @@ public partial class controls_surface_surface : ISurfaceBase
         }
     }
 
-    public oUser User
-    {
-        get
-        {
-            return handler.ReturnUser();
-        }
-        set
-        {
-            // The getter reads through the handler, not from this session key.
-            Session["user"] = value;
-        }
-    }
     #endregion
 }

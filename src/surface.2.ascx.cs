@@ -14,7 +14,7 @@ using Telerik.Web.UI;
 
 public partial class controls_surface_surface : ISurfaceBase
 {
-    private void PopulateSurfaceView(oSurfaceItem _surfaceItem, bool isChild = false)
+    protected void PopulateSurfaceView(oSurfaceItem _surfaceItem, bool isChild = false)
     {
         try
         {

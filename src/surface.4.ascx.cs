@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Web;
@@ -23,7 +24,7 @@ public partial class controls_surface_surface : ISurfaceBase
 	/// Date, Numeric, Lookup and TextArea are left as they are. A missing input is ignored, but an
 	/// input of another control type fails the cast and ends in the error redirect.
 	/// </summary>
-	private void ClearBulkUpdate(ArrayList bulkFields)
+	protected void ClearBulkUpdate(ArrayList bulkFields)
 	{
 		try
 		{
@@ -59,6 +60,119 @@ public partial class controls_surface_surface : ISurfaceBase
 		}
 	}
 
+
+    /// <summary>
+    /// Builds one oSurfaceFieldData per bulk field and appends it to surfaceData. Grouping and File
+    /// fields are skipped. Returns false only after the error has been logged and the redirect has
+    /// been queued.
+    /// </summary>
+    private bool SaveBulkUpdate(oSurfaceItem _surfaceItem, ArrayList bulkFields, ref ArrayList surfaceData)
+    {
+        try
+        {
+            DataTable surfaceFieldData = new DataTable();
+            // Loads all stored values for this item in one query so that each field can reuse its
+            // existing row below.
+            surfaceFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
+            DataTable tempDataTable = new DataTable();
+            // Clone copies only the schema. The temp table is refilled for each field.
+            tempDataTable = surfaceFieldData.Clone();
+
+            foreach (oSurfaceField bulkField in bulkFields)
+            {
+                if (bulkField.surfaceFieldTypeId != pNums.FieldType.Grouping.GetHashCode() && bulkField.surfaceFieldTypeId != pNums.FieldType.File.GetHashCode())
+                {
+                    oSurfaceFieldData data = new oSurfaceFieldData();
+                    // This must be cleared for each field, otherwise rows from the previous field
+                    // would still be read as this field's existing value.
+                    tempDataTable.Clear();
+                    (from enVal in surfaceFieldData.AsEnumerable()
+                     where enVal.Field<int>("surfaceFieldID") == bulkField.recId
+                     select enVal).CopyToDataTable<DataRow>(tempDataTable, LoadOption.OverwriteChanges);
+
+                    // Only the first stored row for the field is reused. If none exists, the new
+                    // object from above is kept, so a value with no prior row is created.
+                    foreach (oSurfaceFieldData d in utils.ConvertDataTableToList(tempDataTable, typeof(oSurfaceFieldData)))
+                    {
+                        data = d;
+                        break;
+                    }
+
+                    // These keys are set whether the row was reused or new, so a new row is always
+                    // tied to this field and item.
+                    data.surfaceFieldID = bulkField.recId;
+                    data.surfaceId = _surfaceItem.surfaceId;
+                    data.surfaceItemId = _surfaceItem.recId;
+
+                    // Field types not listed here still get a row, carrying only the keys and any
+                    // values already stored.
+                    switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), bulkField.surfaceFieldTypeId))
+                    {
+                        case pNums.FieldType.Integer:
+                            TextBox txb = (TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
+                            if (txb != null)
+                            {
+                                // ParentSurfaceItemId is never overwritten from the bulk form, so
+                                // the item keeps its parent link.
+                                if (bulkField.surfaceFieldName != "ParentSurfaceItemId")
+                                {
+                                    int i = 0;
+                                    // Empty or non-numeric input saves as 0, not as a skipped
+                                    // field.
+                                    int.TryParse(txb.Text, out i);
+                                    data.surfaceFieldValueNum = i;
+                                }
+                            }
+                            break;
+                        case pNums.FieldType.Decimal:
+                            TextBox txbDecimal = (TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
+                            if (txbDecimal != null)
+                            {
+                                decimal d = 0;
+                                // Empty or non-numeric input saves as 0.
+                                decimal.TryParse(txbDecimal.Text, out d);
+                                data.surfaceFieldValueDecimal = d;
+                            }
+                            break;
+                        case pNums.FieldType.Lookup:
+                            DropDownList ddl = (DropDownList)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
+                            if (ddl != null)
+                            {
+                                // A relational lookup stores the selected value as text. A plain
+                                // lookup ("" or "0") stores it as a numeric lookup id, with 0 when
+                                // it does not parse.
+                                if (bulkField.relationalObject.Length > 0 && bulkField.relationalObject != "0")
+                                {
+                                    data.surfaceFieldValueChar = ddl.SelectedValue.ToString();
+                                }
+                                else
+                                {
+                                    int i = 0;
+                                    int.TryParse(ddl.SelectedValue, out i);
+                                    data.surfaceFieldLookupID = i;
+                                }
+                            }
+                            break;
+                        case pNums.FieldType.TextArea:
+                            TextBox txbtext = (TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
+                            if (txbtext != null)
+                            {
+                                data.surfaceFieldValueChar = txbtext.Text;
+                            }
+                            break;
+                    }
+                    surfaceData.Add(data);
+                }
+            }
+            return true;
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"]);
+            Response.Redirect("/error", false);
+            return false;
+        }
+    }
 	#endregion
 
 	#region Calculate Actions
@@ -390,6 +504,31 @@ public partial class controls_surface_surface : ISurfaceBase
 		}
 	}
 
+
+    protected void CloneSurface(int itemId) {
+        try {
+            //get the surface item clone it and send it off
+            foreach (oSurfaceItem svItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString())) {
+                IsClone = true;
+                framework_business.pNums.SurfaceGridEditType svEditType = (framework_business.pNums.SurfaceGridEditType)Enum.ToObject(typeof(framework_business.pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
+                oSurfaceControlParcel svParcel = new oSurfaceControlParcel();
+                svParcel.SurfaceApp = SurfaceApp;
+
+                svParcel.SurfaceAppItem = svItem;
+
+                svParcel.IsClone = true;
+
+                Session["SurfaceControlParcel"] = svParcel;
+
+                // The query string is dropped and replaced by mode=form.
+                Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+            }
+        }
+        catch (Exception ex) {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
 	#endregion
 
 	#region Custom Visible
@@ -533,7 +672,7 @@ public partial class controls_surface_surface : ISurfaceBase
 	/// every compare dropdown. Without one nothing is bound. Dropdown IDs are
 	/// "ddlCompare_{column}__{surfaceId}", with "__{parentSurface}" added when a parent is given.
 	/// </summary>
-	private void BindCompareDropdowns(oSurface surface, string parentSurface = "")
+	protected void BindCompareDropdowns(oSurface surface, string parentSurface = "")
 	{
 		try
 		{
@@ -676,6 +815,40 @@ public partial class controls_surface_surface : ISurfaceBase
 		}
 		catch (Exception ex) { exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true); Response.Redirect("/error",false); }
 	}
+
+    protected void ddlCompare_SelectedIndexChanged(object sender, EventArgs e)
+    {
+
+        try
+        {
+            DropDownList dd = (DropDownList)sender;
+            // The depth is the single digit after the first underscore in the dropdown ID. For
+            // example, "ddlCompare_2__a" gives 2. A depth of 10 or more would be read as its first
+            // digit only.
+            int depth = Convert.ToInt32(dd.ID.Substring(dd.ID.IndexOf('_') + 1, 1));
+            string selvalue = dd.SelectedValue;
+            string childTemplateName = "";
+            // Each "__" removes two characters. A difference above 2 therefore means at least two
+            // "__" in the ID, and the text after the last one is the child template name. For
+            // example, "ddlCompare_1__x__child" gives "child".
+            if (dd.ID.Length - dd.ID.Replace("__", "").Length > 2)
+            {
+                childTemplateName = dd.ID.Substring(dd.ID.LastIndexOf("__") + 2);
+            }
+
+            var SurfaceItemItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selvalue, "", "pal_", false);
+            foreach (oSurfaceItem i in SurfaceItemItem)
+            {
+                PopulateSurfaceCompareView(i, depth, childTemplateName);
+                break;
+            }
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
 	#endregion
 
 	#region Last Tab Used

@@ -121,7 +121,7 @@ public partial class controls_surface_surface : ISurfaceBase
         return value.ToString(formatString);
     }
 
-    private void sumDataTable(DataTable dt) {
+    protected void sumDataTable(DataTable dt) {
         try {
             // With no rows, totals and averages stay as they are, so the division by zero is never
             // reached.
@@ -628,12 +628,6 @@ public partial class controls_surface_surface : ISurfaceBase
             exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
             Response.Redirect("/error", false);
         }
-    }
-
-    private void NewItem()
-    {
-        ActiveTabPanel = string.Empty;
-        TogglePanels("pnlSurfaceForm");
     }
 
     protected void btnBulkUpdate_Click(object sender, EventArgs e)

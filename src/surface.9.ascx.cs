@@ -228,7 +228,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// control in a dialog, inline row edit, or whole-grid edit. isClone is passed to the child
     /// control; row and grid modes need rptItem.
     /// </summary>
-    private void EditChild(int itemId, RepeaterItem rptItem = null, bool isClone = false)
+    protected void EditChild(int itemId, RepeaterItem rptItem = null, bool isClone = false)
     {
         ArrayList arrObj = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false);
         foreach (oSurfaceItem item in arrObj)

@@ -21,7 +21,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// <summary>
     /// Saves every row of an inline-edit grid repeater and switches each row back to display mode.
     /// </summary>
-    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, int parentSurfaceItemId = 0)
+    protected void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, int parentSurfaceItemId = 0)
     {
         try
         {
@@ -353,7 +353,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// <summary>
     /// Returns the row to display mode only when its edit link belongs to this item.
     /// </summary>
-    private void SaveSurfaceRow(ref oSurfaceItem _surfaceItem, ref ArrayList surfaceData, RepeaterItem rptItem)
+    protected void SaveSurfaceRow(ref oSurfaceItem _surfaceItem, ref ArrayList surfaceData, RepeaterItem rptItem)
     {
         try
         {
@@ -469,7 +469,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// finish controls whether an edit note is written, and draft saves the item inactive and skips
     /// the child grids. Returns true only when the item itself was stored.
     /// </summary>
-    private bool PerformSave(bool finish, bool draft)
+    private bool PerformSave(bool finish = false, bool draft = false)
     {
         bool success = false;
         bool newSurface = false;
@@ -763,7 +763,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// <summary>
     /// Writes the bulk field values to one item, always leaves it active and adds an edit note.
     /// </summary>
-    private bool PerformBulkUpdate(oSurfaceItem item, ArrayList bulkFields)
+    protected bool PerformBulkUpdate(oSurfaceItem item, ArrayList bulkFields)
     {
         bool success = false;
         try

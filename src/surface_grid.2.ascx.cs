@@ -21,7 +21,7 @@ using Telerik.Web.UI;
 using Telerik.Web.UI.Chat.ItemPresenters;
 using Microsoft.SqlServer.Server;
 
-public partial class controls_surface_surface_grid : ISurfaceBase
+public partial class controls_surface_surface_grid : controls_surface_surface
 {
     /// <summary>
     /// Shows or hides header and footer cells by role, and colours the per-row status buttons.
@@ -550,39 +550,6 @@ public partial class controls_surface_surface_grid : ISurfaceBase
             Response.Redirect("/error", false);
         }
     }
-    protected void ddlCompare_SelectedIndexChanged(object sender, EventArgs e)
-    {
-
-        try
-        {
-            DropDownList dd = (DropDownList)sender;
-            // The depth is the single digit after the first underscore in the dropdown ID. For
-            // example, "ddlCompare_2__a" gives 2. A depth of 10 or more would be read as its first
-            // digit only.
-            int depth = Convert.ToInt32(dd.ID.Substring(dd.ID.IndexOf('_') + 1, 1));
-            string selvalue = dd.SelectedValue;
-            string childTemplateName = "";
-            // Each "__" removes two characters. A difference above 2 therefore means at least two
-            // "__" in the ID, and the text after the last one is the child template name. For
-            // example, "ddlCompare_1__x__child" gives "child".
-            if (dd.ID.Length - dd.ID.Replace("__", "").Length > 2)
-            {
-                childTemplateName = dd.ID.Substring(dd.ID.LastIndexOf("__") + 2);
-            }
-
-            var SurfaceItemItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selvalue, "", "pal_", false);
-            foreach (oSurfaceItem i in SurfaceItemItem)
-            {
-                break;
-            }
-        }
-        catch (Exception ex)
-        {
-            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
-            Response.Redirect("/error", false);
-        }
-    }
-
     protected void btnMediswitch_Click(object sender, EventArgs e)
     {
         ScriptManager.RegisterStartupScript(Page, Page.GetType(), "modMediSwitchMSV", "$('#modMediSwitchMSV" + SurfaceApp.name + "').modal();", true);

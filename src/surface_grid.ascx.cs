@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Telerik.Web.UI;
 
-public partial class controls_surface_surface_grid : ISurfaceBase {
+public partial class controls_surface_surface_grid : controls_surface_surface {
 
     #region --[ Events ]--
     protected void lnkFilterSurfaceGrid_Click(object sender, EventArgs e) {

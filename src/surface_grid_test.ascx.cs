@@ -14,7 +14,7 @@ using System.Globalization;
 using framework_library;
 using framework_business;
 
-public partial class controls_surface_surface_grid : ISurfaceBase {
+public partial class controls_surface_surface_grid : controls_surface_surface {
 
     private const string surfacePath = "~/controls/surface/";
     private const string controlPath = "~/controls/";
@@ -398,7 +398,7 @@ public partial class controls_surface_surface_grid : ISurfaceBase {
     /// Rebinds each filter list from the distinct values of the currently matching rows. With
     /// retainSelections the current selections narrow that data and are reselected after binding.
     /// </summary>
-    private void BindSurfaceGridColumnFilters(bool retainSelections) {
+    private void BindSurfaceGridColumnFilters(bool retainSelections = true) {
         bool hasFilter = false;
 
         try {
@@ -579,31 +579,6 @@ public partial class controls_surface_surface_grid : ISurfaceBase {
             // return or an error too.
             if (hasFilter) divFilterColumns.Visible = true;
             else divFilterColumns.Visible = false;
-        }
-    }
-
-    private void CloneSurface(int itemId) {
-        try {
-            //get the surface item clone it and send it off
-            foreach (oSurfaceItem svItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString())) {
-                IsClone = true;
-                framework_business.pNums.SurfaceGridEditType svEditType = (framework_business.pNums.SurfaceGridEditType)Enum.ToObject(typeof(framework_business.pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
-                oSurfaceControlParcel svParcel = new oSurfaceControlParcel();
-                svParcel.SurfaceApp = SurfaceApp;
-
-                svParcel.SurfaceAppItem = svItem;
-
-                svParcel.IsClone = true;
-
-                Session["SurfaceControlParcel"] = svParcel;
-
-                // The query string is dropped and replaced by mode=form.
-                Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
-            }
-        }
-        catch (Exception ex) {
-            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
-            Response.Redirect("/error", false);
         }
     }
 

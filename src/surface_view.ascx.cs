@@ -12,7 +12,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.Expressions;
 using Telerik.Web.UI;
 
-public partial class controls_surface_surface_view : ISurfaceBase
+public partial class controls_surface_surface_view : controls_surface_surface
 {
     #region global variables and properties
 
@@ -70,11 +70,6 @@ public partial class controls_surface_surface_view : ISurfaceBase
     protected System.Web.Profile.DefaultProfile Profile
     {
         get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
-    }
-
-    protected ASP.global_asax ApplicationInstance
-    {
-        get { return (ASP.global_asax)this.Context.ApplicationInstance; }
     }
 
     #endregion

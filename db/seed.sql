@@ -87,3 +87,47 @@ INSERT INTO `module` (`recId`, `module`, `control`, `objectName`, `isActive`) VA
 INSERT INTO `canvas` (`recId`, `name`, `display`, `surfaceId`, `control`) VALUES
 (1, 'demo', 'Demo records', 1, ''),
 (2, 'demogrid', 'Demo records (grid)', 1, 'surface/surface_grid.ascx');
+
+-- The demo surface: one tab holding a group of fields of the common types, a colour picklist, grid
+-- options that allow every row action with totals, and three records.
+INSERT INTO `surface` (`recId`, `name`, `surface`, `isActive`) VALUES (1, 'demo', 'Demo records', 1);
+INSERT INTO `surfacelookupcategory` (`recId`, `lookupCategory`, `isActive`) VALUES (1, 'Colours', 1);
+INSERT INTO `surfacelookup` (`recId`, `categoryId`, `display`, `isActive`) VALUES
+(1, 1, 'Red', 1),
+(2, 1, 'Green', 1),
+(3, 1, 'Blue', 1);
+INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFieldDisplay`, `surfaceFieldTypeId`, `sequence`, `parentId`, `isActive`, `isGrid`, `isFilter`, `required`, `lookupCategory`) VALUES
+(1, 1, 'Details', 'Details', 1, 1, 0, 1, 0, 0, 0, 0),
+(2, 1, 'DetailsGeneral', 'General', 2, 2, 1, 1, 0, 0, 0, 0),
+(3, 1, 'FullName', 'Full name', 3, 3, 2, 1, 1, 0, 1, 0),
+(4, 1, 'Age', 'Age', 4, 4, 2, 1, 1, 0, 0, 0),
+(5, 1, 'Amount', 'Amount', 5, 5, 2, 1, 1, 0, 0, 0),
+(6, 1, 'Colour', 'Colour', 6, 6, 2, 1, 1, 1, 0, 1),
+(7, 1, 'BirthDate', 'Birth date', 7, 7, 2, 1, 1, 0, 0, 0),
+(8, 1, 'Active', 'Active', 8, 8, 2, 1, 1, 0, 0, 0);
+INSERT INTO `surfacegridoptions` (`recId`, `surfaceId`, `allowEdit`, `allowView`, `allowRemove`, `allowClone`, `allowFilter`, `showAggregate`, `surfaceGridEditTypeId`, `pagingCount`) VALUES
+(1, 1, 1, 1, 1, 1, 1, 1, 1, 10);
+INSERT INTO `surfacegridaggregate` (`recId`, `surfaceId`, `surfaceFieldId`) VALUES (1, 1, 5);
+INSERT INTO `surfaceitem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `isActive`) VALUES
+(1, 1, 1, '2026-01-05 09:00:00', 1),
+(2, 1, 1, '2026-02-10 10:30:00', 1),
+(3, 1, 2, '2026-03-15 14:15:00', 1);
+INSERT INTO `surfacefielddata` (`surfaceId`, `surfaceItemId`, `surfaceFieldID`, `surfaceFieldValueChar`, `surfaceFieldValueNum`, `surfaceFieldValueDecimal`, `surfaceFieldValueDate`, `surfaceFieldValueBool`, `surfaceFieldLookupID`) VALUES
+(1, 1, 3, 'Alice Adams', 0, 0, '1900-01-01', 0, 0),
+(1, 1, 4, '', 34, 0, '1900-01-01', 0, 0),
+(1, 1, 5, '', 0, 120.50, '1900-01-01', 0, 0),
+(1, 1, 6, '', 0, 0, '1900-01-01', 0, 1),
+(1, 1, 7, '', 0, 0, '1992-04-17', 0, 0),
+(1, 1, 8, '', 0, 0, '1900-01-01', 1, 0),
+(1, 2, 3, 'Bongani Bhengu', 0, 0, '1900-01-01', 0, 0),
+(1, 2, 4, '', 51, 0, '1900-01-01', 0, 0),
+(1, 2, 5, '', 0, 80.25, '1900-01-01', 0, 0),
+(1, 2, 6, '', 0, 0, '1900-01-01', 0, 2),
+(1, 2, 7, '', 0, 0, '1975-11-02', 0, 0),
+(1, 2, 8, '', 0, 0, '1900-01-01', 0, 0),
+(1, 3, 3, 'Carla Cloete', 0, 0, '1900-01-01', 0, 0),
+(1, 3, 4, '', 28, 0, '1900-01-01', 0, 0),
+(1, 3, 5, '', 0, 40.00, '1900-01-01', 0, 0),
+(1, 3, 6, '', 0, 0, '1900-01-01', 0, 1),
+(1, 3, 7, '', 0, 0, '1998-07-23', 0, 0),
+(1, 3, 8, '', 0, 0, '1900-01-01', 1, 0);

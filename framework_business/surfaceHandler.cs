@@ -130,7 +130,7 @@ namespace framework_business
                 }
                 sb.AppendLine("<div id=\"divFilter_" + f.surfaceFieldName + "\" runat=\"server\" class=\"col-sm-3 form-group\">");
                 sb.AppendLine("<label>" + Enc(f.surfaceFieldDisplay) + "</label>");
-                sb.AppendLine("<asp:ListBox ID=\"colFilter_" + f.surfaceFieldName + "\" runat=\"server\" SelectionMode=\"Multiple\" Rows=\"5\" CssClass=\"form-control\" />");
+                sb.AppendLine("<fw:SurfaceListBox ID=\"colFilter_" + f.surfaceFieldName + "\" runat=\"server\" SelectionMode=\"Multiple\" Rows=\"5\" CssClass=\"form-control\" />");
                 sb.AppendLine("</div>");
             }
             return sb.ToString();
@@ -313,7 +313,7 @@ namespace framework_business
                 case pNums.FieldType.Lookup:
                     return "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\">" + ListItems(f, true) + "</asp:DropDownList>";
                 case pNums.FieldType.MultiSelect:
-                    return "<asp:ListBox ID=\"" + n + "\" runat=\"server\" SelectionMode=\"Multiple\" CssClass=\"form-control input-sm\" Visible=\"false\">" + ListItems(f, false) + "</asp:ListBox>";
+                    return "<fw:SurfaceListBox ID=\"" + n + "\" runat=\"server\" SelectionMode=\"Multiple\" CssClass=\"form-control input-sm\" Visible=\"false\">" + ListItems(f, false) + "</fw:SurfaceListBox>";
                 case pNums.FieldType.Date:
                     return "<div runat=\"server\" class=\"input-group date noShow\"><asp:TextBox ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control input-sm noShow\" /></div>";
                 case pNums.FieldType.TextArea:
@@ -514,7 +514,7 @@ namespace framework_business
                     initialValue = "0";
                     break;
                 case pNums.FieldType.MultiSelect:
-                    input = "<asp:ListBox ID=\"" + n + "\" runat=\"server\" SelectionMode=\"Multiple\" CssClass=\"form-control\">" + ListItems(f, false) + "</asp:ListBox>";
+                    input = "<fw:SurfaceListBox ID=\"" + n + "\" runat=\"server\" SelectionMode=\"Multiple\" CssClass=\"form-control\">" + ListItems(f, false) + "</fw:SurfaceListBox>";
                     break;
                 case pNums.FieldType.Radio:
                 case pNums.FieldType.RadioButtonList:

@@ -5,13 +5,25 @@ namespace Tests
     public class HostTests
     {
         [Fact]
-        public void SignedInUserOpensACanvas()
+        public void SignedInUserSeesTheRecordsOnTheSurfaceCanvas()
         {
             Browser browser = new Browser().SignIn("Ann Admin");
             Assert.Contains("Signed in as Ann Admin", browser.Text);
 
             browser.Get("/pages/demo");
             Assert.Contains("Demo records", browser.Text);
+            Assert.Contains("Alice Adams", browser.Text);
+            Assert.Contains("3 records", browser.Text);
+        }
+
+        [Fact]
+        public void SignedInUserSeesTheRecordsOnTheGridCanvas()
+        {
+            Browser browser = new Browser().SignIn("Gary General");
+
+            browser.Get("/pages/demogrid");
+            Assert.Contains("Bongani Bhengu", browser.Text);
+            Assert.Contains("3 records", browser.Text);
         }
     }
 }

@@ -17,6 +17,47 @@
             <h1><asp:Label ID="lblCanvas" runat="server" /></h1>
             <asp:PlaceHolder ID="plcSurface" runat="server" />
         </div>
+        <div id="modChildApp" class="modal fade" tabindex="-1" role="dialog">
+            <div class="modal-dialog modal-lg" role="document">
+                <div class="modal-content">
+                    <asp:UpdatePanel ID="upChildApp" runat="server" UpdateMode="Conditional">
+                        <ContentTemplate>
+                            <div class="modal-header">
+                                <button type="button" class="close" data-dismiss="modal">&times;</button>
+                                <h4 class="modal-title"><asp:Label ID="lblChildAppTitle" runat="server" /></h4>
+                            </div>
+                            <div class="modal-body"><asp:PlaceHolder ID="plcChildApp" runat="server" /></div>
+                        </ContentTemplate>
+                    </asp:UpdatePanel>
+                </div>
+            </div>
+        </div>
+        <div id="modChildAppSub" class="modal fade" tabindex="-1" role="dialog">
+            <div class="modal-dialog modal-lg" role="document">
+                <div class="modal-content">
+                    <asp:UpdatePanel ID="upChildAppSub" runat="server" UpdateMode="Conditional">
+                        <ContentTemplate>
+                            <div class="modal-header">
+                                <button type="button" class="close" data-dismiss="modal">&times;</button>
+                                <h4 class="modal-title"><asp:Label ID="lblChildAppTitleSub" runat="server" /></h4>
+                            </div>
+                            <div class="modal-body"><asp:PlaceHolder ID="plcChildAppSub" runat="server" /></div>
+                        </ContentTemplate>
+                    </asp:UpdatePanel>
+                </div>
+            </div>
+        </div>
+        <div id="image-preview" class="modal fade" tabindex="-1" role="dialog">
+            <div class="modal-dialog" role="document">
+                <div class="modal-content">
+                    <div class="modal-header">
+                        <button type="button" class="close" data-dismiss="modal">&times;</button>
+                        <h4 class="modal-title"></h4>
+                    </div>
+                    <div class="modal-body"><img class="img-responsive" alt="" /><p class="image-caption"></p></div>
+                </div>
+            </div>
+        </div>
     </form>
 </body>
 </html>

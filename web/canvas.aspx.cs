@@ -1,32 +1,95 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using framework_business;
 using framework_library;
 
-/// <summary>The canvas page behind /pages/{canvas-title}: hosts the canvas's surface.</summary>
+/// <summary>
+/// The canvas page behind /pages/{canvas-title}: hosts the canvas's surface in the control the canvas
+/// names (the surface's own generated control when it names none), and takes the grid control's
+/// hand-off (?mode=form|view with Session["SurfaceControlParcel"]) into the surface's own control.
+/// </summary>
 public partial class pages_canvas : Page
 {
+    private const string surfacePath = "~/controls/surface/";
+    private const string controlPath = "~/controls/";
+
     protected Label lblCanvas;
     protected PlaceHolder plcSurface;
 
-    protected oCanvas Canvas;
+    private ISurfaceBase surfaceControl;
+    private oSurfaceControlParcel parcel;
 
     protected override void OnInit(EventArgs e)
     {
-        if (Session["user"] == null)
-        {
-            Response.Redirect("/home", true);
-        }
-        ArrayList canvases = xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "name", handler.GetRoutedData("canvas-title"), "", "pal_", false);
-        if (canvases.Count == 0)
-        {
-            Response.Redirect("/home", true);
-        }
-        Canvas = (oCanvas)canvases[0];
-        Title = Canvas.display;
-        lblCanvas.Text = Server.HtmlEncode(Canvas.display);
         base.OnInit(e);
+        try
+        {
+            if (Session["user"] == null)
+            {
+                Response.Redirect("/home", false);
+                return;
+            }
+            ArrayList canvases = xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "name", handler.GetRoutedData("canvas-title"), "", "pal_", false);
+            ArrayList surfaces = canvases.Count == 0 ? new ArrayList() : xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ((oCanvas)canvases[0]).surfaceId.ToString(), "", "pal_", false);
+            if (surfaces.Count == 0)
+            {
+                Response.Redirect("/home", false);
+                return;
+            }
+            oCanvas canvas = (oCanvas)canvases[0];
+            oSurface surface = (oSurface)surfaces[0];
+            Title = canvas.display;
+            lblCanvas.Text = Server.HtmlEncode(canvas.display);
+
+            string mode = Request.QueryString["mode"];
+            if (!IsPostBack && (mode == "form" || mode == "view") && utils.verifySession("SurfaceControlParcel"))
+            {
+                parcel = (oSurfaceControlParcel)Session["SurfaceControlParcel"];
+                utils.disposeSession("SurfaceControlParcel");
+            }
+            string path = controlPath + canvas.control;
+            if (canvas.control == "" || mode == "form" || mode == "view")
+            {
+                path = surfacePath + surface.name + ".ascx";
+                if (!File.Exists(Server.MapPath(path)))
+                {
+                    foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", "10", "", "pal_", false))
+                    {
+                        surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
+                    }
+                }
+            }
+            surfaceControl = (ISurfaceBase)LoadControl(path);
+            surfaceControl.ID = "surface" + surface.recId;
+            surfaceControl.SurfaceApp = surface;
+            plcSurface.Controls.Add(surfaceControl);
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("canvas:", "OnInit", ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    /// <summary>
+    /// The hand-off is opened once every control has loaded, so the surface's own first-load choice
+    /// of panel does not replace it.
+    /// </summary>
+    protected override void OnLoadComplete(EventArgs e)
+    {
+        base.OnLoadComplete(e);
+        if (parcel != null && surfaceControl != null)
+        {
+            surfaceControl.ParentSurfaceId = parcel.ParentSurfaceId;
+            surfaceControl.ParentSurfaceItemId = parcel.ParentSurfaceItemId;
+            surfaceControl.IsChildSurface = parcel.IsChildSurface;
+            surfaceControl.IsSubChildSurface = parcel.IsSubChildSurface;
+            surfaceControl.IsClone = parcel.IsClone;
+            oSurfaceItem item = parcel.SurfaceAppItem ?? new oSurfaceItem { surfaceId = parcel.SurfaceApp.recId };
+            surfaceControl.ReloadControl(item, Request.QueryString["mode"] == "view", item.recId == 0);
+        }
     }
 }

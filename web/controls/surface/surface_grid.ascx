@@ -41,7 +41,7 @@
             divFilter.ID = "divFilter_" + field.surfaceFieldName;
             divFilter.Attributes["class"] = "col-sm-3 form-group";
             divFilter.Controls.Add(new LiteralControl("<label>" + Server.HtmlEncode(field.surfaceFieldDisplay) + "</label>"));
-            ListBox colFilter = new ListBox();
+            ListBox colFilter = new framework_library.SurfaceListBox();
             colFilter.ID = "colFilter_" + field.surfaceFieldName;
             colFilter.SelectionMode = ListSelectionMode.Multiple;
             colFilter.Rows = 5;

@@ -153,18 +153,18 @@
                         <asp:Button ID="btnFinish" runat="server" CssClass="btn btn-success" Text="Finish" Visible="false" OnClick="btnFinish_Click" />
                     </asp:Panel>
                     <asp:Panel ID="pnlFormButtons" runat="server" CssClass="form-group">
-                        <asp:Button ID="btnSave" runat="server" CssClass="btn btn-primary" Text="Save" />
-                        <asp:Button ID="btnSaveAndNew" runat="server" CssClass="btn btn-default" Text="Save and new" />
-                        <asp:Button ID="btnSaveBack" runat="server" CssClass="btn btn-default" Text="Save and back" />
-                        <asp:Button ID="btnCancel" runat="server" CssClass="btn btn-default" Text="Cancel" CausesValidation="false" />
+                        <asp:Button ID="btnSave" runat="server" CssClass="btn btn-primary" Text="Save" OnClick="btnSave_Click" />
+                        <asp:Button ID="btnSaveAndNew" runat="server" CssClass="btn btn-default" Text="Save and new" OnClick="btnSaveAndNew_Click" />
+                        <asp:Button ID="btnSaveBack" runat="server" CssClass="btn btn-default" Text="Save and back" OnClick="btnSaveBack_Click" />
+                        <asp:Button ID="btnCancel" runat="server" CssClass="btn btn-default" Text="Cancel" CausesValidation="false" OnClick="btnCancelWizzard_Click" />
                     </asp:Panel>
                     <asp:Panel ID="pnlFormButtonsSingleItem" runat="server" CssClass="form-group" Visible="false">
-                        <asp:Button ID="btnSaveSingle" runat="server" CssClass="btn btn-primary" Text="Save" />
+                        <asp:Button ID="btnSaveSingle" runat="server" CssClass="btn btn-primary" Text="Save" OnClick="btnSave_Click" />
                     </asp:Panel>
                     <div class="btn-group">
-                        <asp:LinkButton ID="lnkSave" runat="server" CssClass="btn btn-link">Save</asp:LinkButton>
+                        <asp:LinkButton ID="lnkSave" runat="server" CssClass="btn btn-link" OnClick="btnSave_Click">Save</asp:LinkButton>
                         <asp:LinkButton ID="lnkRefresh" runat="server" CssClass="btn btn-link" CausesValidation="false" OnClick="lnkRefresh_Click">Reload</asp:LinkButton>
-                        <asp:LinkButton ID="lnkBack" runat="server" CssClass="btn btn-link" CausesValidation="false">Back</asp:LinkButton>
+                        <asp:LinkButton ID="lnkBack" runat="server" CssClass="btn btn-link" CausesValidation="false" OnClick="btnCancelWizzard_Click">Back</asp:LinkButton>
                     </div>
                 </asp:Panel>
                 <%--#FORMCLOSE--%>
@@ -174,7 +174,7 @@
                     <div class="clearfix">
                         <div class="btn-group pull-right">
                             <asp:LinkButton ID="btnEdit" runat="server" CssClass="btn btn-primary btn-sm" CausesValidation="false" OnClick="btnViewEdit_Click">Edit</asp:LinkButton>
-                            <asp:Button ID="btnCancelView" runat="server" CssClass="btn btn-default btn-sm" Text="Cancel" CausesValidation="false" />
+                            <asp:Button ID="btnCancelView" runat="server" CssClass="btn btn-default btn-sm" Text="Cancel" CausesValidation="false" OnClick="btnCancelWizzard_Click" />
                         </div>
                     </div>
                     <ul id="vsurfaceTabs" class="nav nav-tabs"><%--#VIEWTABS--%></ul>

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Web.UI.WebControls;
 using framework_business;
 using framework_library;
@@ -19,6 +20,41 @@ public partial class controls_surface_surface : ISurfaceBase
         pnlSurfaceForm.Visible = panelName == "pnlSurfaceForm";
         pnlSurfaceView.Visible = panelName == "pnlSurfaceView";
         pnlSurfaceCompare.Visible = panelName == "pnlSurfaceCompare";
+    }
+
+    #endregion
+
+    #region Form buttons
+
+    // Save, the single save and the save link store the record and stay on the form.
+    protected void btnSave_Click(object sender, EventArgs e)
+    {
+        PerformSave(true, false);
+    }
+
+    protected void btnSaveAndNew_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            if (PerformSave(true, false))
+            {
+                NewItem();
+            }
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    // Back to the grid after the save, as Cancel, Back and the view's Cancel go back without one.
+    protected void btnSaveBack_Click(object sender, EventArgs e)
+    {
+        if (PerformSave(true, false))
+        {
+            btnCancelWizzard_Click(sender, e);
+        }
     }
 
     #endregion

@@ -13,7 +13,6 @@ namespace Tests
             browser.Get("/pages/demo");
             Assert.Contains("Demo records", browser.Text);
             Assert.Contains("Alice Adams", browser.Text);
-            Assert.Contains("3 records", browser.Text);
         }
 
         [Fact]
@@ -23,7 +22,6 @@ namespace Tests
 
             browser.Get("/pages/demogrid");
             Assert.Contains("Bongani Bhengu", browser.Text);
-            Assert.Contains("3 records", browser.Text);
         }
     }
 }

@@ -77,6 +77,8 @@ start()
     database
     build
     stopsite
+    # The per-surface controls are generated again on first use, from the current template and fields.
+    find web/controls/surface -name '*.ascx' ! -name 'surface*.ascx' -delete
     mkdir -p web/upload/temp web/mail web/App_Data "$RUN/nginx"
     sed -e "s#@ROOT@#$ROOT#g" -e "s#@RUN@#$RUN#g" -e "s#@PORT@#$PORT#g" -e "s#@FCGI@#$FCGI#g" nginx.conf > "$RUN/nginx.conf"
     (cd web && MONO_IOMAP=all exec setsid fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI \

@@ -1,3 +1,4 @@
+using System;
 using System.Web.UI;
 
 namespace framework_business
@@ -148,6 +149,13 @@ namespace framework_business
 
         public virtual void SaveControl(bool finish, bool draft, bool closing)
         {
+        }
+
+        // A child sits in the host page's modal, not inside the control that opened it, so the host
+        // hands the child's bubbled command (SaveParentSurfaceItem) on through here.
+        public bool BubbleFromChild(object source, EventArgs args)
+        {
+            return OnBubbleEvent(source, args);
         }
 
         private T Get<T>(string key)

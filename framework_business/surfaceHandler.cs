@@ -44,7 +44,16 @@ namespace framework_business
                 .Replace("<%--#VIEWTABS--%>", BuildTabs(fields, "v"))
                 .Replace("<%--#VIEW--%>", BuildView(surface, fields))
                 .Replace("<%--#BULK--%>", BuildBulk(fields));
+            DateTime written = DateTime.UtcNow;
             File.WriteAllText(target, markup);
+
+            // Mono notices a rewritten file a moment later and serves the old control until then, so
+            // the page the designer returns to would lack the change: wait for the rebuilt control.
+            string virtualPath = surfacePath + surface.name + ".ascx";
+            for (int i = 0; i < 50 && File.GetLastWriteTimeUtc(System.Web.Compilation.BuildManager.GetCompiledType(virtualPath).Assembly.Location) < written; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         #region Field types
@@ -60,7 +69,7 @@ namespace framework_business
         }
 
         // Types whose value is shown as text in a grid cell, a view label and a compare label.
-        private static bool HasValue(int typeId)
+        public static bool HasValue(int typeId)
         {
             switch ((pNums.FieldType)typeId)
             {
@@ -156,7 +165,7 @@ namespace framework_business
                         input = "<asp:TextBox ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\" />";
                         break;
                     case pNums.FieldType.TextArea:
-                        // The bulk save reads a TextBox here (ClearBulkUpdate casts an HtmlTextArea).
+                        // The bulk save reads and clears a TextBox here.
                         input = "<asp:TextBox ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\" TextMode=\"MultiLine\" Rows=\"3\" />";
                         break;
                     case pNums.FieldType.Lookup:
@@ -239,7 +248,9 @@ namespace framework_business
                 }
                 if (totalled)
                 {
-                    sb.AppendLine("<td class=\"nowrap\">Total <%# getTotalFor(\"" + f.surfaceFieldName + "\", \"N2\") %><br />Average <%# getAverageFor(\"" + f.surfaceFieldName + "\", \"N2\") %></td>");
+                    // SetAggregates keys a field only when the grid options ask for totals.
+                    string n = f.surfaceFieldName;
+                    sb.AppendLine("<td class=\"nowrap\"><%# SurfaceGridTotals.ContainsKey(\"" + n + "\") ? \"Total \" + getTotalFor(\"" + n + "\", \"N2\") + \"<br />Average \" + getAverageFor(\"" + n + "\", \"N2\") : \"\" %></td>");
                 }
                 else
                 {
@@ -510,7 +521,7 @@ namespace framework_business
                     break;
                 case pNums.FieldType.Lookup:
                 case pNums.FieldType.ThreeSplitLookup:
-                    input = "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control\">" + ListItems(f, true) + "</asp:DropDownList>";
+                    input = "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control\"" + PostBack(f, "SelectedIndexChanged") + ">" + ListItems(f, true) + "</asp:DropDownList>";
                     initialValue = "0";
                     break;
                 case pNums.FieldType.MultiSelect:
@@ -518,7 +529,7 @@ namespace framework_business
                     break;
                 case pNums.FieldType.Radio:
                 case pNums.FieldType.RadioButtonList:
-                    input = "<asp:RadioButtonList ID=\"" + n + "\" runat=\"server\" RepeatLayout=\"Flow\" CssClass=\"radio\">" + ListItems(f, false) + "</asp:RadioButtonList>";
+                    input = "<asp:RadioButtonList ID=\"" + n + "\" runat=\"server\" RepeatLayout=\"Flow\" CssClass=\"radio\"" + PostBack(f, "SelectedIndexChanged") + ">" + ListItems(f, false) + "</asp:RadioButtonList>";
                     break;
                 case pNums.FieldType.Boolean:
                 case pNums.FieldType.MultiEntryBoolean:
@@ -625,6 +636,12 @@ namespace framework_business
             return sb.ToString();
         }
 
+        // A field marked isAutoPostback posts its change back to show or hide its dependent questions.
+        private static string PostBack(oSurfaceField f, string changeEvent)
+        {
+            return f.isAutoPostback ? " AutoPostBack=\"true\" On" + changeEvent + "=\"surfaceToggleView_Changed\"" : "";
+        }
+
         private static string TextBox(string id, oSurfaceField f)
         {
             return "<asp:TextBox ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\""
@@ -664,7 +681,7 @@ namespace framework_business
             sb.Append("<asp:Panel ID=\"" + f.surfaceFieldName + "\" runat=\"server\">");
             foreach (oSurfaceLookup l in Lookups(f))
             {
-                sb.Append("<div class=\"checkbox\"><asp:CheckBox ID=\"" + f.surfaceFieldName + "_" + l.recId + "\" runat=\"server\" Text=\"" + Enc(l.display) + "\" /></div>");
+                sb.Append("<div class=\"checkbox\"><asp:CheckBox ID=\"" + f.surfaceFieldName + "_" + l.recId + "\" runat=\"server\" Text=\"" + Enc(l.display) + "\"" + PostBack(f, "CheckedChanged") + " /></div>");
             }
             sb.Append("</asp:Panel>");
             return sb.ToString();

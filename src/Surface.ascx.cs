@@ -35,7 +35,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         if (f.relationalSurface == s.name)             // child surface is only related to one parent field, so this will only run once
                         {
                             HtmlGenericControl divControlCheck = null;                          // controlled field that triggers dep
-                            Panel pnlSurfaceGrid = null;
+                            Control pnlSurfaceGrid = null;                                      // a Panel in the form, a div in the view
                             Panel pnlSurfaceCompare = null;
                             Panel pnlSurfaceForm = null;
                             if (this.pnlSurfaceForm.Visible)
@@ -49,7 +49,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             else
                             {
                                 if (this.pnlSurfaceForm.FindControl("divv" + f.surfaceFieldName) != null) divControlCheck = (HtmlGenericControl)this.pnlSurfaceView.FindControl("divv" + f.surfaceFieldName);
-                                if (this.pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName) != null) pnlSurfaceGrid = (Panel)this.pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName);
+                                if (this.pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName) != null) pnlSurfaceGrid = this.pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName);
                                 if (this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName) != null) pnlSurfaceCompare = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName);
                                 if (this.pnlSurfaceForm.FindControl("pnlSurfaceForm_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName) != null) pnlSurfaceForm = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceForm_v" + SurfaceApp.recId.ToString() + "_" + f.surfaceFieldName);
                                 if (this.pnlSurfaceForm.FindControl("upv" + cf.surfaceFieldName) != null) up = (UpdatePanel)this.pnlSurfaceForm.FindControl("upv" + cf.surfaceFieldName);

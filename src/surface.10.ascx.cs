@@ -845,7 +845,7 @@ public partial class controls_surface_surface : ISurfaceBase
             if (ddActionTypes.Items.FindByValue(_SurfaceField.actionType.ToString()) != null)
             {
                 ddActionTypes.SelectedValue = _SurfaceField.actionType.ToString();
-                BindActions(_SurfaceField.action.ToString());
+                BindActions(_SurfaceField.actionType.ToString());
                 actionGroup.Visible = true;
 
                 if (ddActions.Items.FindByValue(_SurfaceField.action.ToString()) != null)

@@ -229,6 +229,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 }
                             }
                             break;
+                        case pNums.FieldType.Radio:
                         case pNums.FieldType.rcPicker:
                             Label fieldViewPicker = (Label)pnlSurfaceView.FindControl("lblv" + cChildNum + sField.surfaceFieldName);
                             if (fieldViewPicker != null)
@@ -294,7 +295,25 @@ public partial class controls_surface_surface : ISurfaceBase
                                 {
                                     if (sField.recId == cFieldData.surfaceFieldID)
                                     {
-                                        fieldViewDate.Text = cFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                        if (cFieldData.surfaceFieldValueDate > new DateTime(1900, 1, 1))
+                                            fieldViewDate.Text = cFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                        break;
+                                    }
+                                }
+                            }
+                            break;
+                        case pNums.FieldType.Surface_address:
+                            Label fieldViewAddress = (Label)pnlSurfaceView.FindControl("lblv" + cChildNum + sField.surfaceFieldName);
+                            if (fieldViewAddress != null)
+                            {
+                                fieldViewAddress.Text = "";
+                                foreach (oSurfaceFieldData cFieldData in surfaceDataArray)
+                                {
+                                    if (sField.recId == cFieldData.surfaceFieldID)
+                                    {
+                                        // Parts are stored as "~n~value" joined by "~|~".
+                                        fieldViewAddress.Text = HttpUtility.HtmlEncode(string.Join(", ", cFieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None)
+                                            .Where(p => p.Length > 3 && p[0] == '~' && p[2] == '~').Select(p => p.Substring(3))));
                                         break;
                                     }
                                 }

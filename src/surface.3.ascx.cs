@@ -409,6 +409,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                         objData.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
 
                                 }
+                                else
+                                    objData.surfaceFieldValueDate = new DateTime(1900, 1, 1);
                                 // Captured even when blank.
                                 if (surfaceField.surfaceFieldName == "PatientInformation_PatientDetails_RegistrationDate") basicPatientInfoRegDate = txtDate.Text;
                             }
@@ -783,9 +785,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                         if (surfaceItemId == 0)
                                         {
                                             if (utils.verifySession("SurfaceItemImagesNotLinked"))
-                                                Session["SurfaceItemImagesNotLinked"] = Session["SurfaceItemImagesNotLinked"]?.ToString() + ";" + strFilePath.TrimEnd('/') + "|" + strNewFileName + "|" + objData.surfaceFieldID.ToString();
+                                                Session["SurfaceItemImagesNotLinked"] = Session["SurfaceItemImagesNotLinked"]?.ToString() + ";" + strFilePath + "|" + strNewFileName + "|" + objData.surfaceFieldID.ToString();
                                             else
-                                                Session["SurfaceItemImagesNotLinked"] = strFilePath.TrimEnd('/') + "|" + strNewFileName + "|" + objData.surfaceFieldID.ToString();
+                                                Session["SurfaceItemImagesNotLinked"] = strFilePath + "|" + strNewFileName + "|" + objData.surfaceFieldID.ToString();
 
                                         }
                                         else

@@ -47,8 +47,8 @@ public partial class controls_surface_surface : ISurfaceBase
 						if (ddlLookup != null) { ddlLookup.ClearSelection(); }
 						break;
 					case pNums.FieldType.TextArea:
-						System.Web.UI.HtmlControls.HtmlTextArea txtLongString = (System.Web.UI.HtmlControls.HtmlTextArea)pnlBulkUpdate.FindControl("bulk_" + f.surfaceFieldName);
-						if (txtLongString != null) { txtLongString.Value = ""; }
+						TextBox txtLongString = (TextBox)pnlBulkUpdate.FindControl("bulk_" + f.surfaceFieldName);
+						if (txtLongString != null) { txtLongString.Text = ""; }
 						break;
 				}
 			}

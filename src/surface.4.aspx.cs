@@ -561,13 +561,13 @@ public partial class controls_surface_surface : ISurfaceBase {
 
         switch (id) {
             case "VAT":
-                BindActionSource(pNums.FieldType.Number.ToString());
+                BindActionSource(((int)pNums.FieldType.Number).ToString());
                 break;
             case "Age":
-                BindActionSource(pNums.FieldType.DateDTF.ToString() + "|" + ((int)pNums.FieldType.Textbox).ToString());
+                BindActionSource(((int)pNums.FieldType.DateDTF).ToString() + "|" + ((int)pNums.FieldType.Textbox).ToString());
                 break;
             case "Gender":
-                BindActionSource(pNums.FieldType.Textbox.ToString());
+                BindActionSource(((int)pNums.FieldType.Textbox).ToString());
                 break;
         }
 

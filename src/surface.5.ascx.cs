@@ -552,6 +552,17 @@ public partial class controls_surface_surface : ISurfaceBase
     #region FORM -> onCheckChanged
 
     /// <summary>
+    /// The change event of an answer that posts back (surfaceHandler gives a field with
+    /// isAutoPostback this handler): its dependent questions are shown or hidden.
+    /// </summary>
+    protected void surfaceToggleView_Changed(object sender, EventArgs e)
+    {
+        if (sender is CheckBox) SetToggleViewActionVisibilityCheckboxList((CheckBox)sender);
+        else if (sender is RadioButtonList) SetToggleViewActionVisibilityRadioButtonList((RadioButtonList)sender);
+        else if (sender is DropDownList) SetToggleViewActionVisibilityPicklist((DropDownList)sender);
+    }
+
+    /// <summary>
     /// Shows or hides the questions that depend on the checked option. When the box is cleared it
     /// also empties their values, so a hidden question keeps no answer.
     /// </summary>

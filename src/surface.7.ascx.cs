@@ -185,113 +185,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             if (SurfaceApp != null)
             {
-                //Show only the required tabs for form processing
-                if (SurfaceApp.isWizzard)
-                {
-                    oSetup st = handler.ReturnSetup(false);
-                    ArrayList af = new ArrayList();
-                    if (SurfaceAppItem != null)
-                    {
-                        // A record whose wizard is completed is shown as a normal form with every
-                        // tab, not step by step.
-                        wizIsSurgeon = SurfaceAppItem.isWizardCompleted;
-                    }
-                    // Wizard step buttons are used only for an uncompleted wizard, when the user
-                    // is an Admin or the setup code matches.
-                    if (!wizIsSurgeon && (u.userType == (int)pNums.UserType.Admin || st.code == "GLOB-1" ))
-                    {
-                        af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString()+",0", "sequence", "pal_", false);
-                        // Step buttons appear only when the form has more than one top-level html
-                        // section (tab). With one section or none there is nothing to step
-                        // through.
-                        if (af.Count > 1)
-                        {
-                            pnlWizzardButtons.Visible = true;
-                            pnlFormButtons.Visible = false;
-                            pnlFormButtonsSingleItem.Visible = false;
-                            lnkSave.Visible = false;
-                            lnkRefresh.Visible = false;
-                            lnkBack.Visible = false;
-                        }
-                        else
-                        {
-                            // For this setup code, users below SuperUser get the single save
-                            // button instead of the full button set.
-                            if (st.code == "SHOU-1" && u.userType < (int)pNums.UserType.SuperUser)
-                            {
-                                pnlFormButtons.Visible = false;
-                                pnlFormButtonsSingleItem.Visible = true;
-                                pnlWizzardButtons.Visible = false;
-                                lnkSave.Visible = false;
-                                lnkRefresh.Visible = false;
-                                lnkBack.Visible = false;
-                                // The validation group is cleared so that all tabs are checked by
-                                // the client-side wizard validation script.
-                                btnSaveSingle.ValidationGroup = "";
-                                btnSaveSingle.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                            }
-                            else
-                            {
-                                pnlFormButtons.Visible = true;
-                                pnlFormButtonsSingleItem.Visible = false;
-                                pnlWizzardButtons.Visible = false;
-                                lnkSave.Visible = true;
-                                lnkRefresh.Visible = true;
-                                lnkBack.Visible = true;
-                                btnSave.ValidationGroup = "";
-                                btnSaveAndNew.ValidationGroup = "";
-                                btnSaveBack.ValidationGroup = "";
-                                btnSave.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                                btnSaveAndNew.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                                btnSaveBack.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                            }
-                        }
-                    }
-                    else
-                    {
-                        af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString(), "sequence", "pal_", false);
-                        // Every tab is shown at once because the wizard is completed or the user
-                        // is not allowed to step through it.
-                        SetTabsVisible(af, false);
-                        if (st.code == "SHOU-1" && u.userType < (int)pNums.UserType.SuperUser)
-                        {
-                            pnlFormButtons.Visible = false;
-                            pnlFormButtonsSingleItem.Visible = true;
-                            pnlWizzardButtons.Visible = false;
-                            lnkSave.Visible = false;
-                            lnkRefresh.Visible = false;
-                            lnkBack.Visible = false;
-                            btnSaveSingle.ValidationGroup = "";
-                            btnSaveSingle.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                        }
-                        else
-                        {
-                            pnlFormButtons.Visible = true;
-                            pnlFormButtonsSingleItem.Visible = false;
-                            pnlWizzardButtons.Visible = false;
-                            lnkSave.Visible = true;
-                            lnkRefresh.Visible = true;
-                            lnkBack.Visible = true;
-                            btnSave.ValidationGroup = "";
-                            btnSaveAndNew.ValidationGroup = "";
-                            btnSaveBack.ValidationGroup = "";
-                            btnSave.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                            btnSaveAndNew.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                            btnSaveBack.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
-                        }
-                    }
-                }
-                else
-                {
-                    pnlFormButtons.Visible = true;
-                    pnlFormButtonsSingleItem.Visible = false;
-                    pnlWizzardButtons.Visible = false;
-                    lnkSave.Visible = true;
-                    lnkRefresh.Visible = true;
-                    lnkBack.Visible = true;
-                    ArrayList af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString(), "sequence", "pal_", false);
-                    SetTabsVisibleNoWizard(af, true);
-                }
+                wizIsSurgeon = SetFormButtons(u);
 
 
                 /* Form Build */
@@ -502,6 +396,124 @@ public partial class controls_surface_surface : ISurfaceBase
         }
     }
 
+    /// <summary>
+    /// Chooses the wizard's step buttons or the form's buttons and tabs for the current item, and
+    /// tells whether its wizard is completed. PopulateSurfaceForm chooses again for the item it
+    /// opens, which Page_Load does not yet know when the grid's Edit or New is clicked.
+    /// </summary>
+    private bool SetFormButtons(oUser u)
+    {
+        bool wizIsSurgeon = false;
+        //Show only the required tabs for form processing
+        if (SurfaceApp.isWizzard)
+        {
+            oSetup st = handler.ReturnSetup(false);
+            ArrayList af = new ArrayList();
+            if (SurfaceAppItem != null)
+            {
+                // A record whose wizard is completed is shown as a normal form with every
+                // tab, not step by step.
+                wizIsSurgeon = SurfaceAppItem.isWizardCompleted;
+            }
+            // Wizard step buttons are used only for an uncompleted wizard, when the user
+            // is an Admin or the setup code matches.
+            if (!wizIsSurgeon && (u.userType == (int)pNums.UserType.Admin || st.code == "GLOB-1" ))
+            {
+                af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString()+",0", "sequence", "pal_", false);
+                // Step buttons appear only when the form has more than one top-level html
+                // section (tab). With one section or none there is nothing to step
+                // through.
+                if (af.Count > 1)
+                {
+                    pnlWizzardButtons.Visible = true;
+                    pnlFormButtons.Visible = false;
+                    pnlFormButtonsSingleItem.Visible = false;
+                    lnkSave.Visible = false;
+                    lnkRefresh.Visible = false;
+                    lnkBack.Visible = false;
+                }
+                else
+                {
+                    // For this setup code, users below SuperUser get the single save
+                    // button instead of the full button set.
+                    if (st.code == "SHOU-1" && u.userType < (int)pNums.UserType.SuperUser)
+                    {
+                        pnlFormButtons.Visible = false;
+                        pnlFormButtonsSingleItem.Visible = true;
+                        pnlWizzardButtons.Visible = false;
+                        lnkSave.Visible = false;
+                        lnkRefresh.Visible = false;
+                        lnkBack.Visible = false;
+                        // The validation group is cleared so that all tabs are checked by
+                        // the client-side wizard validation script.
+                        btnSaveSingle.ValidationGroup = "";
+                        btnSaveSingle.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                    }
+                    else
+                    {
+                        pnlFormButtons.Visible = true;
+                        pnlFormButtonsSingleItem.Visible = false;
+                        pnlWizzardButtons.Visible = false;
+                        lnkSave.Visible = true;
+                        lnkRefresh.Visible = true;
+                        lnkBack.Visible = true;
+                        btnSave.ValidationGroup = "";
+                        btnSaveAndNew.ValidationGroup = "";
+                        btnSaveBack.ValidationGroup = "";
+                        btnSave.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                        btnSaveAndNew.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                        btnSaveBack.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                    }
+                }
+            }
+            else
+            {
+                af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString(), "sequence", "pal_", false);
+                // Every tab is shown at once because the wizard is completed or the user
+                // is not allowed to step through it.
+                SetTabsVisible(af, false);
+                if (st.code == "SHOU-1" && u.userType < (int)pNums.UserType.SuperUser)
+                {
+                    pnlFormButtons.Visible = false;
+                    pnlFormButtonsSingleItem.Visible = true;
+                    pnlWizzardButtons.Visible = false;
+                    lnkSave.Visible = false;
+                    lnkRefresh.Visible = false;
+                    lnkBack.Visible = false;
+                    btnSaveSingle.ValidationGroup = "";
+                    btnSaveSingle.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                }
+                else
+                {
+                    pnlFormButtons.Visible = true;
+                    pnlFormButtonsSingleItem.Visible = false;
+                    pnlWizzardButtons.Visible = false;
+                    lnkSave.Visible = true;
+                    lnkRefresh.Visible = true;
+                    lnkBack.Visible = true;
+                    btnSave.ValidationGroup = "";
+                    btnSaveAndNew.ValidationGroup = "";
+                    btnSaveBack.ValidationGroup = "";
+                    btnSave.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                    btnSaveAndNew.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                    btnSaveBack.OnClientClick = "javascript:return ValidateSurfaceWizardTabs();";
+                }
+            }
+        }
+        else
+        {
+            pnlFormButtons.Visible = true;
+            pnlFormButtonsSingleItem.Visible = false;
+            pnlWizzardButtons.Visible = false;
+            lnkSave.Visible = true;
+            lnkRefresh.Visible = true;
+            lnkBack.Visible = true;
+            ArrayList af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString(), "sequence", "pal_", false);
+            SetTabsVisibleNoWizard(af, true);
+        }
+        return wizIsSurgeon;
+    }
+
     #region Grid functions
 
     protected void ddSurfaceEntries_SelectedIndexChanged(object sender, EventArgs e)
@@ -520,9 +532,9 @@ public partial class controls_surface_surface : ISurfaceBase
         int cPage = 0;
         int.TryParse(txbPageNumber.Value, out cPage);
         int noR = int.Parse(ddSurfaceEntries.SelectedValue);
-        // Page count uses integer division. For example, 120 rows at 50 per page gives 120/50 = 2,
-        // so the page can move from 1 to 2 and from 2 to 3, but not from 3 to 4. With no rows
-        // counted, nothing happens.
+        // Past page 1 the page count uses integer division: 120 rows at 50 per page gives 2, so
+        // the page can move from 2 to 3 but not from 3 to 4. From page 1 the fraction counts, so
+        // 12 rows at 10 per page reach page 2. With no rows counted, nothing happens.
         if (nR > 0)
         {
             if (cPage > 1)
@@ -537,7 +549,7 @@ public partial class controls_surface_surface : ISurfaceBase
             }
             else
             {
-                if (cPage < (nR / noR))
+                if (cPage < ((decimal)nR / noR))
                 {
                     txbPageNumber.Value = (cPage + 1).ToString();
                     BindSurfaceGrid(cPage, noR);

@@ -399,7 +399,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         // In grid edit mode the whole repeater is saved, not just this row.
                         if (go.surfaceGridEditTypeId == (Int32)pNums.SurfaceGridEditType.GridEdit)
                         {
-                            SaveSurfaceGrid((Repeater)rptItem.Parent, item.surfaceId);
+                            SaveSurfaceGrid((Repeater)rptItem.Parent, item.surfaceId, SurfaceAppItemId);
                         }
                         else
                         {

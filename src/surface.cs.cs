@@ -57,8 +57,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 lnkCancel = (LinkButton)rptItem.FindControl("lnkCancel");
                 lnkView = (LinkButton)rptItem.FindControl("lnkView");
 
-                // Rows without an edit link carry no item id and are skipped.
-                if (lnkEdit == null) continue;
+                // Rows without an edit link carry no item id and are skipped, and so are rows not in
+                // edit mode (Save hidden): their hidden inputs hold no values to store.
+                if (lnkEdit == null || (lnkSave != null && lnkSave.CssClass.Contains("noShow"))) continue;
                 int rowSurfaceItemId = int.Parse(lnkEdit.CommandArgument);
 
                 // A child grid whose parent item id is still 0 has no stored rows yet. Every row
@@ -151,6 +152,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                     switch (fType)
                     {
+                        case pNums.FieldType.Text:
                         case pNums.FieldType.AlphaNumeric: //AlphaNumeric
                             TextBox txtNameAlphaNumeric = (TextBox)rptItem.FindControl(sField.surfaceFieldName);
 
@@ -309,7 +311,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 }
                             }
                             break;
-                        case pNums.FieldType.TextBox: //TextBox
+                        case pNums.FieldType.TextArea: //TextBox
                             HtmlTextArea txaNameTextBox = (HtmlTextArea)rptItem.FindControl(sField.surfaceFieldName);
                             if (txaNameTextBox != null)
                             {
@@ -610,7 +612,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     fileNameNew = str.Split('|')[1];
                                     imgFieldX = str.Split('|')[2];
                                     //move
-                                    newFolder = lastFolderLoc.Substring(0, lastFolderLoc.LastIndexOf("\\") - 1) + surfaceItem.recId.ToString() + "\\";
+                                    newFolder = lastFolderLoc.Substring(0, lastFolderLoc.LastIndexOf(Path.DirectorySeparatorChar) - 1) + surfaceItem.recId.ToString() + Path.DirectorySeparatorChar;
                                     // The target folder is created before the move. File.Move
                                     // throws if the file already exists there.
                                     utils.validateFolder(newFolder);

@@ -356,6 +356,8 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                             // "(blank)" is the placeholder the binding step puts in for empty
                             // values, so it is turned back into an empty string here.
                             if (svRawValue == "(blank)") svRawValue = "";
+                            // Year-only dates are listed by their year and stored as 1 January.
+                            if (svRawValue != "" && svField.surfaceFieldTypeId == 7 && svField.surfaceDateTypeId == 3) svRawValue += "/01/01";
 
                             //numbers go in as they are, anything else as a quoted literal
                             double svNumber;

@@ -37,8 +37,9 @@ namespace Tests
         }
 
         /// <summary>Posts the page's form back: the control whose ID ends in <paramref name="control"/> is clicked
-        /// (a submit button is sent by name, anything else as __EVENTTARGET); <paramref name="values"/> override fields by name.</summary>
-        public string Post(string control, IDictionary<string, string> values = null, string argument = "")
+        /// (a submit button is sent by name, anything else as __EVENTTARGET); <paramref name="values"/> override fields by name.
+        /// With <paramref name="files"/> the form is posted as multipart/form-data, each file under its input's name.</summary>
+        public string Post(string control, IDictionary<string, string> values = null, string argument = "", IEnumerable<(string Name, string FileName, string ContentType, byte[] Content)> files = null)
         {
             List<KeyValuePair<string, string>> fields = FormFields();
             Match button = Regex.Match(Html, "<input[^>]*type=\"(submit|image)\"[^>]*name=\"([^\"]*" + Regex.Escape(control) + ")\"[^>]*>|<input[^>]*name=\"([^\"]*" + Regex.Escape(control) + ")\"[^>]*type=\"submit\"[^>]*>");
@@ -62,7 +63,26 @@ namespace Tests
             Match form = Regex.Match(Html, "<form[^>]*>");
             string action = WebUtility.HtmlDecode(Attribute(form.Value, "action"));
             Uri target = action == "" ? Url : new Uri(Url, action);
-            return Read(client.PostAsync(target, new FormUrlEncodedContent(fields)).Result);
+            if (files == null)
+            {
+                // Built by hand: FormUrlEncodedContent refuses values over 64K characters, and a
+                // page's view state can be longer.
+                string body = string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+                return Read(client.PostAsync(target, new StringContent(body, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result);
+            }
+            // The server reads part names and file names only in quotes.
+            MultipartFormDataContent multipart = new MultipartFormDataContent();
+            foreach (KeyValuePair<string, string> f in fields)
+            {
+                multipart.Add(new StringContent(f.Value), "\"" + f.Key + "\"");
+            }
+            foreach ((string Name, string FileName, string ContentType, byte[] Content) file in files)
+            {
+                ByteArrayContent part = new ByteArrayContent(file.Content);
+                part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(file.ContentType);
+                multipart.Add(part, "\"" + file.Name + "\"", "\"" + file.FileName + "\"");
+            }
+            return Read(client.PostAsync(target, multipart).Result);
         }
 
         /// <summary>The full name (UniqueID) of the field whose name or id ends in <paramref name="id"/>.</summary>

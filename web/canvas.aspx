@@ -12,11 +12,6 @@
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
-        <div class="container-fluid">
-            <p class="text-right"><a href="/home">Home</a></p>
-            <h1><asp:Label ID="lblCanvas" runat="server" /></h1>
-            <asp:PlaceHolder ID="plcSurface" runat="server" />
-        </div>
         <div id="modChildApp" class="modal fade" tabindex="-1" role="dialog">
             <div class="modal-dialog modal-lg" role="document">
                 <div class="modal-content">
@@ -46,6 +41,13 @@
                     </asp:UpdatePanel>
                 </div>
             </div>
+        </div>
+        <%-- After the child modals: a parent that reopens its child while loading (after the designer's
+             redirect) finds the modal loaded, so the child's own first load runs before it is filled. --%>
+        <div class="container-fluid">
+            <p class="text-right"><a href="/home">Home</a></p>
+            <h1><asp:Label ID="lblCanvas" runat="server" /></h1>
+            <asp:PlaceHolder ID="plcSurface" runat="server" />
         </div>
         <div id="image-preview" class="modal fade" tabindex="-1" role="dialog">
             <div class="modal-dialog" role="document">

@@ -18,6 +18,8 @@ public partial class pages_canvas : Page
 
     protected Label lblCanvas;
     protected PlaceHolder plcSurface;
+    protected PlaceHolder plcChildApp;
+    protected PlaceHolder plcChildAppSub;
 
     private ISurfaceBase surfaceControl;
     private oSurfaceControlParcel parcel;
@@ -75,6 +77,18 @@ public partial class pages_canvas : Page
     }
 
     /// <summary>
+    /// A child's save that had to create its parent item bubbles SaveParentSurfaceItem up its
+    /// parents, which are this page's modal, not the control that opened the child. It is handed
+    /// to that control: the child in the first modal when a child of a child is open, otherwise
+    /// the canvas's surface.
+    /// </summary>
+    protected override bool OnBubbleEvent(object source, EventArgs args)
+    {
+        ISurfaceBase opener = plcChildAppSub.Controls.Count > 0 && plcChildApp.Controls.Count > 0 ? plcChildApp.Controls[0] as ISurfaceBase : surfaceControl;
+        return opener != null && opener.BubbleFromChild(source, args);
+    }
+
+    /// <summary>
     /// The hand-off is opened once every control has loaded, so the surface's own first-load choice
     /// of panel does not replace it.
     /// </summary>
@@ -89,6 +103,9 @@ public partial class pages_canvas : Page
             surfaceControl.IsSubChildSurface = parcel.IsSubChildSurface;
             surfaceControl.IsClone = parcel.IsClone;
             oSurfaceItem item = parcel.SurfaceAppItem ?? new oSurfaceItem { surfaceId = parcel.SurfaceApp.recId };
+            // As a parent does for the child it opens: the view's child grids and child links read the item id.
+            surfaceControl.SurfaceAppItem = item;
+            surfaceControl.SurfaceAppItemId = item.recId;
             surfaceControl.ReloadControl(item, Request.QueryString["mode"] == "view", item.recId == 0);
         }
     }

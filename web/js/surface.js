@@ -24,6 +24,29 @@ function setCurrentTab(index, cookieName) {
     }
 }
 
+// A postback draws the form again with its first tab showing. The tab shown last is kept in the
+// cookie the tab list names (data-cookie, the cookie the wizard keeps too) and shown again after
+// each full or partial page load.
+$(document).on('shown.bs.tab', 'ul[data-cookie] a', function () {
+    document.cookie = $(this).closest('ul').data('cookie') + '=' + $(this).parent().index() + '; path=/';
+});
+
+function showKeptTabs() {
+    $('ul[data-cookie]').each(function () {
+        var kept = new RegExp('(?:^|; )' + $(this).data('cookie') + '=(\\d+)').exec(document.cookie);
+        if (kept) {
+            $(this).find('li:eq(' + kept[1] + ') a').tab('show');
+        }
+    });
+}
+
+$(function () {
+    showKeptTabs();
+    if (window.Sys && Sys.WebForms) {
+        Sys.WebForms.PageRequestManager.getInstance().add_endRequest(showKeptTabs);
+    }
+});
+
 // Validates one validator whatever the page's validation script is: .NET's defines
 // ValidatorValidate; Mono's resolves each validator's evaluationfunction on load and shows the
 // result with ValidatorSucceeded / ValidatorFailed.

@@ -50,5 +50,5 @@
     <label>Totals</label>
     <asp:CheckBoxList ID="cblAggregates" runat="server" RepeatLayout="Flow" CssClass="checkbox" />
 </div>
-<asp:Button ID="btnSaveGridOptions" runat="server" CssClass="btn btn-primary" Text="Save grid options" OnClick="btnSaveGridOptions_Click" />
+<asp:Button ID="btnSaveGridOptions" runat="server" CssClass="btn btn-primary" Text="Save grid options" CausesValidation="false" OnClick="btnSaveGridOptions_Click" />
 <asp:Label ID="lblGridOptionsResult" runat="server" CssClass="text-success" />

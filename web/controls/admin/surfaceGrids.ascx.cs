@@ -157,6 +157,14 @@ public partial class controls_admin_surfaceGrids : UserControl, IControlBase
                     xData.DeleteTyped("recId", aggregate.recId.ToString(), typeof(oSurfaceGridAggregate));
                 }
             }
+            // The totalled columns are written into the surface's generated control, so it is built again.
+            foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), "", "pal_", false))
+            {
+                foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", ((int)pNums.Module.Surfaces).ToString(), "", "pal_", false))
+                {
+                    surfaceHandler.BuildSurfaceAppTemplate(surface, "~/controls/" + module.control, "~/controls/surface/", true);
+                }
+            }
             lblGridOptionsResult.Text = "The grid options were saved.";
         }
         catch (Exception ex)

@@ -3,11 +3,6 @@
     <asp:Label ID="lblCategory" runat="server" AssociatedControlID="ddCategory" Text="Category" />
     <asp:DropDownList ID="ddCategory" runat="server" CssClass="form-control" AutoPostBack="true" OnSelectedIndexChanged="ddCategory_SelectedIndexChanged" />
 </div>
-<div class="form-group form-inline">
-    <asp:TextBox ID="txtCategory" runat="server" CssClass="form-control" placeholder="Category name" />
-    <asp:Button ID="btnSaveCategory" runat="server" CssClass="btn btn-default" Text="Rename" OnClick="btnSaveCategory_Click" />
-    <asp:Button ID="btnAddCategory" runat="server" CssClass="btn btn-default" Text="Add category" OnClick="btnAddCategory_Click" />
-</div>
 <table class="table table-condensed">
     <thead>
         <tr><th>Value</th><th>Code</th><th>Active</th></tr>
@@ -28,9 +23,9 @@
         <tr>
             <td><asp:TextBox ID="txtNewDisplay" runat="server" CssClass="form-control input-sm" placeholder="New value" /></td>
             <td><asp:TextBox ID="txtNewCustomCode" runat="server" CssClass="form-control input-sm" placeholder="Code" /></td>
-            <td><asp:Button ID="btnAddLookup" runat="server" CssClass="btn btn-default btn-sm" Text="Add" OnClick="btnAddLookup_Click" /></td>
+            <td><asp:Button ID="btnAddLookup" runat="server" CssClass="btn btn-default btn-sm" Text="Add" CausesValidation="false" OnClick="btnAddLookup_Click" /></td>
         </tr>
     </tbody>
 </table>
-<asp:Button ID="btnSaveLookups" runat="server" CssClass="btn btn-primary" Text="Save values" OnClick="btnSaveLookups_Click" />
+<asp:Button ID="btnSaveLookups" runat="server" CssClass="btn btn-primary" Text="Save values" CausesValidation="false" OnClick="btnSaveLookups_Click" />
 <asp:Label ID="lblLookupResult" runat="server" CssClass="text-success" />

@@ -6,22 +6,35 @@ using framework_business;
 using framework_library;
 
 /// <summary>
-/// The designer's picklists: adds and renames lookup categories (oSurfaceLookupCategory) and adds
-/// and changes the values of the chosen category (oSurfaceLookup). Lookup fields pick their
-/// category by id, so categories are shared by every surface.
+/// The designer's picklists: adds and changes the values (oSurfaceLookup) of the chosen lookup
+/// category. Lookup fields pick their category by id, so categories are shared by every surface;
+/// the lookup categories control adds and renames them.
 /// </summary>
 public partial class controls_admin_surfaceLookups : UserControl, IControlBase
 {
     protected DropDownList ddCategory;
-    protected TextBox txtCategory;
-    protected Button btnSaveCategory;
-    protected Button btnAddCategory;
     protected Repeater rptLookups;
     protected Button btnSaveLookups;
     protected TextBox txtNewDisplay;
     protected TextBox txtNewCustomCode;
     protected Button btnAddLookup;
     protected Label lblLookupResult;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        try
+        {
+            if (!IsPostBack)
+            {
+                ReloadControl();
+            }
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
 
     public void ReloadControl()
     {
@@ -41,7 +54,6 @@ public partial class controls_admin_surfaceLookups : UserControl, IControlBase
         {
             ddCategory.SelectedValue = selectedId;
         }
-        txtCategory.Text = ddCategory.SelectedItem != null ? ddCategory.SelectedItem.Text : "";
     }
 
     private void BindLookups()
@@ -56,56 +68,7 @@ public partial class controls_admin_surfaceLookups : UserControl, IControlBase
         try
         {
             lblLookupResult.Text = "";
-            txtCategory.Text = ddCategory.SelectedItem.Text;
             BindLookups();
-        }
-        catch (Exception ex)
-        {
-            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
-            Response.Redirect("/error", false);
-        }
-    }
-
-    protected void btnSaveCategory_Click(object sender, EventArgs e)
-    {
-        try
-        {
-            string name = txtCategory.Text.Trim();
-            if (name == "")
-            {
-                return;
-            }
-            foreach (oSurfaceLookupCategory category in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "recId", ddCategory.SelectedValue, "", "pal_", false))
-            {
-                category.lookupCategory = name;
-                xData.UpdateTyped("recId", category.recId.ToString(), typeof(oSurfaceLookupCategory), category, "pal_", false);
-            }
-            BindCategories(ddCategory.SelectedValue);
-            lblLookupResult.Text = "The category was saved.";
-        }
-        catch (Exception ex)
-        {
-            exception.HandleException("surfaceLookups", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
-            Response.Redirect("/error", false);
-        }
-    }
-
-    protected void btnAddCategory_Click(object sender, EventArgs e)
-    {
-        try
-        {
-            string name = txtCategory.Text.Trim();
-            if (name == "")
-            {
-                return;
-            }
-            oSurfaceLookupCategory category = new oSurfaceLookupCategory();
-            category.lookupCategory = name;
-            category.isActive = true;
-            category.recId = xData.SaveTyped("recId", typeof(oSurfaceLookupCategory), category, "pal_", false);
-            BindCategories(category.recId.ToString());
-            BindLookups();
-            lblLookupResult.Text = "The category was added.";
         }
         catch (Exception ex)
         {

@@ -5,6 +5,7 @@
 <%@ Register Src="~/controls/admin/imageUpload.ascx" TagPrefix="uc" TagName="imageUpload" %>
 <%@ Register Src="~/controls/admin/surfaceLookups.ascx" TagPrefix="uc" TagName="surfaceLookups" %>
 <%@ Register Src="~/controls/admin/surfaceGrids.ascx" TagPrefix="uc" TagName="surfaceGrids" %>
+<%@ Register Src="~/controls/admin/surfaceLookupCategories.ascx" TagPrefix="uc" TagName="surfaceLookupCategories" %>
 <%@ Register Assembly="Telerik.Web.UI" Namespace="Telerik.Web.UI" TagPrefix="telerik" %>
 <%--
     Module 10's template. surfaceHandler.BuildSurfaceAppTemplate copies it to
@@ -53,12 +54,14 @@
                     <asp:Button ID="btnGrid" runat="server" CssClass="btn btn-default btn-sm" Text="Grid options" Visible="false" CausesValidation="false" OnClick="btnGrid_Click" />
                     <asp:Button ID="btnSavePositions" runat="server" CssClass="btn btn-default btn-sm" Text="Save layout" CausesValidation="false" OnClick="btnSavePositions_Click" />
                 </asp:Panel>
-                <asp:Panel ID="pnlResult" runat="server" CssClass="alert alert-info" Visible="false">
-                    <asp:Label ID="lblResult" runat="server" />
+                <%-- The save and the duplicate check write lblResult; an empty label shows nothing. --%>
+                <asp:Panel ID="pnlResult" runat="server">
+                    <asp:Label ID="lblResult" runat="server" CssClass="help-block text-info" />
                 </asp:Panel>
 
-                <%-- GRID: the code binds every Repeater placed directly in pnlSurfaceGrid. --%>
-                <asp:Panel ID="pnlSurfaceGrid" runat="server">
+                <%-- GRID: the code binds every Repeater placed directly in pnlSurfaceGrid. Enter in the search
+                     or page box runs the search, which binds the page typed in the box. --%>
+                <asp:Panel ID="pnlSurfaceGrid" runat="server" DefaultButton="btnSearch">
                     <asp:Panel ID="pnlSurfaceGridFilter" runat="server">
                         <div id="divFilterColumns" runat="server" class="well well-sm">
                             <div class="row"><%--#FILTERS--%></div>
@@ -141,10 +144,11 @@
                     <div class="row"><%--#COMPARE--%></div>
                 </asp:Panel>
 
-                <%-- FORM: tabs li_f<tab> / lbl_f<tab>, groups divf<group> in up<group>, field wrappers srt<field>. --%>
+                <%-- FORM: tabs li_f<tab> / lbl_f<tab>, groups divf<group> in up<group>, field wrappers srt<field>.
+                     The tab shown is kept in the cookie data-cookie names (as the wizard keeps it), so a postback shows it again. --%>
                 <%--#FORMOPEN--%>
                 <asp:Panel ID="pnlSurfaceForm" runat="server" Visible="false">
-                    <ul id="fsurfaceTabs" class="nav nav-tabs"><%--#FORMTABS--%></ul>
+                    <ul id="fsurfaceTabs" class="nav nav-tabs" data-cookie="fsurfaceTabs<%--#NAME--%>"><%--#FORMTABS--%></ul>
                     <div class="tab-content"><%--#FORM--%></div>
                     <asp:Panel ID="pnlWizzardButtons" runat="server" CssClass="form-group" Visible="false">
                         <asp:Button ID="btnPrevious" runat="server" CssClass="btn btn-default" Text="Previous" CausesValidation="false" Visible="false" OnClick="btnPrevious_Click" />
@@ -320,8 +324,12 @@
     <div class="modal fade" id="modLookupCategories<%--#NAME--%>" tabindex="-1" role="dialog">
         <div class="modal-dialog" role="document">
             <div class="modal-content">
-                <div class="modal-header"><h4 class="modal-title">Picklist categories</h4></div>
-                <div class="modal-body"><p>Categories are added and renamed with the picklists.</p></div>
+                <asp:UpdatePanel ID="upLookupCategories" runat="server">
+                    <ContentTemplate>
+                        <div class="modal-header"><h4 class="modal-title">Picklist categories</h4></div>
+                        <div class="modal-body"><uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" /></div>
+                    </ContentTemplate>
+                </asp:UpdatePanel>
                 <div class="modal-footer">
                     <asp:Button ID="btnCloseCategory" runat="server" CssClass="btn btn-default" Text="Back to picklists" CausesValidation="false" OnClick="btnCloseCategory_Click" />
                 </div>

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using framework_business;
 using framework_library;
@@ -53,6 +54,11 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         if (PerformSave(true, false))
         {
+            if (IsChildSurface)
+            {
+                // As after the wizard's Finish: the parent posts back and its grid shows the saved child.
+                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "forceRefresh", "forcePostBack('" + pnlSurfaceForm.ClientID + "');", true);
+            }
             btnCancelWizzard_Click(sender, e);
         }
     }

@@ -27,6 +27,7 @@ public partial class controls_surface_surface : ISurfaceBase
             TogglePanels("pnlSurfaceForm");
             SurfaceAppItem = item;
             SurfaceAppItemId = item.recId;
+            SetFormButtons(handler.ReturnUser());
             if (isNew) ActiveTabPanel = string.Empty;
             PopulateSurfaceFormContentType(item);
 
@@ -198,8 +199,8 @@ public partial class controls_surface_surface : ISurfaceBase
             BindSurfaceAttachments(item.recId, false);
             BindSurfaceNotes(item.recId, false);
 
-            // Page_Load shows the wizard buttons when this user steps through the wizard; a wizard
-            // in progress resumes at the item's last completed tab.
+            // SetFormButtons showed the wizard buttons when this user steps through the wizard; a
+            // wizard in progress resumes at the item's last completed tab.
             ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId",
                 item.surfaceId + ",1,0," + (int)pNums.SurfaceFieldType.Fields, "sequence", "pal_", false);
             if (pnlWizzardButtons.Visible && !item.isWizardCompleted) SetLastTabUsed(tabs);
@@ -258,7 +259,12 @@ public partial class controls_surface_surface : ISurfaceBase
         }
         foreach (oSurfaceFieldData d in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID," + column, field.surfaceId + "," + field.recId + "," + value, "", "pal_", false))
         {
-            if (d.surfaceItemId != surfaceItemId && xData.VerifyExists("recId", typeof(oSurfaceItem), "recId,isDeleted", d.surfaceItemId + ",0", "", "pal_", false)) return true;
+            if (d.surfaceItemId != surfaceItemId && xData.VerifyExists("recId", typeof(oSurfaceItem), "recId,isDeleted", d.surfaceItemId + ",0", "", "pal_", false))
+            {
+                // The save stops without a word of its own, so the refusal is told here.
+                lblResult.Text = Server.HtmlEncode(field.surfaceFieldDisplay + " " + value + " is already in use.");
+                return true;
+            }
         }
         return false;
     }

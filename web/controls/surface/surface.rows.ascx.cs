@@ -53,6 +53,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 else
                 {
                     PopulateSurfaceForm(item, false);
+                    CalculateAge("PatientInformation_PatientDetails_DateofBirth", "PatientInformation_PatientDetails_Age");
+                    CalculateAge("Application_PartADETAILSOFAPPLICANT_DateofBirth", "ApplicantInfo_ApplicantInformation_Age");
+                    SetPatientType("PatientType_PatientType_PatientType");
                     TogglePanels("pnlSurfaceForm");
                     if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(Page, Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
                 }
@@ -67,11 +70,16 @@ public partial class controls_surface_surface : ISurfaceBase
 
     /// <summary>
     /// Switches one repeater row between display and edit; SetRowMode moves the values and shows
-    /// the row's links.
+    /// the row's links. Back in display the row shows the stored values (after a save the new
+    /// ones, after a cancel the old ones): SetRowMode's edit mode loads them into the inputs first.
     /// </summary>
     protected void ToggleRowEdit(int itemId, oSurfaceItem item, bool edit, RepeaterItem rptItem)
     {
         ArrayList surfaceData = new ArrayList();
+        if (!edit)
+        {
+            SetRowMode(rptItem, item, true, ref surfaceData);
+        }
         SetRowMode(rptItem, item, edit, ref surfaceData);
     }
 
@@ -104,6 +112,11 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         try
         {
+            // A form without the subject's e-mail address has no one to mail; its save goes on.
+            if (string.IsNullOrEmpty(email))
+            {
+                return false;
+            }
             using (MailMessage message = new MailMessage(ConfigurationManager.AppSettings["from"], email))
             {
                 message.Subject = "Registration";

@@ -19,7 +19,78 @@
             BuildFilterColumns();
             BuildBulkUpdateFields();
             BuildCompareColumns();
+            BuildGridTabs();
         }
+    }
+
+    /// <summary>
+    /// A tabbed grid: one repeater per active top-level tab, in sequence, with rpt0's templates and
+    /// handlers. Each is "rpt" + the tab's recId, as KeepSelectedGridTab parses it to find the tab's
+    /// place in #gSurfaceTabs; rpt0 becomes the first tab's, so the code that reads rpt0 reads it.
+    /// </summary>
+    private void BuildGridTabs()
+    {
+        ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
+        if (!MainGridOptions.isTabbed || tabs.Count == 0)
+        {
+            return;
+        }
+        int at = pnlSurfaceGrid.Controls.IndexOf(rpt0);
+        pnlSurfaceGrid.Controls.Remove(rpt0);
+        string list = "<ul id=\"gSurfaceTabs\" class=\"nav nav-tabs\">";
+        foreach (oSurfaceField tab in tabs)
+        {
+            list += "<li" + (tab == tabs[0] ? " class=\"active\"" : "") + "><a href=\"#gTab" + tab.recId + "\" data-toggle=\"tab\">" + Server.HtmlEncode(tab.surfaceFieldDisplay) + "</a></li>";
+        }
+        pnlSurfaceGrid.Controls.AddAt(at++, new LiteralControl(list + "</ul><div class=\"tab-content\">"));
+        foreach (oSurfaceField tab in tabs)
+        {
+            Repeater rpt = rpt0;
+            if (tab != tabs[0])
+            {
+                rpt = new Repeater();
+                rpt.HeaderTemplate = rpt0.HeaderTemplate;
+                rpt.ItemTemplate = rpt0.ItemTemplate;
+                rpt.FooterTemplate = rpt0.FooterTemplate;
+                rpt.ItemCreated += rptSurfaceGrid_ItemCreatedCells;
+                rpt.ItemDataBound += rptSurfaceGrid_ItemDataBound;
+                rpt.PreRender += rptSurfaceGrid_PreRenderColumns;
+            }
+            rpt.ID = "rpt" + tab.recId;
+            pnlSurfaceGrid.Controls.AddAt(at++, new LiteralControl("<div class=\"tab-pane" + (tab == tabs[0] ? " active" : "") + "\" id=\"gTab" + tab.recId + "\">"));
+            pnlSurfaceGrid.Controls.AddAt(at++, rpt);
+            pnlSurfaceGrid.Controls.AddAt(at++, new LiteralControl("</div>"));
+        }
+        pnlSurfaceGrid.Controls.AddAt(at, new LiteralControl("</div>"));
+    }
+
+    /// <summary>The grid fields a repeater shows: those under its tab when it is a tab's (rpt&lt;tab&gt;), else all.</summary>
+    private ArrayList RepeaterFields(Repeater repeater)
+    {
+        int tabId = int.Parse(repeater.ID.Replace("rpt", ""));
+        if (tabId == 0)
+        {
+            return GridFields;
+        }
+        System.Collections.Generic.Dictionary<int, int> parents = new System.Collections.Generic.Dictionary<int, int>();
+        foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
+        {
+            parents[field.recId] = field.parentId;
+        }
+        ArrayList shown = new ArrayList();
+        foreach (oSurfaceField field in GridFields)
+        {
+            int top = field.recId;
+            while (parents.ContainsKey(top) && parents[top] != 0)
+            {
+                top = parents[top];
+            }
+            if (top == tabId)
+            {
+                shown.Add(field);
+            }
+        }
+        return shown;
     }
 
     protected string SurfaceName
@@ -138,38 +209,157 @@
             lnkCloneCompare.Click += lnkCloneCompare_Click;
             column.Controls.Add(lnkCloneCompare);
 
+            // The chosen record's values go into lblC_<column><field>, as in the surface's own control.
+            column.Controls.Add(new LiteralControl("<dl>"));
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId + ",1", "sequence", "pal_", false))
+            {
+                if (surfaceHandler.HasValue(field.surfaceFieldTypeId) || field.surfaceFieldTypeId == (int)pNums.FieldType.File)
+                {
+                    column.Controls.Add(new LiteralControl("<dt>" + Server.HtmlEncode(field.surfaceFieldDisplay) + "</dt><dd>"));
+                    Label lblCompare = new Label();
+                    lblCompare.ID = "lblC_" + i + field.surfaceFieldName;
+                    column.Controls.Add(lblCompare);
+                    column.Controls.Add(new LiteralControl("</dd>"));
+                }
+            }
+            column.Controls.Add(new LiteralControl("</dl>"));
+
             pnlSurfaceCompare.Controls.Add(column);
         }
     }
 
-    /// <summary>The surface's active grid fields, in sequence, that the bound data has as columns.</summary>
-    protected ArrayList GridFields(object dataSource)
+    /// <summary>The surface's active grid fields in sequence: one column each.</summary>
+    private ArrayList GridFields
     {
-        if (gridFields == null)
+        get
         {
-            gridFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid", SurfaceApp.recId + ",1,1", "sequence", "pal_", false);
-        }
-        DataTable table = dataSource as DataTable;
-        ArrayList shown = new ArrayList();
-        foreach (oSurfaceField field in gridFields)
-        {
-            if (table != null && table.Columns.Contains(field.surfaceFieldName))
+            if (gridFields == null)
             {
-                shown.Add(field);
+                gridFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid", SurfaceApp.recId + ",1,1", "sequence", "pal_", false);
             }
+            return gridFields;
         }
-        return shown;
     }
 
-    protected ArrayList GridValues(object dataItem)
+    /// <summary>
+    /// Each grid field's cells under the IDs the grid's code finds them by: the header th&lt;field&gt;,
+    /// the footer tf&lt;field&gt; and, in a row, td&lt;field&gt; holding the label lbl&lt;field&gt; or, for a
+    /// button or composite field, a link whose ID is the field name. A button field named Debtors,
+    /// Sales or Mediswitch runs that tenant button's handler, any other surfaceButton_Click. They are
+    /// built from the fields, not the data, so a postback rebuilds the same rows; then the grid's own
+    /// ItemCreated runs.
+    /// </summary>
+    protected void rptSurfaceGrid_ItemCreatedCells(object sender, RepeaterItemEventArgs e)
     {
-        DataRowView row = (DataRowView)dataItem;
-        ArrayList values = new ArrayList();
-        foreach (oSurfaceField field in GridFields(row.Row.Table))
+        PlaceHolder cells = (PlaceHolder)e.Item.FindControl("plcCells");
+        if (cells != null)
         {
-            values.Add(row[field.surfaceFieldName].ToString());
+            foreach (oSurfaceField field in RepeaterFields((Repeater)sender))
+            {
+                cells.Controls.Add(FieldCell(e.Item.ItemType, field));
+            }
         }
-        return values;
+        rptSurfaceGrid_ItemCreated(sender, e);
+    }
+
+    private HtmlTableCell FieldCell(ListItemType itemType, oSurfaceField field)
+    {
+        string name = field.surfaceFieldName;
+        if (itemType == ListItemType.Header)
+        {
+            HtmlTableCell th = new HtmlTableCell("th");
+            th.ID = "th" + name;
+            th.Attributes["class"] = "nowrap";
+            th.InnerText = field.surfaceFieldDisplay;
+            return th;
+        }
+        if (itemType == ListItemType.Footer)
+        {
+            HtmlTableCell tf = new HtmlTableCell("td");
+            tf.ID = "tf" + name;
+            tf.DataBinding += (s, a) => tf.InnerHtml = FooterAggregate(name);
+            return tf;
+        }
+        HtmlTableCell td = new HtmlTableCell("td");
+        td.ID = "td" + name;
+        td.Attributes["class"] = "nowrap";
+        td.DataBinding += (s, a) => td.Visible = CellVisible("th" + name);
+        if (field.surfaceFieldTypeId == (int)pNums.FieldType.Button || field.surfaceFieldTypeId == (int)pNums.FieldType.Composite)
+        {
+            LinkButton link = new LinkButton();
+            link.ID = name;
+            link.CssClass = "btn btn-default btn-xs";
+            link.CausesValidation = false;
+            link.Text = Server.HtmlEncode(field.controlText != "" ? field.controlText : field.surfaceFieldDisplay);
+            link.DataBinding += (s, a) => link.CommandArgument = DataBinder.Eval(((RepeaterItem)link.NamingContainer).DataItem, "itemID").ToString();
+            if (field.surfaceFieldTypeId == (int)pNums.FieldType.Composite)
+            {
+                link.Click += btnComposite_Click;
+            }
+            else if (name == "Debtors")
+            {
+                link.Click += btnDebtors_Click;
+            }
+            else if (name == "Sales")
+            {
+                link.Click += btnSales_Click;
+            }
+            else if (name == "Mediswitch")
+            {
+                link.Click += btnMediswitch_Click;
+            }
+            else if (name != "ApplicantInformation_ApplicantInformation_SBFCandidateReport" && name != "ProfileHeader_SBFCandidateReport")
+            {
+                // The report links are hooked (and made full postbacks) by rptSurfaceGrid_ItemCreated.
+                link.Click += surfaceButton_Click;
+            }
+            td.Controls.Add(link);
+        }
+        else
+        {
+            Label label = new Label();
+            label.ID = "lbl" + name;
+            label.DataBinding += (s, a) =>
+            {
+                DataRowView row = (DataRowView)((RepeaterItem)label.NamingContainer).DataItem;
+                label.Text = row.Row.Table.Columns.Contains(name) ? Server.HtmlEncode(row[name].ToString()) : "";
+            };
+            td.Controls.Add(label);
+        }
+        return td;
+    }
+
+    /// <summary>
+    /// A column the grid marks data-visible="false" on its header (the STUD-1 profile columns) is
+    /// hidden with all its cells.
+    /// </summary>
+    protected void rptSurfaceGrid_PreRenderColumns(object sender, EventArgs e)
+    {
+        rptSurfaceGrid_PreRender(sender, e);
+        Repeater rpt = (Repeater)sender;
+        if (rpt.Controls.Count == 0)
+        {
+            return;
+        }
+        foreach (oSurfaceField field in RepeaterFields(rpt))
+        {
+            HtmlTableCell th = rpt.Controls[0].FindControl("th" + field.surfaceFieldName) as HtmlTableCell;
+            if (th == null || th.Attributes["data-visible"] != "false")
+            {
+                continue;
+            }
+            foreach (Control item in rpt.Controls)
+            {
+                foreach (string id in new[] { "th", "td", "tf" })
+                {
+                    HtmlTableCell cell = item.FindControl(id + field.surfaceFieldName) as HtmlTableCell;
+                    if (cell != null)
+                    {
+                        cell.Style["display"] = "none";
+                    }
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -193,9 +383,8 @@
         return completed == "1" || completed == "True" ? "Completed" : "In progress";
     }
 
-    protected string FooterAggregate(object dataItem)
+    protected string FooterAggregate(string fieldName)
     {
-        string fieldName = ((oSurfaceField)dataItem).surfaceFieldName;
         if (!SurfaceGridTotals.ContainsKey(fieldName))
         {
             return "";
@@ -214,6 +403,7 @@
                     <asp:LinkButton ID="btnBulkUpdate" runat="server" CssClass="btn btn-default btn-sm" OnClick="btnBulkUpdate_Click">Bulk update</asp:LinkButton>
                     <asp:LinkButton ID="lnkCompareView" runat="server" CssClass="btn btn-default btn-sm" Visible="false" OnClick="lnkCompareView_Click">Compare</asp:LinkButton>
                     <asp:LinkButton ID="lnkGridView" runat="server" CssClass="btn btn-default btn-sm" Visible="false" OnClick="lnkGridView_Click">Grid</asp:LinkButton>
+                    <asp:LinkButton ID="btnClose" runat="server" CssClass="btn btn-default btn-sm" OnClick="btnClose_Click">Close</asp:LinkButton>
                 </div>
                 <h3 class="panel-title"><%= SurfaceTitle %></h3>
             </ContentTemplate>
@@ -229,7 +419,8 @@
                 <asp:AsyncPostBackTrigger ControlID="btnSaveBulkUpdate" />
             </Triggers>
             <ContentTemplate>
-                <asp:Panel ID="pnlSurfaceGrid" runat="server">
+                <%-- Enter in the search or page box runs the search, which binds the page typed in the box. --%>
+                <asp:Panel ID="pnlSurfaceGrid" runat="server" DefaultButton="btnSearch">
                     <div id="divFilterColumns" runat="server" class="well well-sm">
                         <div class="row">
                             <asp:PlaceHolder ID="plcFilterColumns" runat="server" />
@@ -255,7 +446,7 @@
                     </div>
                     <%-- The grid's code binds each Repeater directly inside pnlSurfaceGrid. The ID is
                          "rpt" + tab field id as KeepSelectedGridTab parses it; 0 is no tab. --%>
-                    <asp:Repeater ID="rpt0" runat="server" OnItemCreated="rptSurfaceGrid_ItemCreated" OnItemDataBound="rptSurfaceGrid_ItemDataBound" OnPreRender="rptSurfaceGrid_PreRender">
+                    <asp:Repeater ID="rpt0" runat="server" OnItemCreated="rptSurfaceGrid_ItemCreatedCells" OnItemDataBound="rptSurfaceGrid_ItemDataBound" OnPreRender="rptSurfaceGrid_PreRenderColumns">
                         <HeaderTemplate>
                             <div class="table-responsive">
                             <table class="table table-striped table-hover table-condensed">
@@ -263,9 +454,7 @@
                                     <tr>
                                         <th id="thStatus" runat="server">Status</th>
                                         <th><asp:CheckBox ID="chkBulkUpdateAll" runat="server" AutoPostBack="true" OnCheckedChanged="chkBulkUpdateAll_OnCheckedChanged" /></th>
-                                        <asp:Repeater ID="rptHeaderCells" runat="server" DataSource='<%# GridFields(rpt0.DataSource) %>'>
-                                            <ItemTemplate><th class="nowrap"><%# Server.HtmlEncode(((oSurfaceField)Container.DataItem).surfaceFieldDisplay) %></th></ItemTemplate>
-                                        </asp:Repeater>
+                                        <asp:PlaceHolder ID="plcCells" runat="server" />
                                         <th id="thUserLink" runat="server">User</th>
                                         <th id="thView" runat="server"></th>
                                         <th id="thEdit" runat="server"></th>
@@ -279,9 +468,7 @@
                                     <tr>
                                         <td id="tdStatus" runat="server" Visible='<%# CellVisible("thStatus") %>'><%# RowStatus(Container.DataItem) %></td>
                                         <td><asp:CheckBox ID="chkBulkUpdate" runat="server" /></td>
-                                        <asp:Repeater ID="rptCells" runat="server" DataSource='<%# GridValues(Container.DataItem) %>'>
-                                            <ItemTemplate><td class="nowrap"><%# Server.HtmlEncode((string)Container.DataItem) %></td></ItemTemplate>
-                                        </asp:Repeater>
+                                        <asp:PlaceHolder ID="plcCells" runat="server" />
                                         <%-- The row handlers take the item from CommandArgument and, for edit, clone
                                              and user link, the row from Parent.Parent: keep these buttons directly
                                              in their cells. --%>
@@ -313,9 +500,7 @@
                                     <tr>
                                         <td id="tfStatus" runat="server"></td>
                                         <td></td>
-                                        <asp:Repeater ID="rptFooterCells" runat="server" DataSource='<%# GridFields(rpt0.DataSource) %>'>
-                                            <ItemTemplate><td class="nowrap"><%# FooterAggregate(Container.DataItem) %></td></ItemTemplate>
-                                        </asp:Repeater>
+                                        <asp:PlaceHolder ID="plcCells" runat="server" />
                                         <td id="tfUserLink" runat="server"></td>
                                         <td id="tfView" runat="server"></td>
                                         <td id="tfEdit" runat="server"></td>
@@ -340,6 +525,9 @@
                     </div>
                 </asp:Panel>
                 <asp:Panel ID="pnlSurfaceCompare" runat="server" CssClass="row" Visible="false"></asp:Panel>
+                <%-- The compare code finds the lblC_ labels through pnlSurfaceView; a panel is not a
+                     naming container, so this empty one finds them in pnlSurfaceCompare. --%>
+                <asp:Panel ID="pnlSurfaceView" runat="server" Visible="false"></asp:Panel>
             </ContentTemplate>
         </asp:UpdatePanel>
     </div>
@@ -415,6 +603,18 @@
                     <div class="modal-body"><uc:attachments ID="files" runat="server" /></div>
                 </ContentTemplate>
             </asp:UpdatePanel>
+        </div>
+    </div>
+</div>
+<%-- A grid button field named Mediswitch opens this; the switching itself is done outside this site. --%>
+<div class="modal fade" id="modMediSwitchMSV<%= SurfaceName %>" tabindex="-1" role="dialog">
+    <div class="modal-dialog" role="document">
+        <div class="modal-content">
+            <div class="modal-header">
+                <button type="button" class="close" data-dismiss="modal" aria-label="Close"><span aria-hidden="true">&times;</span></button>
+                <h4 class="modal-title">Mediswitch</h4>
+            </div>
+            <div class="modal-body"><p>Medical aid switching is done in the practice's own system.</p></div>
         </div>
     </div>
 </div>

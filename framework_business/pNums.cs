@@ -162,10 +162,12 @@ namespace framework_business
             Subject = 1
         }
 
+        // Admin is the user who administers their own record: the one type whose records are linked to
+        // them (UserRole.Subject) and who is kept on the form and steps through the wizard.
         public enum UserType
         {
-            SuperUser = 2,
-            Admin = 3
+            Admin = 1,
+            SuperUser = 2
         }
 
         public enum SurfacePageResults

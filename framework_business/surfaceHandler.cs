@@ -396,7 +396,9 @@ namespace framework_business
                 {
                     continue;
                 }
-                sb.Append("<li id=\"li_" + pre + t.surfaceFieldName + "\" runat=\"server\" class=\"tb-item" + (first ? " active" : "") + "\">");
+                // The form shows its first tab by script (showKeptTabs, or the server's tab script, which
+                // must find the tab not yet shown to record it), so only the view's starts active.
+                sb.Append("<li id=\"li_" + pre + t.surfaceFieldName + "\" runat=\"server\" class=\"tb-item" + (first && pre == "v" ? " active" : "") + "\">");
                 sb.Append("<a href=\"#tab" + pre + t.recId + "\" data-toggle=\"tab\">");
                 if (pre == "f")
                 {
@@ -423,7 +425,6 @@ namespace framework_business
             StringBuilder sb = new StringBuilder();
             Hashtable done = new Hashtable();
             ArrayList copyActions = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "action", "Copy", "", "pal_", false);
-            bool first = true;
             foreach (oSurfaceField t in fields)
             {
                 if (t.parentId != 0 || !IsTab(t))
@@ -431,7 +432,7 @@ namespace framework_business
                     continue;
                 }
                 done[t.recId] = true;
-                sb.AppendLine("<div class=\"tab-pane" + (first ? " active" : "") + "\" id=\"tabf" + t.recId + "\">");
+                sb.AppendLine("<div class=\"tab-pane\" id=\"tabf" + t.recId + "\">");
                 sb.AppendLine(InlineButtons(t));
                 sb.Append(FormChildren(surface, fields, t.recId, "f" + t.surfaceFieldName, copyActions, done));
                 if (!surface.isWizzard)
@@ -445,7 +446,6 @@ namespace framework_business
                     sb.AppendLine("</div>");
                 }
                 sb.AppendLine("</div>");
-                first = false;
             }
             sb.Append(FormChildren(surface, fields, 0, "", copyActions, done));
             foreach (oSurfaceField f in fields)

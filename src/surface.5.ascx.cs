@@ -74,8 +74,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         tabPanel.Attributes.Remove("style");
                         // The script index is zero-based, so the one-based counter is reduced by
                         // one. With three tabs, reaching the second gives currentTab 2 and the
-                        // script receives index 1.
-                        string jstr = "setCurrentTab(" + (currentTab - 1) + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                        // script receives index 1. Each tab script ends its statement: Mono writes a
+                        // page's startup scripts one after another in a single block.
+                        string jstr = "setCurrentTab(" + (currentTab - 1) + ",'fsurfaceTabs" + SurfaceApp.name + "');";
                         // Register the JavaScript.
                         if (IsPostBack)
                             ScriptManager.RegisterStartupScript(Page, Page.GetType(),
@@ -194,7 +195,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         tabPanel.Attributes.Remove("style");
                         ActiveTabPanel = tabPanel.ClientID;
 
-                        string jstr = "setCurrentTab(" + (currentTab - 1) + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                        string jstr = "setCurrentTab(" + (currentTab - 1) + ",'fsurfaceTabs" + SurfaceApp.name + "');";
                         if (IsPostBack)
                             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickNextTabTrigger", jstr, true);
 
@@ -311,7 +312,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     {
                         tabPanel.Attributes.Remove("style");
 
-                        string jstr = "setCurrentTab(" + currentTab + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                        string jstr = "setCurrentTab(" + currentTab + ",'fsurfaceTabs" + SurfaceApp.name + "');";
 
                         if (IsPostBack)
                             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickPreviousTabTrigger", jstr, true);

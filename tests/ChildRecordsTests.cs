@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using framework_business;
@@ -30,7 +31,7 @@ namespace Tests
         private static void Search(Browser browser, string canvas, string family)
         {
             browser.Get(canvas);
-            browser.Post("surface50$btnSearch", new System.Collections.Generic.Dictionary<string, string> { { "surface50$txbSearchSurface", family } });
+            browser.Post("surface50$btnSearch", new Dictionary<string, string> { { "surface50$txbSearchSurface", family } });
         }
 
         /// <summary>The postback name of the control matching <paramref name="id"/> in the first table row showing <paramref name="rowText"/>.</summary>
@@ -116,11 +117,11 @@ namespace Tests
             Browser browser = new Browser().SignIn("Ann Admin");
             browser.Get("/pages/family");
             browser.Post("surface50$btnNew");
-            browser.Post("btnNewChild_51_Members", new System.Collections.Generic.Dictionary<string, string> { { "surface50$FamilyName", family } });
+            browser.Post("btnNewChild_51_Members", new Dictionary<string, string> { { "surface50$FamilyName", family } });
             Assert.Contains("$('#modChildApp').modal();", browser.Html);
             int familyId = ItemWith(NameField, family);
 
-            browser.Post("familymember0$btnSaveBack", new System.Collections.Generic.Dictionary<string, string> { { "familymember0$MemberName", child }, { "familymember0$MemberAge", "4" } });
+            browser.Post("familymember0$btnSaveBack", new Dictionary<string, string> { { "familymember0$MemberName", child }, { "familymember0$MemberAge", "4" } });
             Assert.Equal(familyId, Value(ItemWith(MemberName, child), MemberParent).surfaceFieldValueNum);
             // The browser posts back as the script asks; the parent's grid then shows the child.
             Assert.Contains("forcePostBack('familymember0_pnlSurfaceForm')", browser.Html);
@@ -138,12 +139,12 @@ namespace Tests
 
             int age = new Random().Next(20, 90);
             browser.Post(RowLink(browser, "Modal Mandla", "lnkEdit"));
-            browser.Post("familymember521$btnSave", new System.Collections.Generic.Dictionary<string, string> { { "familymember521$MemberAge", age.ToString() } });
+            browser.Post("familymember521$btnSave", new Dictionary<string, string> { { "familymember521$MemberAge", age.ToString() } });
             Assert.Equal(age, Value(521, MemberAge).surfaceFieldValueNum);
 
             string copy = Unique("Modal copy");
             browser.Post(RowLink(browser, "Modal Mandla", "lnkClone"));
-            browser.Post("familymember521$btnSave", new System.Collections.Generic.Dictionary<string, string> { { "familymember521$MemberName", copy } });
+            browser.Post("familymember521$btnSave", new Dictionary<string, string> { { "familymember521$MemberName", copy } });
             int copyId = ItemWith(MemberName, copy);
             Assert.NotEqual(521, copyId);
             Assert.Equal(age, Value(copyId, MemberAge).surfaceFieldValueNum);
@@ -156,16 +157,16 @@ namespace Tests
         {
             Browser browser = OpenFamily("Inline family");
             browser.Post(RowLink(browser, "Inline Bingo", "lnkEdit"));
-            browser.Post(RowLink(browser, "Inline Bingo", "lnkSaveRow"), new System.Collections.Generic.Dictionary<string, string> { { RowInput(browser, "Inline Bingo", "PetLegs"), "3" } });
+            browser.Post(RowLink(browser, "Inline Bingo", "lnkSaveRow"), new Dictionary<string, string> { { RowInput(browser, "Inline Bingo", "PetLegs"), "3" } });
             Assert.Equal(3, Value(531, PetLegs).surfaceFieldValueNum);
             browser.Post(RowLink(browser, "Inline Bingo", "lnkEdit"));
-            browser.Post(RowLink(browser, "Inline Bingo", "lnkCancel"), new System.Collections.Generic.Dictionary<string, string> { { RowInput(browser, "Inline Bingo", "PetLegs"), "9" } });
+            browser.Post(RowLink(browser, "Inline Bingo", "lnkCancel"), new Dictionary<string, string> { { RowInput(browser, "Inline Bingo", "PetLegs"), "9" } });
             Assert.Contains("Inline Bingo 3 ", RowText(browser, "Inline Bingo"));
             Assert.Equal(3, Value(531, PetLegs).surfaceFieldValueNum);
 
             // Grid edit: one Edit opens every row and one Save stores them all.
             browser.Post(RowLink(browser, "Inline Sweep", "lnkEdit"));
-            browser.Post(RowLink(browser, "Inline Sweep", "lnkSaveRow"), new System.Collections.Generic.Dictionary<string, string>
+            browser.Post(RowLink(browser, "Inline Sweep", "lnkSaveRow"), new Dictionary<string, string>
             {
                 { RowInput(browser, "Inline Sweep", "ChoreHours"), "1.25" },
                 { RowInput(browser, "Inline Cook", "ChoreHours"), "2.75" }
@@ -174,9 +175,27 @@ namespace Tests
             Assert.Equal(2.75m, Value(534, ChoreHours).surfaceFieldValueDecimal);
             Assert.Equal(530, Value(534, ChoreParent).surfaceFieldValueNum);
             browser.Post(RowLink(browser, "Inline Cook", "lnkEdit"));
-            browser.Post(RowLink(browser, "Inline Cook", "lnkCancel"), new System.Collections.Generic.Dictionary<string, string> { { RowInput(browser, "Inline Cook", "ChoreHours"), "8" } });
+            browser.Post(RowLink(browser, "Inline Cook", "lnkCancel"), new Dictionary<string, string> { { RowInput(browser, "Inline Cook", "ChoreHours"), "8" } });
             Assert.Contains("Inline Cook 2.75 ", RowText(browser, "Inline Cook"));
             Assert.Equal(2.75m, Value(534, ChoreHours).surfaceFieldValueDecimal);
+        }
+
+        [Fact]
+        public void GridControlRowIsEditedInPlaceSavedAndCancelled()
+        {
+            Browser browser = new Browser().SignIn("Ann Admin");
+            browser.Get("/pages/familypetsgrid");
+            browser.Post("surface53$btnSearch", new Dictionary<string, string> { { "surface53$txbSearchSurface", "Grid Goldie" } });
+            int legs = new Random().Next(1, 9);
+            browser.Post(RowLink(browser, "Grid Goldie", "lnkEdit"));
+            browser.Post(RowLink(browser, "Grid Goldie", "lnkSaveRow"), new Dictionary<string, string> { { RowInput(browser, "Grid Goldie", "PetLegs"), legs.ToString() } });
+            Assert.Equal(legs, Value(535, PetLegs).surfaceFieldValueNum);
+            Assert.Contains("Grid Goldie " + legs + " ", RowText(browser, "Grid Goldie"));
+
+            browser.Post(RowLink(browser, "Grid Goldie", "lnkEdit"));
+            browser.Post(RowLink(browser, "Grid Goldie", "lnkCancel"), new Dictionary<string, string> { { RowInput(browser, "Grid Goldie", "PetLegs"), "40" } });
+            Assert.Contains("Grid Goldie " + legs + " ", RowText(browser, "Grid Goldie"));
+            Assert.Equal(legs, Value(535, PetLegs).surfaceFieldValueNum);
         }
 
         [Fact]
@@ -201,7 +220,7 @@ namespace Tests
             browser.Post("surface50$btnSave");
             Assert.Equal(hours, Value(551, ChoreHours).surfaceFieldValueDecimal);
             browser.Post(RowLink(browser, "Saved Shopping", "lnkEdit"));
-            browser.Post("surface50$btnSave", new System.Collections.Generic.Dictionary<string, string> { { RowInput(browser, "Saved Shopping", "ChoreHours"), (hours + 1).ToString() } });
+            browser.Post("surface50$btnSave", new Dictionary<string, string> { { RowInput(browser, "Saved Shopping", "ChoreHours"), (hours + 1).ToString() } });
             Assert.Equal(hours + 1, Value(551, ChoreHours).surfaceFieldValueDecimal);
             Assert.Equal(550, Value(551, ChoreParent).surfaceFieldValueNum);
 
@@ -210,7 +229,7 @@ namespace Tests
             string family = Unique("Bubbled family"), child = Unique("Bubbled child");
             browser.Post("btnNewChild_51_Members");
             browser.Post("surface50$btnNew");
-            browser.Post("familymember0$btnSave", new System.Collections.Generic.Dictionary<string, string> { { "familymember0$MemberName", child }, { "surface50$FamilyName", family } });
+            browser.Post("familymember0$btnSave", new Dictionary<string, string> { { "familymember0$MemberName", child }, { "surface50$FamilyName", family } });
             int familyId = ItemWith(NameField, family);
             Assert.Equal(familyId, Value(ItemWith(MemberName, child), MemberParent).surfaceFieldValueNum);
             Assert.Equal(50, xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", familyId.ToString(), "").Cast<oSurfaceItem>().First().surfaceId);

@@ -123,12 +123,12 @@ namespace Tests
                 Browser gary = new Browser().SignIn("Gary General");
                 gary.Get("/pages/wizard");
                 gary.Post("btnNew");
-                Assert.Equal(new[] { "Save", "Save and new", "Save and back", "Cancel" }, Buttons(gary));
+                Assert.Equal(new[] { "Cancel", "Next" }, Buttons(gary));
 
                 Browser ann = new Browser().SignIn("Ann Admin");
                 ann.Get("/pages/wizard");
                 ann.Post("btnNew");
-                Assert.Equal(new[] { "Cancel", "Next" }, Buttons(ann));
+                Assert.Equal(new[] { "Save", "Save and new", "Save and back", "Cancel" }, Buttons(ann));
             }
             finally
             {

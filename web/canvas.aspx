@@ -48,6 +48,10 @@
             <p class="text-right"><a href="/home">Home</a></p>
             <h1><asp:Label ID="lblCanvas" runat="server" /></h1>
             <asp:PlaceHolder ID="plcSurface" runat="server" />
+            <asp:Panel ID="pnlToolbar" runat="server" CssClass="btn-group" Visible="false">
+                <asp:Button ID="btnSaveControl" runat="server" CssClass="btn btn-primary" Text="Save" OnClick="btnSaveControl_Click" />
+                <asp:Button ID="btnDraftControl" runat="server" CssClass="btn btn-default" Text="Save as draft" CausesValidation="false" OnClick="btnDraftControl_Click" />
+            </asp:Panel>
         </div>
         <div id="image-preview" class="modal fade" tabindex="-1" role="dialog">
             <div class="modal-dialog" role="document">

@@ -18,6 +18,7 @@ public partial class pages_canvas : Page
 
     protected Label lblCanvas;
     protected PlaceHolder plcSurface;
+    protected Panel pnlToolbar;
     protected PlaceHolder plcChildApp;
     protected PlaceHolder plcChildAppSub;
 
@@ -109,4 +110,26 @@ public partial class pages_canvas : Page
             surfaceControl.ReloadControl(item, Request.QueryString["mode"] == "view", item.recId == 0);
         }
     }
+
+    #region Toolbar
+
+    // The page's own Save and Save as draft act on the open form through the control's SaveControl.
+    protected void btnSaveControl_Click(object sender, EventArgs e)
+    {
+        surfaceControl.SaveControl(true, false, false);
+    }
+
+    protected void btnDraftControl_Click(object sender, EventArgs e)
+    {
+        surfaceControl.SaveControl(false, true, false);
+    }
+
+    protected override void OnPreRender(EventArgs e)
+    {
+        base.OnPreRender(e);
+        Control form = surfaceControl == null ? null : surfaceControl.FindControl("pnlSurfaceForm");
+        pnlToolbar.Visible = form != null && form.Visible;
+    }
+
+    #endregion
 }

@@ -24,9 +24,9 @@ function setCurrentTab(index, cookieName) {
     }
 }
 
-// A postback draws the form again with its first tab showing. The tab shown last is kept in the
-// cookie the tab list names (data-cookie, the cookie the wizard keeps too) and shown again after
-// each full or partial page load.
+// The form's tab list (data-cookie) comes with no tab showing, so that a postback does not fall back
+// to the first: the tab shown last is kept in the cookie the list names (the cookie the wizard keeps
+// too) and shown again after each full or partial page load, once the server's own tab script ran.
 $(document).on('shown.bs.tab', 'ul[data-cookie] a', function () {
     document.cookie = $(this).closest('ul').data('cookie') + '=' + $(this).parent().index() + '; path=/';
 });
@@ -34,9 +34,7 @@ $(document).on('shown.bs.tab', 'ul[data-cookie] a', function () {
 function showKeptTabs() {
     $('ul[data-cookie]').each(function () {
         var kept = new RegExp('(?:^|; )' + $(this).data('cookie') + '=(\\d+)').exec(document.cookie);
-        if (kept) {
-            $(this).find('li:eq(' + kept[1] + ') a').tab('show');
-        }
+        $(this).find('li:eq(' + (kept ? kept[1] : 0) + ') a').tab('show');
     });
 }
 

@@ -325,8 +325,61 @@
                 label.Text = row.Row.Table.Columns.Contains(name) ? Server.HtmlEncode(row[name].ToString()) : "";
             };
             td.Controls.Add(label);
+            // Row edit (SetRowMode) hides the label and shows the field's editor, filled from the record.
+            td.Controls.Add(new Label { ID = "lblToSort" + name, CssClass = "noShow" });
+            td.Controls.Add(RowEditor(field));
         }
         return td;
+    }
+
+    /// <summary>
+    /// The hidden editor of a row cell, of the type SetRowMode (and SaveSurfaceGrid) casts to, as in
+    /// a surface's own grid: named after the field, a date's box inside its "input-group date" div,
+    /// a check box with its display copy lblchk&lt;field&gt;.
+    /// </summary>
+    private Control RowEditor(oSurfaceField field)
+    {
+        string name = field.surfaceFieldName;
+        switch ((pNums.FieldType)field.surfaceFieldTypeId)
+        {
+            case pNums.FieldType.Text:
+            case pNums.FieldType.AlphaNumeric:
+            case pNums.FieldType.Number:
+            case pNums.FieldType.Decimal:
+                return new TextBox { ID = name, CssClass = "form-control input-sm noShow" };
+            case pNums.FieldType.Date:
+                HtmlGenericControl date = new HtmlGenericControl("div");
+                date.Attributes["class"] = "input-group date noShow";
+                date.Controls.Add(new TextBox { ID = name, CssClass = "form-control input-sm noShow" });
+                return date;
+            case pNums.FieldType.Lookup:
+            case pNums.FieldType.MultiSelect:
+                ListControl list = new DropDownList { CssClass = "form-control input-sm noShow" };
+                if (field.surfaceFieldTypeId == (int)pNums.FieldType.Lookup)
+                {
+                    list.Items.Add(new ListItem("Select...", "0"));
+                }
+                else
+                {
+                    list = new framework_library.SurfaceListBox { SelectionMode = ListSelectionMode.Multiple, CssClass = "form-control input-sm", Visible = false };
+                }
+                list.ID = name;
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,isActive", field.lookupCategory + ",1", "recId", "pal_", false))
+                {
+                    list.Items.Add(new ListItem(lookup.display, lookup.recId.ToString()));
+                }
+                return list;
+            case pNums.FieldType.TextArea:
+                HtmlTextArea memo = new HtmlTextArea { ID = name };
+                memo.Attributes["class"] = "form-control input-sm noShow";
+                return memo;
+            case pNums.FieldType.Boolean:
+                PlaceHolder boxes = new PlaceHolder();
+                boxes.Controls.Add(new CheckBox { ID = "lblchk" + name, Enabled = false, CssClass = "noShow" });
+                boxes.Controls.Add(new CheckBox { ID = name, CssClass = "noShow", Visible = false });
+                return boxes;
+        }
+        return new PlaceHolder();
     }
 
     /// <summary>

@@ -594,7 +594,7 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (1089, 12, 132, 133, 'Flagstaff', 0, 0, '1900-01-01', 0, 0),
 (1090, 12, 132, 134, '', 4, 0, '1900-01-01', 0, 0);
 
--- Wizard and tabs (issue 10). /pages/wizard: a registration wizard of four tabs (Patient details, Adult
+-- Wizard and tabs. /pages/wizard: a registration wizard of four tabs (Patient details, Adult
 -- or baby, Office use for userType 2 and up, Consent) under the field names the code hard-codes for the
 -- patient type, its adult and baby sections and the registration mail; item 300 has its wizard
 -- completed. /pages/tabs: a form of four tabs without a wizard (Staff only for userType 2 and up) whose

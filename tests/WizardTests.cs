@@ -207,5 +207,28 @@ namespace Tests
             Assert.Single(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("To: " + name.ToLowerInvariant() + "@example.com\r\n"));
             Assert.True(Value(ItemWith(303, name), 306).surfaceFieldValueBool);
         }
+
+        [Fact]
+        public void FinishingUnderShou1SignsTheSubjectOutAndShowsCompleteRegistration()
+        {
+            try
+            {
+                SetSetupCode("SHOU-1");
+                Browser browser = new Browser().SignIn("Gary General");
+                browser.Get("/pages/wizard");
+                browser.Post("btnNew");
+                browser.Post("btnNext", PatientDetails(browser, "300", "Fin" + random.Next(100000, 1000000)));
+                browser.Post("btnNext");
+                browser.Post("btnFinish");
+                Assert.Contains("$('#modCompleteReg').modal();", browser.Html);
+
+                browser.Get("/pages/wizard");
+                Assert.EndsWith("/home", browser.Url.AbsolutePath);
+            }
+            finally
+            {
+                SetSetupCode("GLOB-1");
+            }
+        }
     }
 }

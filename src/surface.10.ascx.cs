@@ -516,6 +516,17 @@ public partial class controls_surface_surface : ISurfaceBase
         }
     }
 
+    // Tabs, groups (in their update panels) and field wrappers srt<field> nest in the form: each control in the order shown.
+    private static IEnumerable<Control> FormControls(Control parent)
+    {
+        foreach (Control ctrl in parent.Controls)
+        {
+            yield return ctrl;
+            foreach (Control child in FormControls(ctrl))
+                yield return child;
+        }
+    }
+
     private void SaveFieldPositions()
     {
         try
@@ -530,7 +541,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                 ArrayList alFields = new ArrayList();
 
-                foreach (Control ctrl in pnlSurfaceForm.Controls)
+                foreach (Control ctrl in FormControls(pnlSurfaceForm))
                 {
                     if (ctrl.ID != null)
                     {
@@ -549,6 +560,12 @@ public partial class controls_surface_surface : ISurfaceBase
                             hasDivItems++;
                             fieldName = ctrl.ID.Replace("divf", "");
                             sequence = hasDivItems;
+                        }
+                        else if (ctrl.ID.StartsWith("srt"))
+                        {
+                            hasInputItems++;
+                            fieldName = ctrl.ID.Substring(3);
+                            sequence = hasInputItems;
                         }
                         else if (!ctrl.ID.StartsWith("val")
                                && !ctrl.ID.StartsWith("lnk")

@@ -143,12 +143,30 @@ namespace Tests
             Browser browser = Designer("designerpositions");
             SaveField(browser, "btnNewField", (int)pNums.FieldType.Tab, "Later" + run, new Dictionary<string, string> { { "ddSequence", "9" } });
             SaveField(browser, "btnNewField", (int)pNums.FieldType.Tab, "Sooner" + run, new Dictionary<string, string> { { "ddSequence", "3" } });
-            List<string> shown = Regex.Matches(browser.Html, "id=\"[^\"]*_li_f([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
-            Assert.True(shown.IndexOf("Sooner" + run) < shown.IndexOf("Later" + run));
+            // A group (in its update panel) holding a text field and a date range, whose inputs are only its parts.
+            string group = "_Sooner" + run + "_Box" + run;
+            foreach (var (opener, type, display, parent) in new[] { ("btnNewField", pNums.FieldType.FieldPanel, "Box" + run, "Sooner" + run), ("lnkInAd" + group, pNums.FieldType.Textbox, "Name", "Box" + run), ("lnkInAd" + group, pNums.FieldType.DateRange, "Period", "Box" + run) })
+            {
+                browser.Post(opener);
+                browser.Post("ddFieldTypes", new Dictionary<string, string> { { browser.Name("ddFieldTypes"), ((int)type).ToString() } });
+                browser.Post("btnSaveSurfaceField", new Dictionary<string, string>
+                {
+                    { browser.Name("txtDisplay"), display },
+                    { browser.Name("chkActiveField"), "on" },
+                    { browser.Name("ddParentFields"), OptionValue(browser, "ddParentFields", parent) }
+                });
+            }
+            Func<string, List<string>> shown = prefix => Regex.Matches(browser.Html, "id=\"[^\"]*_" + prefix + "([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            List<string> tabs = shown("li_f"), groups = shown("divf"), fields = shown("srt");
+            Assert.True(tabs.IndexOf("Sooner" + run) < tabs.IndexOf("Later" + run));
+            Assert.Contains("Sooner" + run + "_Box" + run + "_Period", fields);
 
             browser.Post("btnSavePositions");
             Assert.Contains("Layout was saved successfully.", browser.Text);
-            Assert.Equal(Enumerable.Range(1, shown.Count), shown.Select(tab => Field(74, tab).sequence));
+            Assert.Equal(Enumerable.Range(1, tabs.Count), tabs.Select(tab => Field(74, tab).sequence));
+            Assert.Equal(Enumerable.Range(1, groups.Count), groups.Select(g => Field(74, g).sequence));
+            List<int> stored = fields.Select(f => Field(74, f).sequence).ToList();
+            Assert.Equal(stored.OrderBy(sequence => sequence).Distinct(), stored);
         }
 
         [Fact]

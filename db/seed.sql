@@ -373,7 +373,8 @@ INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFi
 (433, 43, 'PatientInformation_PatientDetails_DateofBirth', 'Date of birth', 7, 4, 431, 1, 1, 0, 0, 0, '', ''),
 (434, 43, 'PatientInformation_PatientDetails_Age', 'Age', 4, 5, 431, 1, 1, 0, 0, 0, '', ''),
 (440, 44, 'CopyParent_Name', 'Name', 3, 1, 0, 1, 1, 0, 0, 0, '', ''),
-(441, 44, 'CopyParent_Children', 'Children', 11, 2, 0, 1, 0, 0, 0, 0, '', 'copychild'),
+(442, 44, 'CopyParent_Family', 'Family', 2, 2, 0, 1, 0, 0, 0, 0, '', ''),
+(441, 44, 'CopyParent_Children', 'Children', 11, 2, 442, 1, 0, 0, 0, 0, '', 'copychild'),
 (450, 45, 'ParentSurfaceItemId', 'Parent', 4, 1, 0, 1, 0, 0, 0, 0, '', ''),
 (451, 45, 'CopyChild_ParentName', 'Parent name', 3, 2, 0, 1, 1, 1, 43, 440, '', ''),
 (452, 45, 'CopyChild_Name', 'Name', 3, 3, 0, 1, 1, 0, 0, 0, '', ''),
@@ -381,7 +382,8 @@ INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFi
 (460, 46, 'SaveMail_Note', 'Note', 3, 1, 0, 1, 1, 0, 0, 0, '', ''),
 (470, 47, 'ExamCode_Code', 'Exam code', 25, 1, 0, 1, 1, 7, 0, 0, '', ''),
 (480, 48, 'Sum_Name', 'Name', 3, 1, 0, 1, 1, 0, 0, 0, '', ''),
-(481, 48, 'Sum_Lines', 'Lines', 11, 2, 0, 1, 0, 0, 0, 0, '', 'calclines'),
+(483, 48, 'Sum_Detail', 'Detail', 2, 2, 0, 1, 0, 0, 0, 0, '', ''),
+(481, 48, 'Sum_Lines', 'Lines', 11, 2, 483, 1, 0, 0, 0, 0, '', 'calclines'),
 (482, 48, 'Sum_Total', 'Lines total', 5, 3, 0, 1, 1, 6, 42, 421, '42', '');
 INSERT INTO `surfaceitem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `isActive`) VALUES
 (400, 40, 1, '2026-01-05 09:00:00', 1),
@@ -880,6 +882,7 @@ INSERT INTO `surfaceitem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `is
 (541, 51, 1, '2026-01-09 09:01:00', 1),
 (550, 50, 1, '2026-01-10 09:00:00', 1),
 (551, 54, 1, '2026-01-10 09:01:00', 1),
+(552, 54, 1, '2026-01-10 09:02:00', 1),
 (560, 50, 1, '2026-01-11 09:00:00', 1),
 (561, 51, 1, '2026-01-11 09:01:00', 1);
 INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceFieldID`, `surfaceFieldValueChar`, `surfaceFieldValueNum`, `surfaceFieldValueDecimal`) VALUES
@@ -945,6 +948,9 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (5501, 54, 551, 542, 'Saved Shopping', 0, 0),
 (5502, 54, 551, 543, '', 0, 1),
 (5503, 54, 551, 544, '', 550, 0),
+(5504, 54, 552, 542, 'Saved Laundry', 0, 0),
+(5505, 54, 552, 543, '', 0, 2.5),
+(5506, 54, 552, 544, '', 550, 0),
 (5600, 50, 560, 502, 'Open family', 0, 0),
 (5601, 51, 561, 512, 'Open Olwethu', 0, 0),
 (5602, 51, 561, 513, '', 20, 0),

@@ -15,7 +15,7 @@ namespace framework_business
 
         public enum SurfaceGridOptionsEditType
         {
-            Inline = 2
+            Inline = 3
         }
 
         public enum DateType

@@ -57,9 +57,11 @@ public partial class controls_surface_surface : ISurfaceBase
                 lnkCancel = (LinkButton)rptItem.FindControl("lnkCancel");
                 lnkView = (LinkButton)rptItem.FindControl("lnkView");
 
-                // Rows without an edit link carry no item id and are skipped, and so are rows not in
-                // edit mode (Save hidden): their hidden inputs hold no values to store.
-                if (lnkEdit == null || (lnkSave != null && lnkSave.CssClass.Contains("noShow"))) continue;
+                // Rows without an edit link carry no item id and are skipped.
+                if (lnkEdit == null) continue;
+                // A whole-grid child shown closed (no edit allowed, or a read-only or controlled
+                // field) has empty inputs: the parent's Save leaves its rows as stored.
+                if (lnkSave != null && lnkSave.CssClass.Contains("noShow")) continue;
                 int rowSurfaceItemId = int.Parse(lnkEdit.CommandArgument);
 
                 // A child grid whose parent item id is still 0 has no stored rows yet. Every row

@@ -116,6 +116,7 @@ namespace Tests
             Browser browser = new Browser().SignIn("Ann Admin");
             browser.Get("/pages/calcsumgrid");
             browser.Post(RowLink(browser, "lnkEdit", ">Three lines<"));
+            Assert.Contains(" 20.5 ", browser.Text);
             browser.Post("btnSave");
 
             // The seeded lines of record 480 hold 10.25, 20.50 and 5.

@@ -15,7 +15,7 @@ namespace Tests
     /// </summary>
     public class ChildRecordsTests
     {
-        private const int NameField = 502, MemberName = 512, MemberAge = 513, MemberParent = 514, PetLegs = 533, ChoreHours = 543, ChoreParent = 544;
+        private const int NameField = 502, MemberName = 512, MemberAge = 513, MemberParent = 514, PetLegs = 533, ChoreName = 542, ChoreHours = 543, ChoreParent = 544;
 
         #region Helpers
 
@@ -156,6 +156,10 @@ namespace Tests
         public void ChildRowAndChildGridAreEditedInPlaceSavedAndCancelled()
         {
             Browser browser = OpenFamily("Inline family");
+            // No pet row opens by itself; the chores grid is open as soon as it shows.
+            Assert.Contains(" View Edit Remove ", RowText(browser, "Inline Bingo"));
+            Assert.Contains(" View Edit Remove ", RowText(browser, "Inline Kitty"));
+            Assert.Contains(" Save Cancel ", RowText(browser, "Inline Sweep"));
             browser.Post(RowLink(browser, "Inline Bingo", "lnkEdit"));
             browser.Post(RowLink(browser, "Inline Bingo", "lnkSaveRow"), new Dictionary<string, string> { { RowInput(browser, "Inline Bingo", "PetLegs"), "3" } });
             Assert.Equal(3, Value(531, PetLegs).surfaceFieldValueNum);
@@ -164,8 +168,7 @@ namespace Tests
             Assert.Contains("Inline Bingo 3 ", RowText(browser, "Inline Bingo"));
             Assert.Equal(3, Value(531, PetLegs).surfaceFieldValueNum);
 
-            // Grid edit: one Edit opens every row and one Save stores them all.
-            browser.Post(RowLink(browser, "Inline Sweep", "lnkEdit"));
+            // Grid edit: every row is open when the form shows the grid, and one Save stores them all.
             browser.Post(RowLink(browser, "Inline Sweep", "lnkSaveRow"), new Dictionary<string, string>
             {
                 { RowInput(browser, "Inline Sweep", "ChoreHours"), "1.25" },
@@ -174,9 +177,8 @@ namespace Tests
             Assert.Equal(1.25m, Value(533, ChoreHours).surfaceFieldValueDecimal);
             Assert.Equal(2.75m, Value(534, ChoreHours).surfaceFieldValueDecimal);
             Assert.Equal(530, Value(534, ChoreParent).surfaceFieldValueNum);
-            browser.Post(RowLink(browser, "Inline Cook", "lnkEdit"));
             browser.Post(RowLink(browser, "Inline Cook", "lnkCancel"), new Dictionary<string, string> { { RowInput(browser, "Inline Cook", "ChoreHours"), "8" } });
-            Assert.Contains("Inline Cook 2.75 ", RowText(browser, "Inline Cook"));
+            Assert.Matches("value=\"2.75(00)?\"[^>]*name=\"[^\"]*ChoreHours\"", Row(browser, "Inline Cook"));
             Assert.Equal(2.75m, Value(534, ChoreHours).surfaceFieldValueDecimal);
         }
 
@@ -213,19 +215,27 @@ namespace Tests
         }
 
         [Fact]
-        public void ChildGridInEditModeIsSavedWithTheParentAndAChildCreatesAMissingParent()
+        public void ParentSaveStoresTheOpenWholeGridChildsChangedValueAndKeepsItsOtherRows()
         {
             Browser browser = OpenFamily("Saving family");
             decimal hours = Value(551, ChoreHours).surfaceFieldValueDecimal;
             browser.Post("surface50$btnSave");
             Assert.Equal(hours, Value(551, ChoreHours).surfaceFieldValueDecimal);
-            browser.Post(RowLink(browser, "Saved Shopping", "lnkEdit"));
+            // The chores grid is open again after the save, so its rows can be changed at once.
             browser.Post("surface50$btnSave", new Dictionary<string, string> { { RowInput(browser, "Saved Shopping", "ChoreHours"), (hours + 1).ToString() } });
             Assert.Equal(hours + 1, Value(551, ChoreHours).surfaceFieldValueDecimal);
             Assert.Equal(550, Value(551, ChoreParent).surfaceFieldValueNum);
+            Assert.Equal(2.5m, Value(552, ChoreHours).surfaceFieldValueDecimal);
+            Assert.Equal("Saved Laundry", Value(552, ChoreName).surfaceFieldValueChar);
+            Assert.Equal(550, Value(552, ChoreParent).surfaceFieldValueNum);
+        }
 
+        [Fact]
+        public void ChildSavedWhileTheParentIsNewCreatesTheParent()
+        {
             // The child stays open while the parent turns to a new, unsaved record: the child's
             // save creates the parent item and the parent's form is saved into it.
+            Browser browser = OpenFamily("Saving family");
             string family = Unique("Bubbled family"), child = Unique("Bubbled child");
             browser.Post("btnNewChild_51_Members");
             browser.Post("surface50$btnNew");

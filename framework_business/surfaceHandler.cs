@@ -417,8 +417,8 @@ namespace framework_business
         /// <summary>
         /// Tabs (type 1 at the top) as panes holding their groups and fields; a group (divf&lt;group&gt;)
         /// sits in its update panel up&lt;group&gt;. Fields outside any tab follow, then fields whose
-        /// parent is not shown. A tab's fields validate in the group f&lt;tab&gt;, the group the wizard
-        /// buttons are given.
+        /// parent is not shown. In a wizard a tab's fields validate in the group f&lt;tab&gt;, the group the
+        /// wizard buttons are given; otherwise in the default group that Save validates.
         /// </summary>
         private static string BuildForm(oSurface surface, ArrayList fields)
         {
@@ -434,7 +434,7 @@ namespace framework_business
                 done[t.recId] = true;
                 sb.AppendLine("<div class=\"tab-pane\" id=\"tabf" + t.recId + "\">");
                 sb.AppendLine(InlineButtons(t));
-                sb.Append(FormChildren(surface, fields, t.recId, "f" + t.surfaceFieldName, copyActions, done));
+                sb.Append(FormChildren(surface, fields, t.recId, surface.isWizzard ? "f" + t.surfaceFieldName : "", copyActions, done));
                 if (!surface.isWizzard)
                 {
                     // SetTabsVisibleNoWizard writes the tab's position into f<tab>Hidden and hides the arrows at the ends.

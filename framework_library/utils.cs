@@ -21,10 +21,11 @@ namespace framework_library
     {
         #region Session
 
+        // An empty value counts as not set.
         public static bool verifySession(string key)
         {
             HttpContext context = HttpContext.Current;
-            return context != null && context.Session != null && context.Session[key] != null;
+            return context != null && context.Session != null && context.Session[key] != null && context.Session[key].ToString() != "";
         }
 
         public static void disposeSession(string key)

@@ -631,7 +631,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     foreach (oMedicalPatientVisitLog cPatientStatus in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId",
                                         base.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                                     {
-                                        if (cPatientStatus.signOutDate.Year > 1900)
+                                        if (cPatientStatus.signOutDate.Year <= 1900)
                                         {
                                             cButton.Text = "Status: In Progress";
                                             cButton.AddCssClass("btn-success");

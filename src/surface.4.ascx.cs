@@ -448,6 +448,7 @@ public partial class controls_surface_surface : ISurfaceBase
 		
 		SurfaceAppItem = null;
 		SurfaceAppItemId = 0;
+		IsClone = false;
 		ActiveTabPanel = string.Empty;
 
 		oSurfaceItem surfaceItem = new oSurfaceItem();
@@ -973,6 +974,9 @@ public partial class controls_surface_surface : ISurfaceBase
 						{
 							if (panelCntr == 1)
 							{
+								// The first tab has nothing before it: Cancel, not Previous.
+								btnPrevious.Visible = false;
+								btnCancelWizzard.Visible = true;
 								li_Tab.Attributes.Remove("style");
 								ActiveTabPanel = li_Tab.ClientID;
 

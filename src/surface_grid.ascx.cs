@@ -272,6 +272,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
 
                 if (recId > 0) {
                     EditSurface(recId, itm);
+                    KeepSelectedGridTab((Repeater)itm.Parent);
                 }
             }
         } catch (Exception ex) {

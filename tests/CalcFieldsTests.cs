@@ -174,6 +174,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ABlankExamCodeIsSavedWithoutTouchingTheLastUsedCode()
+        {
+            int lastUsed = ((oSurfaceItemCode)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "recId", "40")[0]).lastUsed;
+            Browser browser = new Browser().SignIn("Ann Admin");
+            browser.Get("/pages/examcode");
+            browser.Post("btnNew");
+            browser.Post("btnSave", new Dictionary<string, string> { { browser.Name("ExamCode_Code"), "" } });
+            Assert.Equal("/pages/examcode", browser.Url.AbsolutePath);
+            Assert.Contains("your item was created successfully.", browser.Text);
+            Assert.Equal(lastUsed, ((oSurfaceItemCode)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "recId", "40")[0]).lastUsed);
+        }
+
+        [Fact]
         public void UnderStud1SavingAnExamCodeRecordsItAsTheUsersLastUsed()
         {
             oSurfaceItemCode code = (oSurfaceItemCode)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "recId", "40")[0];

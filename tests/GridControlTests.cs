@@ -182,7 +182,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PatientButtonsSignTheVisitInAndOutAndCopyTheAddress()
+        public void PatientButtonsSignTheVisitInAndOutKeepItWhenReopenedAndCopyTheAddress()
         {
             Func<oMedicalPatientVisitLog> lastVisit = () => xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", "820", "recId DESC").Cast<oMedicalPatientVisitLog>().FirstOrDefault();
             Browser browser = new Browser().SignIn("Gary General");
@@ -194,6 +194,15 @@ namespace Tests
             Assert.Equal("Status: In Progress", InputValue(browser, "PatientProfile_PatientStatus"));
             oMedicalPatientVisitLog visit = lastVisit();
             Assert.True(visit.signInDate > DateTime.Now.AddMinutes(-5) && visit.signOutDate.Year == 1900);
+
+            // Opened again, the view and the form show the visit still open.
+            browser.Get("/pages/patientmanagement");
+            browser.Post(RowLink(browser.Html, "lnkView", "Thandi"));
+            Assert.Equal("Status: In Progress", InputValue(browser, "btnvPatientProfile_PatientStatus"));
+            browser.Get("/pages/patientmanagement");
+            browser.Post(RowLink(browser.Html, "lnkEdit", "Thandi"));
+            Assert.Equal("Status: In Progress", InputValue(browser, "PatientProfile_PatientStatus"));
+            Assert.Contains("btn-success", Tag(browser.Html, "PatientProfile_PatientStatus"));
 
             browser.Post("PatientProfile_PatientStatus");
             Assert.Equal("Status: Pending", InputValue(browser, "PatientProfile_PatientStatus"));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using framework_business;
 using Xunit;
 
 namespace Tests
@@ -137,7 +138,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TabbedGridKeepsItsTabAfterARowIsCancelledOrSaved()
+        public void TabbedGridKeepsItsTabAfterARowIsEditedCancelledOrSaved()
         {
             Browser browser = Open("gridtabsgrid");
             Assert.Matches("id=\"gSurfaceTabs\".*>First<.*>Second<", browser.Html);
@@ -146,12 +147,24 @@ namespace Tests
             foreach (string link in new[] { "lnkCancel", "lnkSaveRow" })
             {
                 browser.Post("surface11$rpt123$ctl02$lnkEdit");
+                Assert.Contains("$('#gSurfaceTabs li:eq(1) a').tab('show');", browser.Html);
                 browser.Post("surface11$rpt123$ctl02$" + link);
                 Assert.Contains("$('#gSurfaceTabs li:eq(1) a').tab('show');", browser.Html);
             }
             browser.Post("surface11$rpt120$ctl01$lnkEdit");
             browser.Post("surface11$rpt120$ctl01$lnkCancel");
             Assert.Contains("$('#gSurfaceTabs li:eq(0) a').tab('show');", browser.Html);
+        }
+
+        [Fact]
+        public void RowEditInTheSurfacesOwnGridOpensTheFormThatSavesTheRecord()
+        {
+            Browser browser = Open("gridtabs");
+            string row = Regex.Split(browser.Html, "<tr[ >]").First(r => r.Contains(">Cy<"));
+            browser.Post(Regex.Match(row, "__doPostBack\\(&#39;([^&]*\\$lnkEdit)&#39;").Groups[1].Value);
+            int score = new System.Random().Next(10, 99);
+            browser.Post("btnSave", new Dictionary<string, string> { { browser.Name("Score"), score.ToString() } });
+            Assert.Equal(score, xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", "122,125", "").Cast<oSurfaceFieldData>().First().surfaceFieldValueNum);
         }
 
         [Theory]

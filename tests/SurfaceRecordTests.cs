@@ -422,6 +422,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEditOrANewRecordAfterACloneSavesNoCopy()
+        {
+            string code = "D" + random.Next(100000, 999999), fresh = "N" + random.Next(100000, 999999);
+            int cloned = Record(code + "a"), edited = Record(code + "b");
+            List<int> made = new List<int>();
+            try
+            {
+                Browser browser = new Browser().SignIn("Ann Admin");
+                browser.Get("/pages/alltypes");
+                browser.Post(RowLink(browser, "lnkClone", code + "a"));
+                browser.Post("btnCancel");
+                browser.Post(RowLink(browser, "lnkEdit", code + "b"));
+                browser.Post("btnSave", new Dictionary<string, string> { { form + "AtTitle", "Edited after a clone" } });
+                Assert.Equal(new[] { edited }, ItemsWithCode(code + "b"));
+                Assert.Equal("Edited after a clone", Value(edited, 204).surfaceFieldValueChar);
+
+                browser.Post("btnNew");
+                browser.Post("btnSave", new Dictionary<string, string> { { form + "AtCode", fresh } });
+                browser.Post("btnSave");
+                made = ItemsWithCode(fresh);
+                Assert.Single(made);
+            }
+            finally
+            {
+                made.ForEach(Remove);
+                Remove(cloned);
+                Remove(edited);
+            }
+        }
+
+        [Fact]
         public void DeleteMarksTheRecordAndItsPartsDeleted()
         {
             string code = "D" + random.Next(100000, 999999);

@@ -100,6 +100,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewItemOpenedAfterSteppingStartsAtTheFirstTabWithCancel()
+        {
+            Browser browser = new Browser().SignIn("Gary General");
+            browser.Get("/pages/wizard");
+            browser.Post("btnNew");
+            browser.Post("btnNext", PatientDetails(browser, "300", "Nia" + random.Next(100000, 1000000)));
+            browser.Post("btnNew");
+            Assert.Equal(new[] { "Patient details (Step 1 of 3)" }, ShownTabs(browser));
+            Assert.Equal(new[] { "Cancel", "Next" }, Buttons(browser));
+        }
+
+        [Fact]
         public void ACompletedWizardOpensAsAFormWithEveryTabAndCancelSavesNothing()
         {
             Browser browser = new Browser().SignIn("Gary General");

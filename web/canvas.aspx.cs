@@ -98,6 +98,9 @@ public partial class pages_canvas : Page
         base.OnLoadComplete(e);
         if (parcel != null && surfaceControl != null)
         {
+            surfaceControl.SurfaceApp = parcel.SurfaceApp;
+            surfaceControl.ChildParentSurfaceId = parcel.ChildParentSurfaceId;
+            surfaceControl.ChildParentSurfaceItemId = parcel.ChildParentSurfaceItemId;
             surfaceControl.ParentSurfaceId = parcel.ParentSurfaceId;
             surfaceControl.ParentSurfaceItemId = parcel.ParentSurfaceItemId;
             surfaceControl.IsChildSurface = parcel.IsChildSurface;

@@ -158,6 +158,23 @@ public partial class controls_surface_surface : ISurfaceBase
                         }
                         break;
 
+                    case pNums.FieldType.Button:
+                        // surfaceButton_Click reads the visit state from the status button's text,
+                        // as it leaves it: the latest visit is open until it is signed out.
+                        Button status = input as Button;
+                        if (status == null || field.surfaceFieldName != "PatientProfile_PatientStatus") break;
+                        bool visitOpen = false;
+                        foreach (oMedicalPatientVisitLog visit in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", item.recId.ToString(), "signInDate DESC", "pal_", false))
+                        {
+                            visitOpen = visit.signOutDate.Year <= 1900;
+                            break;
+                        }
+                        status.Text = visitOpen ? "Status: In Progress" : "Status: Pending";
+                        status.AddCssClass(visitOpen ? "btn-success" : "btn-warning");
+                        status.RemoveCssClass(visitOpen ? "btn-warning" : "btn-success");
+                        status.RemoveCssClass("btn-danger");
+                        break;
+
                     case pNums.FieldType.ChildSurfaceGrid:
                         if (item.recId > 0)
                         {

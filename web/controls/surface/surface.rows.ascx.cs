@@ -13,9 +13,10 @@ public partial class controls_surface_surface : ISurfaceBase
     #region Row and grid edit
 
     /// <summary>
-    /// Opens an item for editing by the grid edit type, as EditChild does for children: in place
-    /// for GridRow and GridEdit, otherwise (and always without a row) in the form. The grid
-    /// control has no form, so it hands the item to ?mode=form in the parcel.
+    /// Opens an item for editing by the grid edit type, as EditChild does for children: in the
+    /// grid control's rows in place for GridRow and GridEdit (only its grid saves a row),
+    /// otherwise (and always without a row) in the form. The grid control has no form, so it
+    /// hands the item to ?mode=form in the parcel.
     /// </summary>
     protected void EditSurface(int itemId, RepeaterItem rptItem = null)
     {
@@ -26,7 +27,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 // The grid's save and cancel links read the row's item from here.
                 SurfaceAppItem = item;
                 SurfaceAppItemId = item.recId;
-                pNums.SurfaceGridEditType editType = rptItem == null ? pNums.SurfaceGridEditType.UserControl : (pNums.SurfaceGridEditType)SurfaceAppGridEditTypeId;
+                IsClone = false;
+                pNums.SurfaceGridEditType editType = rptItem == null || !(this is controls_surface_surface_grid) ? pNums.SurfaceGridEditType.UserControl : (pNums.SurfaceGridEditType)SurfaceAppGridEditTypeId;
                 if (editType == pNums.SurfaceGridEditType.GridRow)
                 {
                     ToggleRowEdit(item.recId, item, true, rptItem);

@@ -73,11 +73,13 @@ INSERT INTO `surfacefieldtype` (`recId`, `surfaceFieldType`, `isActive`) VALUES
 (69, 'Navigate Referral', 1);
 
 -- The installation (its code switches customer behaviour) and the demo users: an administrator who may
--- open the designer, and a general user.
+-- open the designer, a general user, and a manager (userType 4), for whom the grid control shows its
+-- user-link column.
 INSERT INTO `setup` (`recId`, `code`) VALUES (1, 'GLOB-1');
 INSERT INTO `user` (`recId`, `name`, `userType`, `mimicUserType`) VALUES
 (1, 'Ann Admin', 3, 0),
-(2, 'Gary General', 1, 0);
+(2, 'Gary General', 1, 0),
+(3, 'Mia Manager', 4, 0);
 
 -- Module 10 is the surface module: its control is the template every surface's control is built from.
 INSERT INTO `module` (`recId`, `module`, `control`, `objectName`, `isActive`) VALUES
@@ -171,7 +173,8 @@ INSERT INTO `surfaceaction` (`recId`, `actionType`, `action`, `isActive`) VALUES
 -- the child grid "casetasks", which links users too. The demo users appear in the user-link list.
 INSERT IGNORE INTO `vusershared` (`recId`, `name`, `userDisplay`, `email`) VALUES
 (1, 'Ann Admin', 'Ann Admin', 'ann@example.com'),
-(2, 'Gary General', 'Gary General', 'gary@example.com');
+(2, 'Gary General', 'Gary General', 'gary@example.com'),
+(3, 'Mia Manager', 'Mia Manager', 'mia@example.com');
 INSERT INTO `canvas` (`recId`, `name`, `display`, `surfaceId`, `control`) VALUES
 (60, 'casefiles', 'Case files', 60, ''),
 (61, 'casefilesgrid', 'Case files (grid)', 60, 'surface/surface_grid.ascx');

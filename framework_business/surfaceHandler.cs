@@ -166,7 +166,7 @@ namespace framework_business
                         break;
                     case pNums.FieldType.TextArea:
                         // The bulk save reads and clears a TextBox here.
-                        input = "<asp:TextBox ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\" TextMode=\"MultiLine\" Rows=\"3\" />";
+                        input = "<fw:SurfaceTextArea ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\" Rows=\"3\" />";
                         break;
                     case pNums.FieldType.Lookup:
                         input = "<asp:DropDownList ID=\"" + id + "\" runat=\"server\" CssClass=\"form-control\">" + ListItems(f, true) + "</asp:DropDownList>";
@@ -588,6 +588,11 @@ namespace framework_business
                 case pNums.FieldType.MultiButtonNotes:
                     validate = "";
                     input = "<div><asp:LinkButton ID=\"" + n + "\" runat=\"server\" CssClass=\"btn btn-default btn-sm\" CausesValidation=\"false\" OnClick=\"btnfAddNotes_Click\">Add note</asp:LinkButton></div><div id=\"" + n + "fNotes\" runat=\"server\"></div>";
+                    break;
+                case pNums.FieldType.SurfaceRelatedMultiple:
+                    // The view shows the related record; the form has nothing to enter.
+                    validate = "";
+                    input = "";
                     break;
                 case pNums.FieldType.Heading:
                     label = "";

@@ -426,7 +426,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
 	#region Build Control
 
-	private static void BuildControl(oSurface surface)
+	internal static void BuildControl(oSurface surface)
 	{
 		foreach(oModule module in xData.GetTypedByCriteriaSpecific("recId",typeof(oModule),"recId",10.ToString(),"","pal_"))
 		{

@@ -193,6 +193,14 @@ namespace Tests
             browser.Post("btnClosePicklist");
             SaveField(browser, "btnNewField", (int)pNums.FieldType.Lookup, "Size" + run, new Dictionary<string, string> { { "ddLookupCategory", category } });
             Assert.Equal(new[] { "Select...", "Small", "Big" }, browser.Options("_None_Size" + run).Select(o => o.Value).ToArray());
+
+            // A value added later reaches the saved field at once.
+            browser.Post("btnManagePicklists");
+            browser.Post(browser.Name("surfaceLookups1$ddCategory"), new Dictionary<string, string> { { browser.Name("surfaceLookups1$ddCategory"), category } });
+            browser.Post("btnAddLookup", new Dictionary<string, string> { { browser.Name("txtNewDisplay"), "Huge" } });
+            browser.Get("/pages/designerpicklists");
+            browser.Post("btnNew");
+            Assert.Contains("Huge", browser.Options("_None_Size" + run).Select(o => o.Value));
         }
 
         [Fact]
@@ -211,6 +219,9 @@ namespace Tests
                 { Regex.Match(browser.Html, "name=\"([^\"]*cblAggregates\\$\\d+)\" value=\"" + amount + "\"").Groups[1].Value, amount.ToString() }
             });
             Assert.Contains("The grid options were saved.", browser.Text);
+            // Reopened, the modal shows the stored values, so saving it unchanged keeps them.
+            browser.Post("btnGrid");
+            browser.Post("btnSaveGridOptions");
 
             browser.Get("/pages/designergrid");
             Assert.Matches("<option selected=\"selected\" value=\"25\">", browser.Html);

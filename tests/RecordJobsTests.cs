@@ -133,6 +133,11 @@ namespace Tests
                 Assert.Contains(xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId", "10," + item, "").Cast<oNote>(),
                     n => n.title == "Surface Item Details Edited" && n.fieldName == "CaseNotes" && n.dateSaved >= start);
             }
+
+            // Left as the reopened modal shows it, Remarks is stored blank.
+            browser.Post("btnBulkUpdate");
+            browser.Post("btnSaveBulkUpdate", new Dictionary<string, string> { { RowCheckBox(browser, "Bulk case one"), "on" } });
+            Assert.Equal("", Value(600, 606).surfaceFieldValueChar);
         }
 
         [Fact]
@@ -149,6 +154,7 @@ namespace Tests
             Assert.Contains("All selected items have been updated successfully.", browser.Text);
             Assert.Equal(fee, Value(600, 604).surfaceFieldValueDecimal);
             Assert.Equal(fee, Value(605, 604).surfaceFieldValueDecimal);
+            Assert.Equal("", Value(600, 606).surfaceFieldValueChar);
         }
 
         [Fact]
@@ -222,6 +228,21 @@ namespace Tests
             string modal = browser.Html.Substring(browser.Html.IndexOf("id=\"modFilescasefiles\""));
             modal = modal.Substring(0, modal.IndexOf("Add files"));
             Assert.Equal(2, Regex.Matches(modal, ">\\s*" + name + "\\s*<").Count);
+        }
+
+        [Fact]
+        public void AFileUploadedFromTheGridControlShowsOnTheRecordsFilesField()
+        {
+            string name = "grid" + random.Next();
+            Browser browser = new Browser().SignIn("Ann Admin");
+            browser.Get("/pages/casefilesgrid");
+            browser.Post(RowLink(browser, "CaseFiles", "Notes and files case"));
+            browser.Post("btnUploadFiles", files: new[] { Text(browser.Name("radFiles"), name + ".txt") });
+            Assert.Equal("CaseFiles", xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "entityId,display", "602," + name, "").Cast<oAttachment>().Single().fieldName);
+
+            browser.Get("/pages/casefiles");
+            browser.Post(RowLink(browser, "lnkEdit", "Notes and files case"));
+            Assert.Contains(name, Regex.Match(browser.Html, "id=\"[^\"]*CaseFilesfAttachments\">(.*?)</div>", RegexOptions.Singleline).Groups[1].Value);
         }
 
         [Fact]

@@ -14,23 +14,23 @@
         <p class="help-block">Lowest user type allowed:</p>
         <div class="form-group">
             <asp:Label ID="lblAddAccessType" runat="server" AssociatedControlID="txtAddAccessType" Text="Add" />
-            <asp:TextBox ID="txtAddAccessType" runat="server" CssClass="form-control input-sm" TextMode="Number" />
+            <asp:TextBox ID="txtAddAccessType" runat="server" CssClass="form-control input-sm" />
         </div>
         <div class="form-group">
             <asp:Label ID="lblViewAccessType" runat="server" AssociatedControlID="txtViewAccessType" Text="View" />
-            <asp:TextBox ID="txtViewAccessType" runat="server" CssClass="form-control input-sm" TextMode="Number" />
+            <asp:TextBox ID="txtViewAccessType" runat="server" CssClass="form-control input-sm" />
         </div>
         <div class="form-group">
             <asp:Label ID="lblEditAccessType" runat="server" AssociatedControlID="txtEditAccessType" Text="Edit" />
-            <asp:TextBox ID="txtEditAccessType" runat="server" CssClass="form-control input-sm" TextMode="Number" />
+            <asp:TextBox ID="txtEditAccessType" runat="server" CssClass="form-control input-sm" />
         </div>
         <div class="form-group">
             <asp:Label ID="lblCloneAccessType" runat="server" AssociatedControlID="txtCloneAccessType" Text="Clone" />
-            <asp:TextBox ID="txtCloneAccessType" runat="server" CssClass="form-control input-sm" TextMode="Number" />
+            <asp:TextBox ID="txtCloneAccessType" runat="server" CssClass="form-control input-sm" />
         </div>
         <div class="form-group">
             <asp:Label ID="lblRemoveAccessType" runat="server" AssociatedControlID="txtRemoveAccessType" Text="Remove" />
-            <asp:TextBox ID="txtRemoveAccessType" runat="server" CssClass="form-control input-sm" TextMode="Number" />
+            <asp:TextBox ID="txtRemoveAccessType" runat="server" CssClass="form-control input-sm" />
         </div>
     </div>
 </div>
@@ -40,7 +40,7 @@
 </div>
 <div class="form-group">
     <asp:Label ID="lblPagingCount" runat="server" AssociatedControlID="txtPagingCount" Text="Rows per page (0 = 50)" />
-    <asp:TextBox ID="txtPagingCount" runat="server" CssClass="form-control" TextMode="Number" />
+    <asp:TextBox ID="txtPagingCount" runat="server" CssClass="form-control" />
 </div>
 <div class="form-group">
     <asp:Label ID="lblDefaultSort" runat="server" AssociatedControlID="txtDefaultSort" Text="Default sort (field name, optionally DESC)" />

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -63,6 +64,26 @@ public partial class controls_admin_surfaceLookups : UserControl, IControlBase
         rptLookups.DataBind();
     }
 
+    /// <summary>
+    /// A lookup field's values are written into its surface's generated control, so the control of
+    /// every surface with a field of this category is built again.
+    /// </summary>
+    private void RebuildSurfaces()
+    {
+        Hashtable built = new Hashtable();
+        foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "lookupCategory", ddCategory.SelectedValue, "", "pal_", false))
+        {
+            foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", field.surfaceId.ToString(), "", "pal_", false))
+            {
+                if (!built.ContainsKey(surface.recId))
+                {
+                    built[surface.recId] = true;
+                    controls_surface_surface.BuildControl(surface);
+                }
+            }
+        }
+    }
+
     protected void ddCategory_SelectedIndexChanged(object sender, EventArgs e)
     {
         try
@@ -93,6 +114,7 @@ public partial class controls_admin_surfaceLookups : UserControl, IControlBase
                 }
             }
             BindLookups();
+            RebuildSurfaces();
             lblLookupResult.Text = "The values were saved.";
         }
         catch (Exception ex)
@@ -121,6 +143,7 @@ public partial class controls_admin_surfaceLookups : UserControl, IControlBase
             txtNewDisplay.Text = "";
             txtNewCustomCode.Text = "";
             BindLookups();
+            RebuildSurfaces();
             lblLookupResult.Text = "The value was added.";
         }
         catch (Exception ex)

@@ -143,9 +143,7 @@
             }
             else if (field.surfaceFieldTypeId == (int)pNums.FieldType.TextArea)
             {
-                TextBox textArea = new TextBox();
-                textArea.TextMode = TextBoxMode.MultiLine;
-                input = textArea;
+                input = new framework_library.SurfaceTextArea();
             }
             else if (field.surfaceFieldTypeId == (int)pNums.FieldType.Lookup)
             {
@@ -244,7 +242,8 @@
     /// <summary>
     /// Each grid field's cells under the IDs the grid's code finds them by: the header th&lt;field&gt;,
     /// the footer tf&lt;field&gt; and, in a row, td&lt;field&gt; holding the label lbl&lt;field&gt; or, for a
-    /// button or composite field, a link whose ID is the field name. A button field named Debtors,
+    /// button, composite or file field, a link whose ID is the field name (btnAttachments_Click files
+    /// the uploads under it). A button field named Debtors,
     /// Sales or Mediswitch runs that tenant button's handler, any other surfaceButton_Click. They are
     /// built from the fields, not the data, so a postback rebuilds the same rows; then the grid's own
     /// ItemCreated runs.
@@ -284,7 +283,7 @@
         td.ID = "td" + name;
         td.Attributes["class"] = "nowrap";
         td.DataBinding += (s, a) => td.Visible = CellVisible("th" + name);
-        if (field.surfaceFieldTypeId == (int)pNums.FieldType.Button || field.surfaceFieldTypeId == (int)pNums.FieldType.Composite)
+        if (field.surfaceFieldTypeId == (int)pNums.FieldType.Button || field.surfaceFieldTypeId == (int)pNums.FieldType.Composite || field.surfaceFieldTypeId == (int)pNums.FieldType.File)
         {
             LinkButton link = new LinkButton();
             link.ID = name;
@@ -295,6 +294,10 @@
             if (field.surfaceFieldTypeId == (int)pNums.FieldType.Composite)
             {
                 link.Click += btnComposite_Click;
+            }
+            else if (field.surfaceFieldTypeId == (int)pNums.FieldType.File)
+            {
+                link.Click += btnAttachments_Click;
             }
             else if (name == "Debtors")
             {
@@ -532,7 +535,6 @@
                                             <asp:LinkButton ID="lnkView" runat="server" CssClass="btn btn-default btn-xs" CommandArgument='<%# Eval("itemID") %>' OnClick="lnkView_Click">View</asp:LinkButton>
                                             <%-- btnNotes_Click reads a field id after "lnkNote_"; none means all the record's notes. --%>
                                             <asp:LinkButton ID="lnkNote_" runat="server" CssClass="btn btn-default btn-xs" CommandArgument='<%# Eval("itemID") %>' OnClick="btnNotes_Click">Notes</asp:LinkButton>
-                                            <asp:LinkButton ID="lnkFiles" runat="server" CssClass="btn btn-default btn-xs" CommandArgument='<%# Eval("itemID") %>' OnClick="btnAttachments_Click">Files</asp:LinkButton>
                                         </td>
                                         <td id="tdEdit" runat="server" class="nowrap" Visible='<%# CellVisible("thEdit") %>'>
                                             <asp:LinkButton ID="lnkEdit" runat="server" CssClass="btn btn-default btn-xs" CommandArgument='<%# Eval("itemID") %>' OnClick="lnkEdit_Click">Edit</asp:LinkButton>

@@ -506,21 +506,12 @@ namespace framework_business
                 case pNums.FieldType.Number:
                 case pNums.FieldType.Decimal:
                 case pNums.FieldType.Calculation:
-                case pNums.FieldType.rcEMail:
-                case pNums.FieldType.AlphaNumeric:
-                case pNums.FieldType.Percentage:
-                case pNums.FieldType.PhoneNumber:
-                case pNums.FieldType.PhoneMobile:
-                case pNums.FieldType.TextList:
-                case pNums.FieldType.UrlList:
-                case pNums.FieldType.TependableList:
                     input = TextBox(n, f);
                     break;
                 case pNums.FieldType.Date:
                     input = "<div class=\"input-group date\">" + TextBox(n, f) + "<span class=\"input-group-addon\"><span class=\"glyphicon glyphicon-calendar\"></span></span></div>";
                     break;
                 case pNums.FieldType.Lookup:
-                case pNums.FieldType.ThreeSplitLookup:
                     input = "<asp:DropDownList ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control\"" + PostBack(f, "SelectedIndexChanged") + ">" + ListItems(f, true) + "</asp:DropDownList>";
                     initialValue = "0";
                     break;
@@ -528,11 +519,9 @@ namespace framework_business
                     input = "<fw:SurfaceListBox ID=\"" + n + "\" runat=\"server\" SelectionMode=\"Multiple\" CssClass=\"form-control\">" + ListItems(f, false) + "</fw:SurfaceListBox>";
                     break;
                 case pNums.FieldType.Radio:
-                case pNums.FieldType.RadioButtonList:
                     input = "<asp:RadioButtonList ID=\"" + n + "\" runat=\"server\" RepeatLayout=\"Flow\" CssClass=\"radio\"" + PostBack(f, "SelectedIndexChanged") + ">" + ListItems(f, false) + "</asp:RadioButtonList>";
                     break;
                 case pNums.FieldType.Boolean:
-                case pNums.FieldType.MultiEntryBoolean:
                     label = "";
                     validate = "";
                     input = "<div class=\"checkbox\"><asp:CheckBox ID=\"" + n + "\" runat=\"server\" Text=\"" + Enc(f.surfaceFieldDisplay) + "\" /></div>";
@@ -540,22 +529,13 @@ namespace framework_business
                 case pNums.FieldType.TextArea:
                     input = "<textarea id=\"" + n + "\" runat=\"server\" class=\"form-control\" rows=\"4\"></textarea>";
                     break;
-                case pNums.FieldType.RadEditor:
-                    validate = "";
-                    input = "<telerik:RadEditor ID=\"" + n + "\" runat=\"server\" CssClass=\"form-control\" />";
-                    break;
                 case pNums.FieldType.CheckList:
                     validate = "";
                     input = CheckList(f);
                     break;
                 case pNums.FieldType.DateRange:
-                case pNums.FieldType.FormattedDiagnosis:
                     validate = n + "1";
-                    input = Parts(f, 6);
-                    break;
-                case pNums.FieldType.MultiTextField:
-                    validate = n + "1";
-                    input = Parts(f, 3);
+                    input = Parts(f);
                     break;
                 case pNums.FieldType.Upload:
                     validate = "";
@@ -590,7 +570,22 @@ namespace framework_business
                     input = "<div><asp:LinkButton ID=\"" + n + "\" runat=\"server\" CssClass=\"btn btn-default btn-sm\" CausesValidation=\"false\" OnClick=\"btnfAddNotes_Click\">Add note</asp:LinkButton></div><div id=\"" + n + "fNotes\" runat=\"server\"></div>";
                     break;
                 case pNums.FieldType.SurfaceRelatedMultiple:
-                    // The view shows the related record; the form has nothing to enter.
+                case pNums.FieldType.ThreeSplitLookup:
+                case pNums.FieldType.rcEMail:
+                case pNums.FieldType.AlphaNumeric:
+                case pNums.FieldType.Percentage:
+                case pNums.FieldType.PhoneNumber:
+                case pNums.FieldType.PhoneMobile:
+                case pNums.FieldType.FormattedDiagnosis:
+                case pNums.FieldType.MultiTextField:
+                case pNums.FieldType.TextList:
+                case pNums.FieldType.UrlList:
+                case pNums.FieldType.TependableList:
+                case pNums.FieldType.RadioButtonList:
+                case pNums.FieldType.MultiEntryBoolean:
+                case pNums.FieldType.RadEditor:
+                    // The save stores nothing of these (the view shows a Related field's record), so
+                    // they get no input; the label and the designer's links stay.
                     validate = "";
                     input = "";
                     break;
@@ -656,12 +651,12 @@ namespace framework_business
                 + " />";
         }
 
-        // Address, date-range and diagnosis parts <field>1..; under setup STUD-1 part 2 is the list <field>2dd.
-        private static string Parts(oSurfaceField f, int count)
+        // Address and date-range parts <field>1..6; under setup STUD-1 part 2 is the list <field>2dd.
+        private static string Parts(oSurfaceField f)
         {
-            bool listPart = count == 6 && handler.ReturnSetup(false).code == "STUD-1";
+            bool listPart = handler.ReturnSetup(false).code == "STUD-1";
             StringBuilder sb = new StringBuilder();
-            for (int i = 1; i <= count; i++)
+            for (int i = 1; i <= 6; i++)
             {
                 if (i == 2 && listPart)
                 {

@@ -1,4 +1,5 @@
-// Fields that surface_form.ascx assigns: the controls the form's code in src/ uses by name.
+// The controls the form's code in src/ uses by name; no markup loads this control (?mode=form opens
+// the surface's own control).
 
 public partial class controls_surface_surface_form
 {

@@ -4,4 +4,6 @@ public partial class controls_surface_surface_grid
 {
     protected global::System.Web.UI.UpdatePanel upHeading;
     protected global::System.Web.UI.WebControls.LinkButton btnBulkUpdate;
+    protected global::System.Web.UI.WebControls.PlaceHolder plcFilterColumns;
+    protected global::System.Web.UI.WebControls.Repeater rpt0;
 }

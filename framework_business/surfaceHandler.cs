@@ -569,26 +569,6 @@ namespace framework_business
                     validate = "";
                     input = "<div><asp:LinkButton ID=\"" + n + "\" runat=\"server\" CssClass=\"btn btn-default btn-sm\" CausesValidation=\"false\" OnClick=\"btnfAddNotes_Click\">Add note</asp:LinkButton></div><div id=\"" + n + "fNotes\" runat=\"server\"></div>";
                     break;
-                case pNums.FieldType.SurfaceRelatedMultiple:
-                case pNums.FieldType.ThreeSplitLookup:
-                case pNums.FieldType.rcEMail:
-                case pNums.FieldType.AlphaNumeric:
-                case pNums.FieldType.Percentage:
-                case pNums.FieldType.PhoneNumber:
-                case pNums.FieldType.PhoneMobile:
-                case pNums.FieldType.FormattedDiagnosis:
-                case pNums.FieldType.MultiTextField:
-                case pNums.FieldType.TextList:
-                case pNums.FieldType.UrlList:
-                case pNums.FieldType.TependableList:
-                case pNums.FieldType.RadioButtonList:
-                case pNums.FieldType.MultiEntryBoolean:
-                case pNums.FieldType.RadEditor:
-                    // The save stores nothing of these (the view shows a Related field's record), so
-                    // they get no input; the label and the designer's links stay.
-                    validate = "";
-                    input = "";
-                    break;
                 case pNums.FieldType.Heading:
                     label = "";
                     validate = "";
@@ -601,7 +581,15 @@ namespace framework_business
                     break;
                 default:
                     // Images are changed from the grid; view-only, module and other types have no input here.
-                    return "";
+                    // A value type the save does not store (31-44) and a Related field, whose record the
+                    // view shows, keep their label and the designer's links.
+                    if (!HasValue(f.surfaceFieldTypeId) && f.surfaceFieldTypeId != (int)pNums.FieldType.SurfaceRelatedMultiple)
+                    {
+                        return "";
+                    }
+                    validate = "";
+                    input = "";
+                    break;
             }
 
             StringBuilder sb = new StringBuilder();

@@ -136,7 +136,8 @@ INSERT INTO `surfacefielddata` (`surfaceId`, `surfaceItemId`, `surfaceFieldID`, 
 
 -- The field designer's surfaces: bare (no fields, grid options only), each with its own canvas; their
 -- fields are built in the designer. /pages/designer is the one to try by hand; the others belong to one
--- test each. Action type 700 with its actions lets the field modal offer actions and their sources.
+-- test each. Action type 700 with its actions lets the field modal offer actions and their sources;
+-- types 1, 3, 6 and 7 are those the seeded fields and actions use, so their modal shows them.
 INSERT INTO `surface` (`recId`, `name`, `surface`, `isActive`) VALUES
 (70, 'designer', 'Field designer', 1),
 (71, 'designertoggle', 'Designer: layout toggle', 1),
@@ -161,7 +162,12 @@ INSERT INTO `canvas` (`recId`, `name`, `display`, `surfaceId`, `control`) VALUES
 (74, 'designerpositions', 'Designer: positions', 74, ''),
 (75, 'designerpicklists', 'Designer: picklists', 75, ''),
 (76, 'designergrid', 'Designer: grid options', 76, '');
-INSERT INTO `surfaceactiontype` (`recId`, `actionType`, `isActive`) VALUES (700, 'Derived value', 1);
+INSERT INTO `surfaceactiontype` (`recId`, `actionType`, `isActive`) VALUES
+(1, 'Branch', 1),
+(3, 'Hide', 1),
+(6, 'Summative', 1),
+(7, 'Code', 1),
+(700, 'Derived value', 1);
 INSERT INTO `surfaceaction` (`recId`, `actionType`, `action`, `isActive`) VALUES
 (700, 700, 'VAT', 1),
 (701, 700, 'Age', 1),
@@ -603,7 +609,8 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 -- or baby, Office use for userType 2 and up, Consent) under the field names the code hard-codes for the
 -- patient type, its adult and baby sections and the registration mail; item 300 has its wizard
 -- completed. /pages/tabs: a form of four tabs without a wizard (Staff only for userType 2 and up) whose
--- questions show others through the "Visible" action: a radio list, a picklist and a check list.
+-- questions show others through the "Visible" action: a radio list, a picklist and a check list. Fields
+-- sit in a group inside their tab, the only parent the designer offers a field.
 INSERT INTO `surfaceaction` (`recId`, `actionType`, `action`, `isActive`) VALUES (30, 3, 'Visible', 1);
 INSERT INTO `surface` (`recId`, `name`, `surface`, `isActive`, `isWizzard`) VALUES
 (30, 'wizard', 'Registration wizard', 1, 1),
@@ -634,29 +641,36 @@ INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFi
 (305, 30, 'PatientInformation_PatientDetails_EmailAddress', 'Email address', 3, 6, 301, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (306, 30, 'PatientInformation_PatientDetails_EmailSent', 'Email sent', 8, 7, 301, 1, 1, 0, 0, 0, 0, 0, 0, ''),
 (307, 30, 'PatientSections', 'Adult or baby', 1, 8, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(308, 30, 'PatientInformation_PatientDetails_IDPassportNumber', 'ID or passport number', 3, 9, 307, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(309, 30, 'PatientInformation_PatientDetails_BirthWeightkg', 'Birth weight (kg)', 5, 10, 307, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(318, 30, 'PatientSections_Details', 'Details', 2, 9, 307, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(308, 30, 'PatientInformation_PatientDetails_IDPassportNumber', 'ID or passport number', 3, 9, 318, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(309, 30, 'PatientInformation_PatientDetails_BirthWeightkg', 'Birth weight (kg)', 5, 10, 318, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (310, 30, 'PatientInformation_SpouseDetailsifapplicable', 'Spouse details', 2, 11, 307, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (311, 30, 'PatientInformation_SpouseDetailsifapplicable_Name', 'Spouse name', 3, 12, 310, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (312, 30, 'PatientInformation_MotherDetails', 'Mother details', 2, 13, 307, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (313, 30, 'PatientInformation_MotherDetails_Name', 'Mother name', 3, 14, 312, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (314, 30, 'Office', 'Office use', 1, 15, 0, 1, 0, 0, 2, 0, 0, 0, 0, ''),
-(315, 30, 'Office_Notes', 'Office notes', 3, 16, 314, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(319, 30, 'Office_Details', 'Details', 2, 16, 314, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(315, 30, 'Office_Notes', 'Office notes', 3, 16, 319, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (316, 30, 'Consent', 'Consent', 1, 17, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(317, 30, 'Consent_Agree', 'I agree', 8, 18, 316, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(337, 30, 'Consent_Details', 'Details', 2, 18, 316, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(317, 30, 'Consent_Agree', 'I agree', 8, 18, 337, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (320, 31, 'General', 'General', 1, 1, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(321, 31, 'TabsName', 'Name', 3, 2, 320, 1, 1, 0, 0, 0, 0, 0, 0, ''),
-(322, 31, 'TabsSmoker', 'Do you smoke?', 17, 3, 320, 1, 0, 301, 0, 1, 0, 0, 0, ''),
-(323, 31, 'TabsPerDay', 'Cigarettes a day', 3, 4, 320, 1, 0, 0, 0, 0, 3, 30, 322, 'Yes'),
+(333, 31, 'General_Details', 'Details', 2, 2, 320, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(321, 31, 'TabsName', 'Name', 3, 2, 333, 1, 1, 0, 0, 0, 0, 0, 0, ''),
+(322, 31, 'TabsSmoker', 'Do you smoke?', 17, 3, 333, 1, 0, 301, 0, 1, 0, 0, 0, ''),
+(323, 31, 'TabsPerDay', 'Cigarettes a day', 3, 4, 333, 1, 0, 0, 0, 0, 3, 30, 322, 'Yes'),
 (324, 31, 'Health', 'Health', 1, 5, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(325, 31, 'TabsAllergy', 'Any allergies?', 6, 6, 324, 1, 0, 301, 0, 1, 0, 0, 0, ''),
-(326, 31, 'TabsAllergyDetail', 'Which allergies', 3, 7, 324, 1, 0, 0, 0, 0, 3, 30, 325, 'Yes'),
-(327, 31, 'TabsSymptoms', 'Symptoms', 20, 8, 324, 1, 0, 302, 0, 1, 0, 0, 0, ''),
-(328, 31, 'TabsFeverDays', 'Days of fever', 3, 9, 324, 1, 0, 0, 0, 0, 3, 30, 327, 'Fever'),
+(334, 31, 'Health_Details', 'Details', 2, 6, 324, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(325, 31, 'TabsAllergy', 'Any allergies?', 6, 6, 334, 1, 0, 301, 0, 1, 0, 0, 0, ''),
+(326, 31, 'TabsAllergyDetail', 'Which allergies', 3, 7, 334, 1, 0, 0, 0, 0, 3, 30, 325, 'Yes'),
+(327, 31, 'TabsSymptoms', 'Symptoms', 20, 8, 334, 1, 0, 302, 0, 1, 0, 0, 0, ''),
+(328, 31, 'TabsFeverDays', 'Days of fever', 3, 9, 334, 1, 0, 0, 0, 0, 3, 30, 327, 'Fever'),
 (329, 31, 'Staff', 'Staff only', 1, 10, 0, 1, 0, 0, 2, 0, 0, 0, 0, ''),
-(330, 31, 'TabsStaffNote', 'Staff note', 3, 11, 329, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(335, 31, 'Staff_Details', 'Details', 2, 11, 329, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(330, 31, 'TabsStaffNote', 'Staff note', 3, 11, 335, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (331, 31, 'Other', 'Other', 1, 12, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
-(332, 31, 'TabsOther', 'Anything else', 3, 13, 331, 1, 0, 0, 0, 0, 0, 0, 0, '');
+(336, 31, 'Other_Details', 'Details', 2, 13, 331, 1, 0, 0, 0, 0, 0, 0, 0, ''),
+(332, 31, 'TabsOther', 'Anything else', 3, 13, 336, 1, 0, 0, 0, 0, 0, 0, 0, '');
 INSERT INTO `surfaceitem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `isActive`, `isWizardCompleted`) VALUES
 (300, 30, 1, '2026-03-01 09:00:00', 1, 1),
 (310, 31, 1, '2026-03-02 09:00:00', 1, 0);

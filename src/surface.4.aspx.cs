@@ -559,15 +559,19 @@ public partial class controls_surface_surface : ISurfaceBase {
     protected void ddActions_SelectedIndexChanged(object sender, EventArgs e) {
         string id = ddActions.SelectedItem.Text;
 
+        // The same lists as PopulateFieldFormValues binds on edit, so the chosen source is shown there.
         switch (id) {
+            case "Copy":
+                BindActionSource(ddFieldTypes.SelectedValue);
+                break;
             case "VAT":
-                BindActionSource(((int)pNums.FieldType.Number).ToString());
+                BindActionSource(((int)pNums.FieldType.Decimal).ToString());
                 break;
             case "Age":
-                BindActionSource(((int)pNums.FieldType.DateDTF).ToString() + "|" + ((int)pNums.FieldType.Textbox).ToString());
+                BindActionSource(((int)pNums.FieldType.DateTime).ToString() + "|" + ((int)pNums.FieldType.Date).ToString());
                 break;
             case "Gender":
-                BindActionSource(((int)pNums.FieldType.Textbox).ToString());
+                BindActionSource(((int)pNums.FieldType.Picklist).ToString());
                 break;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using framework_business;
@@ -123,6 +124,51 @@ namespace Tests
             SaveField(browser, "btnNewField", (int)pNums.FieldType.SurfaceRelated, "Self" + run, new Dictionary<string, string> { { "ddSurfaceApps", "designerfields" } });
             Assert.Contains("The surface app designerfields cannot be added as a grid field to the surface app designerfields.", browser.Text);
             Assert.Null(Field(surfaceId, "_None_Self" + run));
+        }
+
+        [Fact]
+        public void SeededFieldOpensWithItsGroupAndASaveKeepsItsActionAndSource()
+        {
+            // A field of /pages/tabs opens in the modal with its group as its parent.
+            Browser tabs = Designer("tabs");
+            tabs.Post("btnNew");
+            tabs.Post("lnkInEdTabsName");
+            Assert.Contains("<option selected=\"selected\" value=\"" + Field(31, "General_Details").recId + "\">", tabs.Html);
+
+            // The seeded Average on /pages/calcfields: Branch (1), Divide (40) of Amount (402) by Count (403).
+            oSurfaceField average = Field(40, "Calc_Average");
+            Browser browser = Designer("calcfields");
+            browser.Post("btnNew");
+            try
+            {
+                browser.Post("lnkInEdCalc_Average");
+                browser.Post("btnSaveSurfaceField");
+                oSurfaceField saved = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", average.recId.ToString()).Cast<oSurfaceField>().First();
+                Assert.Equal((1, 40, 402, "403"), (saved.actionType, saved.action, saved.actionSource, saved.actionValue));
+            }
+            finally
+            {
+                // The save names the field after its tab and group: the row is put back and its built control dropped.
+                xData.UpdateTyped("recId", average.recId.ToString(), typeof(oSurfaceField), average);
+                File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "controls", "surface", "calcfields.ascx"));
+            }
+
+            // A new field's source, chosen with its action, is the one its edit shows, so an unchanged save keeps it.
+            browser = Designer("designerfields");
+            browser.Post("btnNewField");
+            browser.Post("ddFieldTypes", new Dictionary<string, string> { { browser.Name("ddFieldTypes"), ((int)pNums.FieldType.Text).ToString() } });
+            browser.Post("ddActionTypes", new Dictionary<string, string> { { browser.Name("ddActionTypes"), "700" } });
+            browser.Post("ddActions", new Dictionary<string, string> { { browser.Name("ddActions"), OptionValue(browser, "ddActions", "Gender") } });
+            string kind = OptionValue(browser, "ddActionSource", "Kind");
+            browser.Post("btnSaveSurfaceField", new Dictionary<string, string>
+            {
+                { browser.Name("txtDisplay"), "Sex" + run },
+                { browser.Name("chkActiveField"), "on" },
+                { browser.Name("ddActionSource"), kind }
+            });
+            browser.Post("lnkInEd_None_Sex" + run);
+            browser.Post("btnSaveSurfaceField");
+            Assert.Equal(int.Parse(kind), Field(72, "_None_Sex" + run).actionSource);
         }
 
         [Fact]

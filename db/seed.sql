@@ -413,15 +413,15 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (4004, 40, 400, 406, 'Distinction', 0, 0, '1900-01-01'),
 (4005, 48, 480, 480, 'Three lines', 0, 0, '1900-01-01'),
 (4006, 48, 480, 482, '', 0, 0, '1900-01-01'),
-(4010, 41, 410, 410, '', 0, 0, '1900-01-01'),
-(4011, 41, 410, 411, '', 0, 49, '1900-01-01'),
-(4012, 41, 410, 412, 'Fail', 0, 0, '1900-01-01'),
+(4010, 41, 410, 410, '', 0, 75, '1900-01-01'),
+(4011, 41, 410, 411, '', 0, 0, '1900-01-01'),
+(4012, 41, 410, 412, 'Distinction', 0, 0, '1900-01-01'),
 (4013, 41, 411, 410, '', 0, 50, '1900-01-01'),
 (4014, 41, 411, 411, '', 0, 74, '1900-01-01'),
 (4015, 41, 411, 412, 'Pass', 0, 0, '1900-01-01'),
-(4016, 41, 412, 410, '', 0, 75, '1900-01-01'),
-(4017, 41, 412, 411, '', 0, 0, '1900-01-01'),
-(4018, 41, 412, 412, 'Distinction', 0, 0, '1900-01-01'),
+(4016, 41, 412, 410, '', 0, 0, '1900-01-01'),
+(4017, 41, 412, 411, '', 0, 49, '1900-01-01'),
+(4018, 41, 412, 412, 'Fail', 0, 0, '1900-01-01'),
 (4020, 42, 420, 420, '', 480, 0, '1900-01-01'),
 (4021, 42, 420, 421, '', 0, 10.25, '1900-01-01'),
 (4022, 42, 421, 420, '', 480, 0, '1900-01-01'),
@@ -671,6 +671,8 @@ INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFi
 (331, 31, 'Other', 'Other', 1, 12, 0, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (336, 31, 'Other_Details', 'Details', 2, 13, 331, 1, 0, 0, 0, 0, 0, 0, 0, ''),
 (332, 31, 'TabsOther', 'Anything else', 3, 13, 336, 1, 0, 0, 0, 0, 0, 0, 0, '');
+INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFieldDisplay`, `surfaceFieldTypeId`, `sequence`, `parentId`, `isActive`, `isControlled`, `controlledValue`) VALUES
+(338, 30, 'PatientInformation_PatientDetails_PatientNumber', 'Patient number', 4, 7, 301, 1, 1, '1000');
 INSERT INTO `surfaceitem` (`recId`, `surfaceId`, `createdBy`, `dateCreated`, `isActive`, `isWizardCompleted`) VALUES
 (300, 30, 1, '2026-03-01 09:00:00', 1, 1),
 (310, 31, 1, '2026-03-02 09:00:00', 1, 0);
@@ -853,6 +855,7 @@ INSERT INTO `surfacefield` (`recId`, `surfaceId`, `surfaceFieldName`, `surfaceFi
 (532, 53, 'PetName', 'Name', 3, 3, 531, 1, 1, 0, 0, '', ''),
 (533, 53, 'PetLegs', 'Legs', 4, 4, 531, 1, 1, 0, 0, '', ''),
 (534, 53, 'ParentSurfaceItemId', 'Family', 4, 5, 531, 1, 0, 0, 0, '', ''),
+(535, 53, 'PetNotes', 'Notes', 9, 6, 531, 1, 1, 0, 0, '', ''),
 (540, 54, 'Chore', 'Chore', 1, 1, 0, 1, 0, 0, 0, '', ''),
 (541, 54, 'ChoreGeneral', 'General', 2, 2, 540, 1, 0, 0, 0, '', ''),
 (542, 54, 'ChoreName', 'Chore', 3, 3, 541, 1, 1, 0, 0, '', ''),
@@ -954,6 +957,7 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (5313, 53, 535, 532, 'Grid Goldie', 0, 0),
 (5314, 53, 535, 533, '', 0, 0),
 (5315, 53, 535, 534, '', 0, 0),
+(5319, 53, 535, 535, '', 0, 0),
 (5316, 54, 536, 542, 'Grid Iron', 0, 0),
 (5317, 54, 536, 543, '', 0, 3),
 (5318, 54, 536, 544, '', 0, 0),

@@ -698,7 +698,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
 
             if (e.Item.ItemType == ListItemType.Header)
             {
-                ArrayList permission = xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", childSurfaceId.Value.ToString(), "", "pal_", false);
+                ArrayList permission = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurfaceId.Value.ToString(), "", "pal_", false);
                 oSurfaceGridOptions gridOptions = (oSurfaceGridOptions)permission[0];
 
                 if (e.Item.FindControl("thStatus") != null)
@@ -732,7 +732,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
             // Footer cells follow the same rules as the header cells so the columns stay aligned.
             if (e.Item.ItemType == ListItemType.Footer)
             {
-                ArrayList footer = xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", childSurfaceId.Value.ToString(), "", "pal_", false);
+                ArrayList footer = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurfaceId.Value.ToString(), "", "pal_", false);
                 oSurfaceGridOptions gridFooter = (oSurfaceGridOptions)footer[0];
 
                 if (e.Item.FindControl("tfStatus") != null)

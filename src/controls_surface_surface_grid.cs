@@ -50,7 +50,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                 {
                     lookupValues.DefaultView.Sort = "Bottom";
                     int i = 0;
-                    foreach (DataRow lookupRow in lookupValues.Rows)
+                    foreach (DataRow lookupRow in lookupValues.DefaultView.ToTable().Rows)
                     {
                         decimal bottomVal = new decimal();
                         // An unparsable Bottom is allowed only on the first row. There it stays 0
@@ -132,7 +132,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                 {
                     lookupValues.DefaultView.Sort = "Bottom";
                     int i = 0;
-                    foreach (DataRow lookupRow in lookupValues.Rows)
+                    foreach (DataRow lookupRow in lookupValues.DefaultView.ToTable().Rows)
                     {
                         decimal bottomVal = new decimal();
                         if (decimal.TryParse(lookupRow["Bottom"].ToString(), out bottomVal) || i == 0)

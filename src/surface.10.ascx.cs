@@ -89,7 +89,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     sb.AppendLine(System.Web.HttpUtility.HtmlEncode(Note.customValue) + "</b></div>");
                 }
 
-                sb.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + Note.caption + "</div>");
+                sb.AppendLine("<div style=\"padding:0px 0px 0px 10px\">" + new Ganss.Xss.HtmlSanitizer().Sanitize(Note.caption) + "</div>");
 
                 ArrayList alAttachment = xData.GetTypedByCriteriaSpecific("recId", typeof(oAttachment), "moduleId,entityId",
                         Convert.ToInt32(AppModule.Note).ToString() + "," + Note.recId.ToString(), "", db, false);
@@ -408,6 +408,8 @@ public partial class controls_surface_surface : ISurfaceBase
 
     protected void btnCancelNote_Click(object sender, EventArgs e)
     {
+        // A note the upload started is done with; the next files start a note of their own.
+        ViewState["newNote"] = null;
         if (this.SurfaceAppItemId != 0)
         {
             BindSurfaceNotes(this.SurfaceAppItemId, pnlSurfaceView.Visible);
@@ -811,7 +813,12 @@ public partial class controls_surface_surface : ISurfaceBase
             
             BindParentFields();
 
-            if (_SurfaceField.sequence > 0) ddSequence.SelectedItem.Text = _SurfaceField.sequence.ToString();
+            if (_SurfaceField.sequence > 0)
+            {
+                // The list offers 0-49; a sequence beyond it is added, so that a save keeps it.
+                if (ddSequence.Items.FindByValue(_SurfaceField.sequence.ToString()) == null) ddSequence.Items.Add(_SurfaceField.sequence.ToString());
+                ddSequence.SelectedValue = _SurfaceField.sequence.ToString();
+            }
 
             if (ddLookupCategory.Items.FindByValue(_SurfaceField.lookupCategory.ToString()) != null) 
                 ddLookupCategory.SelectedValue = _SurfaceField.lookupCategory.ToString();

@@ -55,7 +55,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 oSurfaceGridOptions ogi=new oSurfaceGridOptions();
                 // If several rows match, the last one wins; if none match, a default options
                 // object is returned.
-                foreach (oSurfaceGridOptions ogiTemp in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
+                foreach (oSurfaceGridOptions ogiTemp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
                 {
                     ogi=ogiTemp;
                 }
@@ -89,9 +89,9 @@ public partial class controls_surface_surface : ISurfaceBase
         get
         {
             // Criteria values pair with the comma-separated field names by position, so surface 12
-            // gives "12,0".
+            // gives "12,1".
             if (ViewState["mainFieldTable"] == null)
-                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId.ToString() + ",0", "surfaceId", "pal_", false);
+                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId.ToString() + ",1", "surfaceId", "pal_", false);
             else
                 return (DataTable)ViewState["mainFieldTable"];
         }

@@ -510,7 +510,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         if (sField.recId == cFieldData.surfaceFieldID)
                                         {
                                             if (sField.actionType == (int)pNums.ActionType.rcDivide && sField.action == surfaceActionDivide.recId)
-                                                fieldViewSearch.Text = cFieldData.surfaceFieldValueChar;
+                                                fieldViewSearch.Text = HttpUtility.HtmlEncode(cFieldData.surfaceFieldValueChar);
                                             else
                                                 fieldViewSearch.Text = utils.returnFormattedDecimal(Convert.ToString(cFieldData.surfaceFieldValueDecimal));
                                             break;

@@ -197,9 +197,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                         else
                                             objData.surfaceFieldValueNum = fieldVal;
 
-                                        // The e-mail gets the posted number fieldVal, even when a
-                                        // controlled counter replaced the stored value above.
-                                        if (surfaceField.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") basicPatientInfoPatientNo = fieldVal.ToString();
+                                        // The e-mail gets the stored number, the counter's when it
+                                        // replaced the posted value above.
+                                        if (surfaceField.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") basicPatientInfoPatientNo = objData.surfaceFieldValueNum.ToString();
                                     }
                                 }
                                 else if (surfaceField.surfaceFieldName == "ParentSurfaceItemId")

@@ -429,15 +429,15 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             htmlVal = dtFieldDataUnique.Rows[0]["surfaceFieldValueChar"].ToString();
                                         htmlText.Value = htmlVal;
-                                        label2.Text = htmlVal;
-                                        label1.Text = htmlVal;
+                                        label2.Text = HttpUtility.HtmlEncode(htmlVal);
+                                        label1.Text = HttpUtility.HtmlEncode(htmlVal);
                                     }
                                     else
                                     {
                                         htmlText.Attributes.Add("class", "noShow");
                                         unqSurfaceFieldData.surfaceFieldValueChar =htmlText.Value;
-                                        label2.Text = unqSurfaceFieldData.surfaceFieldValueChar;
-                                        label1.Text = unqSurfaceFieldData.surfaceFieldValueChar;
+                                        label2.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
+                                        label1.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
                                     }
                                 }
                                 break;

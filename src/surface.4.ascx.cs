@@ -227,7 +227,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				{
 					dt.DefaultView.Sort = "Bottom";
 					int ctr = 0;
-					foreach (DataRow r in dt.Rows)
+					foreach (DataRow r in dt.DefaultView.ToTable().Rows)
 					{
 						decimal bottom = new decimal();
 						// A non-numeric Bottom is allowed only on the first row, where Bottom is
@@ -305,7 +305,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				{
 					dt.DefaultView.Sort = "Bottom";
 					int ctr = 0;
-					foreach (DataRow r in dt.Rows)
+					foreach (DataRow r in dt.DefaultView.ToTable().Rows)
 					{
 						decimal bottom = new decimal();
 						if (!Decimal.TryParse(r["Bottom"].ToString(), out bottom))
@@ -509,7 +509,7 @@ public partial class controls_surface_surface : ISurfaceBase
     protected void CloneSurface(int itemId) {
         try {
             //get the surface item clone it and send it off
-            foreach (oSurfaceItem svItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString())) {
+            foreach (oSurfaceItem svItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString())) {
                 IsClone = true;
                 framework_business.pNums.SurfaceGridEditType svEditType = (framework_business.pNums.SurfaceGridEditType)Enum.ToObject(typeof(framework_business.pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
                 oSurfaceControlParcel svParcel = new oSurfaceControlParcel();
@@ -894,6 +894,8 @@ public partial class controls_surface_surface : ISurfaceBase
 			{
 				lastTabId = SurfaceAppItem.lastTabCompleted;
 			}
+			// A last tab that is now hidden or gone is no place to resume: the first visible tab shows.
+			if (!fieldTabs.Cast<oSurfaceField>().Any(f => f.recId == lastTabId && !f.isHiddenFromWizzard && User.userType >= f.accessLevel)) lastTabId = 0;
 
 			int loopCtr = 0;
 			foreach (oSurfaceField tab in fieldTabs)

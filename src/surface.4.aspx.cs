@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -289,12 +290,12 @@ public partial class controls_surface_surface : ISurfaceBase {
                         SurfaceField = (oSurfaceField)Session["surfaceField"];
                         // Form values are copied onto the object held in session, so any property
                         // the form does not write keeps its stored value.
-                        SaveFieldFormValues(ref SurfaceField);
+                        if (!SaveFieldFormValues(ref SurfaceField)) return;
                         // The same three checks guard both update and insert. A SurfaceRelated
                         // field may not point at its own surface. A SurfaceRelatedMultiple field
                         // needs a real field picked, because "0" is the placeholder value from
                         // BindSurfaceApps and BindSurfaceAppFields. It also may not point at its
-                        // own surface.
+                        // own surface. As on insert, the rebuilt name may not be another field's.
                         if (SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.SurfaceRelated && surfaceApp.name == SurfaceField.relationalSurface) {
                             pnlResultSurfaceField.Visible = true;
                             lblResultSurfaceField.Text = "The surface app " + surfaceApp.name + " cannot be added as a grid field to the surface app " + surfaceApp.name + ".";
@@ -304,6 +305,9 @@ public partial class controls_surface_surface : ISurfaceBase {
                         } else if (SurfaceField.surfaceFieldTypeId == (int)pNums.FieldType.SurfaceRelatedMultiple && surfaceApp.name == SurfaceField.relationalSurface) {
                             pnlResultSurfaceField.Visible = true;
                             lblResultSurfaceField.Text = "A surface field cannot relate to a field on the same surface app.";
+                        } else if (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surfaceApp.recId + "," + SurfaceField.surfaceFieldName).Cast<oSurfaceField>().Any(f => f.recId != SurfaceField.recId)) {
+                            pnlResultSurfaceField.Visible = true;
+                            lblResultSurfaceField.Text = "A surface field with this name already exists on this surface app.";
                         } else {
                             if (xData.UpdateTyped("recId",SurfaceField.recId.ToString(), typeof(oSurfaceField), SurfaceField))
                             {
@@ -330,7 +334,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                     {
                         // SaveFieldFormValues runs before VerifyExists because surfaceFieldName is
                         // built there. The duplicate check has to use the final derived name.
-                        SaveFieldFormValues(ref SurfaceField);
+                        if (!SaveFieldFormValues(ref SurfaceField)) return;
 
                         // Field names must be unique within one surface. The criteria pair joins
                         // values with a comma; for example, surface 12 and name "Post" give
@@ -584,9 +588,10 @@ public partial class controls_surface_surface : ISurfaceBase {
 
     /// <summary>
     /// Copies the form onto the field. Each int.TryParse leaves 0 when the text is blank or not
-    /// numeric. The sequence is read from the selected item's text, not its value.
+    /// numeric. The sequence is read from the selected item's text, not its value. Returns false
+    /// when the form could not be read, so the caller stores nothing.
     /// </summary>
-    private void SaveFieldFormValues(ref oSurfaceField _SurfaceField)
+    private bool SaveFieldFormValues(ref oSurfaceField _SurfaceField)
     {
         try
         {
@@ -721,6 +726,7 @@ public partial class controls_surface_surface : ISurfaceBase {
             if (ddActionSource.SelectedValue != null && ddActionSource.SelectedValue != string.Empty) _SurfaceField.actionSource = Convert.ToInt32(ddActionSource.SelectedValue);
             if (ddActions.SelectedValue != null && ddActions.SelectedValue != string.Empty) _SurfaceField.action = Convert.ToInt32(ddActions.SelectedValue);
             if (ddActionTypes.SelectedValue != null && ddActionTypes.SelectedValue != string.Empty) _SurfaceField.actionType = Convert.ToInt32(ddActionTypes.SelectedValue);
+            return true;
         } catch (Exception ex)
         {
             // execute exception handler
@@ -728,6 +734,7 @@ public partial class controls_surface_surface : ISurfaceBase {
               System.Reflection.MethodBase.GetCurrentMethod().Name,
               ex, 0, true);
             Response.Redirect("/error", false);
+            return false;
         }
     }
 

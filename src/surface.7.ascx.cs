@@ -892,7 +892,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 int itemId = int.Parse(((LinkButton)sender).CommandArgument);
                 if (itemId > 0)
                 {
-                    foreach (oSurfaceItem si in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
+                    foreach (oSurfaceItem si in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
                     {
                         SurfaceAppItem = si;
                         SurfaceAppItemId = si.recId;

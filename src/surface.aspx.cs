@@ -231,7 +231,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 // The first column of the first row is used as the
                                                 // item's recId, and only the first item found is
                                                 // kept.
-                                                foreach (oSurfaceItem i in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", dt.Rows[0][0].ToString(), "", "pal_"))
+                                                foreach (oSurfaceItem i in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", dt.Rows[0][0].ToString(), "", "pal_"))
                                                 {
                                                     this.SurfaceAppItem = i;
                                                     break;
@@ -300,9 +300,9 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
                     else
                     {
-                        // totalRecords / maxRecords is integer division. For example, 120 records
-                        // at 50 per page gives 2 + 1 = 3 pages.
-                        lblPageCount.Text = (totalRecords / maxRecords + 1).ToString();
+                        // Whole pages, at least one: 120 records at 50 per page gives 3 pages,
+                        // 100 gives 2 and 0 gives 1.
+                        lblPageCount.Text = ((totalRecords - 1) / maxRecords + 1).ToString();
                     }
 
                     // Toggle the page count controls

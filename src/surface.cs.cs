@@ -696,8 +696,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     utils.disposeSession("PatientBookingItemsNotLinked");
                 }
 
-                //any items not linked
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                //any items not linked; after a failed save they stay pending for the next one
+                if (success && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     ArrayList imageMapItemsNotLinked = (ArrayList)Session["ImageMapItemsNotLinked"];
                     foreach (oImageMap _i in imageMapItemsNotLinked)
@@ -707,9 +707,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         xData.UpdateTyped("recId", _i.recId.ToString(), typeof(oImageMap), _i);
                     }
                 }
-                utils.disposeSession("ImageMapItemsNotLinked");
+                if (success) utils.disposeSession("ImageMapItemsNotLinked");
 
-                if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                if (success && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     ArrayList patientComplaint = (ArrayList)Session["PatientComplaintItemsNotLinked"];
                     foreach (oMedicalPatientComplaints pDiaglinkTo in patientComplaint)
@@ -718,7 +718,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         xData.UpdateTyped("recId", pDiaglinkTo.recId.ToString(), typeof(oMedicalPatientComplaints), pDiaglinkTo);
                     }
                 }
-                utils.disposeSession("PatientComplaintItemsNotLinked");
+                if (success) utils.disposeSession("PatientComplaintItemsNotLinked");
 
                 //custom surface action
                 if (success && SurfaceApp.surfaceActionId > 0)

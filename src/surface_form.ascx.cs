@@ -366,9 +366,17 @@ public partial class controls_surface_surface_form : ISurfaceBase
                                     btnPrevious.Visible = true;
                                 }
 
-                                // Going back always leaves a later step, so Next is always shown
-                                // and validates the tab now being displayed.
-                                btnNext.ValidationGroup = li.ID.Replace("li_", "");
+                                // Going back always leaves a later step, so Next is always shown.
+                                // As on the way forward, it validates the tab now being displayed
+                                // unless required fields are disabled for an existing item.
+                                if (SurfaceApp.isDisableRequired && SurfaceAppItem.recId > 0)
+                                {
+                                    btnNext.ValidationGroup = "none"; //Disable in Edit Mode
+                                }
+                                else
+                                {
+                                    btnNext.ValidationGroup = li.ID.Replace("li_", "");
+                                }
 
                                 //Sets wizard header value dynamically
                                 if ((Label)pnlSurfaceForm.FindControl("lbl_f" + surfaceField.surfaceFieldName) != null)

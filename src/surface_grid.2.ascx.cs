@@ -55,7 +55,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
 
                 // Page link columns are found by the "th" prefix plus the field name. A field with
                 // no matching cell is skipped.
-                foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)surfaceFieldType.pagelink).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField field in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)surfaceFieldType.pagelink, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("th" + field.surfaceFieldName) != null)
                     {
@@ -195,7 +195,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                 }
 
                 // This uses the same "tf" plus field name convention as the header loop.
-                foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)surfaceFieldType.pagelink).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField field in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)surfaceFieldType.pagelink, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("tf" + field.surfaceFieldName) != null)
                     {

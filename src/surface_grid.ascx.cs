@@ -337,7 +337,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                 if (recId > 0) {
                     // Redirect is called with endResponse false, so the code after it still runs.
                     // That includes upSurface.Update at the end of this method.
-                    foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", recId.ToString(), "")) {
+                    foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", recId.ToString(), "")) {
                         this.SurfaceAppItem = item;
                         this.SurfaceAppItemId = item.recId;
 
@@ -373,7 +373,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
             if (sender.GetType() == typeof(LinkButton)) {
                 int recId = int.Parse(((LinkButton)sender).CommandArgument);
                 if (recId > 0) {
-                    foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", recId.ToString(), "")) {
+                    foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", recId.ToString(), "")) {
                         this.SurfaceAppItem = item;
                         this.SurfaceAppItemId = item.recId;
 

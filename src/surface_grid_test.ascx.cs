@@ -80,10 +80,9 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                 if (svSurface.isPublished) svRecordCount = xData.GetPublishedSurfaceDataCount(svSurface.recId, linkUserId, svSearchString, svFilter, false);
                 else svRecordCount = xData.GetSurfaceQueryDataCount(svSurface.recId, linkUserId, svSearchString, svFilter, false);
 
-                // Integer division plus one, so a count that is an exact multiple gets one extra,
-                // empty page: 100 records at 50 per page gives "3", 99 gives "2", 0 gives "1". A
-                // maxRecords of zero throws here and goes to the catch.
-                lblPageCount.Text = (svRecordCount / maxRecords + 1).ToString();
+                // Whole pages, at least one: 100 records at 50 per page gives "2", 101 gives "3",
+                // 0 gives "1". A maxRecords of zero throws here and goes to the catch.
+                lblPageCount.Text = ((svRecordCount - 1) / maxRecords + 1).ToString();
 
                 // A single page disables paging, so the page box cannot be moved off page 1.
                 if (lblPageCount.Text == "1") {

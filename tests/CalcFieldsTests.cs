@@ -99,6 +99,7 @@ namespace Tests
         [Fact]
         public void LookupStoresAndShowsTheBandOpenAtBothEnds()
         {
+            // The seeded bands are stored highest first (Distinction, Pass, Fail); they are matched from the lowest.
             Browser browser = new Browser().SignIn("Ann Admin");
             int amount = random.Next(100, 100000);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using framework_business;
 using Xunit;
@@ -190,7 +191,7 @@ namespace Tests
             browser.Post("surface53$btnSearch", new Dictionary<string, string> { { "surface53$txbSearchSurface", "Grid Goldie" } });
             int legs = new Random().Next(1, 9);
             browser.Post(RowLink(browser, "Grid Goldie", "lnkEdit"));
-            browser.Post(RowLink(browser, "Grid Goldie", "lnkSaveRow"), new Dictionary<string, string> { { RowInput(browser, "Grid Goldie", "PetLegs"), legs.ToString() } });
+            browser.Post(RowLink(browser, "Grid Goldie", "lnkSaveRow"), new Dictionary<string, string> { { RowInput(browser, "Grid Goldie", "PetLegs"), legs.ToString() }, { RowInput(browser, "Grid Goldie", "PetNotes"), "Likes <fish> & chips" } });
             Assert.Equal(legs, Value(535, PetLegs).surfaceFieldValueNum);
             Assert.Contains("Grid Goldie " + legs + " ", RowText(browser, "Grid Goldie"));
 
@@ -198,6 +199,8 @@ namespace Tests
             browser.Post(RowLink(browser, "Grid Goldie", "lnkCancel"), new Dictionary<string, string> { { RowInput(browser, "Grid Goldie", "PetLegs"), "40" } });
             Assert.Contains("Grid Goldie " + legs + " ", RowText(browser, "Grid Goldie"));
             Assert.Equal(legs, Value(535, PetLegs).surfaceFieldValueNum);
+            // The notes read as they were typed, not as markup.
+            Assert.Contains(" Likes <fish> & chips ", WebUtility.HtmlDecode(RowText(browser, "Grid Goldie")));
         }
 
         [Fact]

@@ -120,6 +120,13 @@ namespace Tests
 
             SaveField(browser, "lnkInAd" + group, 0, "Name");
             Assert.Contains("A surface field with this name already exists on this surface app.", browser.Text);
+            // Nor may an edit give a field another's name.
+            string other = "Tab" + run + "_Group" + run + "_Other";
+            SaveField(browser, "lnkInAd" + group, 0, "Other");
+            browser.Post("lnkInEd" + other);
+            browser.Post("btnSaveSurfaceField", new Dictionary<string, string> { { browser.Name("txtDisplay"), "Name" } });
+            Assert.Contains("A surface field with this name already exists on this surface app.", browser.Text);
+            Assert.NotNull(Field(surfaceId, other));
 
             SaveField(browser, "btnNewField", (int)pNums.FieldType.SurfaceRelated, "Self" + run, new Dictionary<string, string> { { "ddSurfaceApps", "designerfields" } });
             Assert.Contains("The surface app designerfields cannot be added as a grid field to the surface app designerfields.", browser.Text);
@@ -134,6 +141,9 @@ namespace Tests
             tabs.Post("btnNew");
             tabs.Post("lnkInEdTabsName");
             Assert.Contains("<option selected=\"selected\" value=\"" + Field(31, "General_Details").recId + "\">", tabs.Html);
+            // Its sequence is the one chosen in the sequence list.
+            int sequence = Field(31, "TabsName").sequence;
+            Assert.Contains("<option selected=\"selected\" value=\"" + sequence + "\">" + sequence + "</option>", tabs.Html);
 
             // The seeded Average on /pages/calcfields: Branch (1), Divide (40) of Amount (402) by Count (403).
             oSurfaceField average = Field(40, "Calc_Average");

@@ -44,6 +44,15 @@ namespace Tests
             return div.Success && !div.Value.Contains("display: none");
         }
 
+        private static void SetAside(bool deleted)
+        {
+            foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", "~()110|111", ""))
+            {
+                item.isDeleted = deleted;
+                xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item);
+            }
+        }
+
         [Theory]
         [InlineData("gridjobs", "gridempty")]
         [InlineData("gridjobsgrid", "gridemptygrid")]
@@ -66,6 +75,19 @@ namespace Tests
             browser.Post("ddSurfaceEntries", new Dictionary<string, string> { { browser.Name("ddSurfaceEntries"), "25" } });
             Assert.Equal(12, Rows(browser).Count);
             Assert.Equal("1", Label(browser, "lblPageCount"));
+
+            // Ten records, one full page (Kale and Lime set aside for the check), make one page.
+            try
+            {
+                SetAside(true);
+                browser.Get("/pages/" + canvas);
+                Assert.Equal("10", Label(browser, "lblCount"));
+                Assert.Equal("1", Label(browser, "lblPageCount"));
+            }
+            finally
+            {
+                SetAside(false);
+            }
 
             browser.Get("/pages/" + empty);
             Assert.EndsWith("/pages/" + empty, browser.Url.ToString());

@@ -180,6 +180,16 @@ namespace Tests
             browser.Get("/pages/casefilesgrid");
             browser.Post(RowLink(browser, "lnkNote_", "Notes and files case"));
             Assert.Contains(text, browser.Text);
+
+            // After a note cancelled with its files, the next note is saved as a note of its own.
+            browser.Get("/pages/casefiles");
+            browser.Post(RowLink(browser, "lnkEdit", "Notes and files case"));
+            browser.Post("CaseNotes");
+            browser.Post("btnCancelNote", files: new[] { Text(browser.Name("radUploadNotes"), "draft.txt") });
+            browser.Post("CaseNotes");
+            string next = "Called back " + random.Next();
+            browser.Post("btnSaveNote", new Dictionary<string, string> { { browser.Name("radNewNote"), "<p>" + next + "</p>" } });
+            Assert.Single(xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "entityId,caption", "602,<p>" + next + "</p>", ""));
         }
 
         [Fact]

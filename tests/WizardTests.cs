@@ -100,15 +100,25 @@ namespace Tests
         }
 
         [Fact]
-        public void ANewItemOpenedAfterSteppingStartsAtTheFirstTabWithCancel()
+        public void ANewItemOpenedAfterSteppingOrOneWhoseLastTabIsGoneStartsAtTheFirstTab()
         {
             Browser browser = new Browser().SignIn("Gary General");
             browser.Get("/pages/wizard");
             browser.Post("btnNew");
-            browser.Post("btnNext", PatientDetails(browser, "300", "Nia" + random.Next(100000, 1000000)));
+            string name = "Nia" + random.Next(100000, 1000000);
+            browser.Post("btnNext", PatientDetails(browser, "300", name));
             browser.Post("btnNew");
             Assert.Equal(new[] { "Patient details (Step 1 of 3)" }, ShownTabs(browser));
             Assert.Equal(new[] { "Cancel", "Next" }, Buttons(browser));
+
+            // So does an item whose last tab has since been removed.
+            oSurfaceItem item = (oSurfaceItem)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", ItemWith(303, name).ToString())[0];
+            item.lastTabCompleted = 999999;
+            xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item);
+            browser.Get("/pages/wizard");
+            browser.Post("btnSearch", new Dictionary<string, string> { { browser.Name("txbSearchSurface"), name } });
+            browser.Post(Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]*lnkEdit)&#39;").Groups[1].Value);
+            Assert.Equal(new[] { "Patient details (Step 1 of 3)" }, ShownTabs(browser));
         }
 
         [Fact]
@@ -212,12 +222,18 @@ namespace Tests
             browser.Get("/pages/wizard");
             browser.Post("btnNew");
             string name = "Reg" + random.Next(100000, 1000000);
-            browser.Post("btnNext", PatientDetails(browser, "300", name));
+            Dictionary<string, string> details = PatientDetails(browser, "300", name);
+            // A typed patient number gives way to the next one of the counter, which the mail carries.
+            details[browser.Name("PatientInformation_PatientDetails_PatientNumber")] = "5";
+            browser.Post("btnNext", details);
             browser.Post("btnNext");
 
             string mail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "mail");
-            Assert.Single(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("To: " + name.ToLowerInvariant() + "@example.com\r\n"));
+            string sent = Assert.Single(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("To: " + name.ToLowerInvariant() + "@example.com\r\n"));
             Assert.True(Value(ItemWith(303, name), 306).surfaceFieldValueBool);
+            int number = Value(ItemWith(303, name), 338).surfaceFieldValueNum;
+            Assert.NotEqual(5, number);
+            Assert.Contains("Number: " + number + "\r\n", File.ReadAllText(sent));
         }
 
         [Fact]

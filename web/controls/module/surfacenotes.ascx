@@ -4,8 +4,8 @@
     <ItemTemplate>
         <div class="panel panel-success">
             <div class="panel-heading"><%# Server.HtmlEncode(Convert.ToString(Eval("title"))) %></div>
-            <%-- The caption is the editor's HTML, shown as written. --%>
-            <div class="panel-body"><%# Eval("caption") %></div>
+            <%-- The caption is the editor's HTML, shown without what could run script. --%>
+            <div class="panel-body"><%# new Ganss.Xss.HtmlSanitizer().Sanitize(Convert.ToString(Eval("caption"))) %></div>
         </div>
     </ItemTemplate>
 </asp:Repeater>

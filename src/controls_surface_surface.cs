@@ -603,8 +603,14 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
             // Any other command also returns true here, which stops it from bubbling further.
             return true;
         }
-        catch (Exception)
+        catch (InvalidCastException)
         {
+            return false;
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
             return false;
         }
     }

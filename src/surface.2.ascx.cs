@@ -65,7 +65,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     if (cHideControl != null) cHideControl.Visible = (cUser.userType >= sField.accessLevel);
                 }
 
-                if (sField.surfaceFieldTypeId != (int)pNums.SurfaceFieldType.Fields || sField.surfaceFieldTypeId != (int)pNums.SurfaceFieldType.Section)
+                if (sField.surfaceFieldTypeId != (int)pNums.SurfaceFieldType.Fields && sField.surfaceFieldTypeId != (int)pNums.SurfaceFieldType.Section)
                 {
                     pNums.FieldType fType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sField.surfaceFieldTypeId);
                     switch (fType)
@@ -122,7 +122,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 if (divFieldImage != null)
                                                 {
                                                     string cFieldImagePath = "/images/placeholder.png";
-                                                    cFieldImagePath = "/upload/surface/" + cFormData.surfaceFieldValueChar;
+                                                    if (cFormData.surfaceFieldValueChar != "") cFieldImagePath = "/upload/surface/" + cFormData.surfaceFieldValueChar;
                                                     divFieldImage.Style.Add("background-image", "url(" + cFieldImagePath + ")");
                                                 }
                                                 hasImage = true;

@@ -668,8 +668,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                 dateRangeOutput += "~|~";
                             }
                             if (txtDateRangeSix != null) dateRangeOutput += "~6~" + txtDateRangeSix.Text;
-                            if (dateRangeOutput.Substring(dateRangeOutput.Length - 4).Equals("~|~") && dateRangeOutput.Length > 4)
-                                dateRangeOutput = dateRangeOutput.Substring(0, dateRangeOutput.Length - 4);
+                            if (dateRangeOutput.Substring(dateRangeOutput.Length - 3).Equals("~|~") && dateRangeOutput.Length > 4)
+                                dateRangeOutput = dateRangeOutput.Substring(0, dateRangeOutput.Length - 3);
                             objData.surfaceFieldValueChar = dateRangeOutput;
                             break;
 

@@ -338,7 +338,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
 
                                 break;
                              case pNums.FieldType.fieldTypeBoolean:
-                                if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
+                                if (repeaterItem.FindControl(field.surfaceFieldName)?.GetType().Name == "CheckBox")
                                 {
                                     CheckBox textBox7 = (CheckBox) repeaterItem.FindControl(field.surfaceFieldName);
                                     CheckBox lblchkControl = (CheckBox) repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
@@ -375,7 +375,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                                         }
                                     }
                                 }
-                                else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
+                                else if (repeaterItem.FindControl(field.surfaceFieldName)?.GetType().Name == "HtmlInputCheckBox")
                                 {
                                 HtmlInputCheckBox textBox7 = (HtmlInputCheckBox) repeaterItem.FindControl(field.surfaceFieldName);
                                 HtmlInputCheckBox lblchkControl = (HtmlInputCheckBox) repeaterItem.FindControl("lblchk" + field.surfaceFieldName);

@@ -973,6 +973,7 @@ public partial class controls_surface_surface : ISurfaceBase {
     private void BindSurfaceAppFields(string surfaceName) {
         try {
             var surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", surfaceName);
+            ddSurfaceAppFields.Items.Clear();
             foreach (oSurface surface in surfaces) {
                 var surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive",
                     surface.recId + ",1");

@@ -606,11 +606,10 @@ public partial class controls_surface_surface : ISurfaceBase
                             val2 = val2 + "~|~";
                         }
                         if (line6 != null) val2 = val2 + "~6~" + line6.Text;
-                        // Drops the trailing separator plus one more character when line 6 is
-                        // missing. With only line 6 absent the value ends in "~|~" and the last
-                        // four characters are cut.
-                        if (val2.Substring(val2.Length - 4).Equals("~|~") && val2.Length > 4)
-                            val2 = val2.Substring(0, val2.Length - 4);
+                        // Drops the trailing separator when line 6 is missing. With only line 6
+                        // absent the value ends in "~|~" and those three characters are cut.
+                        if (val2.Substring(val2.Length - 3).Equals("~|~") && val2.Length > 4)
+                            val2 = val2.Substring(0, val2.Length - 3);
 
                         sfData.surfaceFieldValueChar = val2;
                         #endregion

@@ -619,11 +619,11 @@ public partial class controls_surface_surface : ISurfaceBase
         try
         {
 
-            System.Drawing.Icon ic = System.Drawing.Icon.ExtractAssociatedIcon(fileLocation);
+            using (System.Drawing.Icon ic = System.Drawing.Icon.ExtractAssociatedIcon(fileLocation))
             if (ic != null)
             {
-                System.Drawing.Image img = ic.ToBitmap();
                 byte[] imageBytes;
+                using (System.Drawing.Image img = ic.ToBitmap())
                 using (var ms = new MemoryStream())
                 {
                     img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);

@@ -462,6 +462,7 @@ public partial class controls_surface_surface : ISurfaceBase
         }
         catch (Exception ex)
         {
+            success = false;
             framework_library.exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex, Session["user"]);
             Response.Redirect("/error", false);
         }

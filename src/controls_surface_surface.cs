@@ -184,7 +184,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                             case pNums.FieldType.DecimalBox:
                             case pNums.FieldType.DateTime:
                                 {
-                                    if (pnlSurfaceForm.FindControl(fieldControlName) != null)
+                                    if (pnlSurfaceForm.FindControl(fieldControlName) != null && pnlSurfaceForm.FindControl(fieldControlNameSource) != null)
                                     {
                                         if (((TextBox)pnlSurfaceForm.FindControl(fieldControlName)) != null)
                                         {
@@ -195,7 +195,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                                 }
                             case pNums.FieldType.TextArea:
                                 {
-                                    if (pnlSurfaceForm.FindControl(fieldControlName) != null)
+                                    if (pnlSurfaceForm.FindControl(fieldControlName) != null && pnlSurfaceForm.FindControl(fieldControlNameSource) != null)
                                     {
                                         if (((HtmlTextArea)pnlSurfaceForm.FindControl(fieldControlName)) != null)
                                         {

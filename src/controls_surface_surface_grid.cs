@@ -226,7 +226,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
     }
 
     /// <summary>
-    /// Fills one compare dropdown per column from the first filterable, comparable field of the
+    /// Fills one compare dropdown per column from the first active, filterable, comparable field of the
     /// surface. If there is no such field, nothing is bound.
     /// </summary>
     private void BindCompareDropdowns(oSurface surface, string parentSurface="")
@@ -234,7 +234,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
         try
         {
             oSurfaceField firstFilter = null;
-            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence"))
+            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isFilter,isComparable", surface.recId + ",1,1,1", "sequence"))
             {
                 firstFilter = surfaceField;
                 break;

@@ -239,8 +239,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 vAttachment.dateSaved = DateTime.Now;
             }
 
-            vAttachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
-            vAttachment.fileName = vAttachment.entityId.ToString() + "_" + utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+            vAttachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
+            vAttachment.fileName = vAttachment.entityId.ToString() + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string serverFolder = Server.MapPath("~/upload/" + vAttachment.folderName + "/image/");
             string thumbFolder = Server.MapPath("~/upload/" + vAttachment.folderName + "/thumb/");
@@ -362,8 +362,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 vAttachment.dateSaved = DateTime.Now;
             }
 
-            vAttachment.display = e.File.FileName.Remove(e.File.FileName.LastIndexOf("."));
-            vAttachment.fileName = vAttachment.entityId.ToString() + "_" + utils.RandomString(9, true) + e.File.FileName.Substring(e.File.FileName.LastIndexOf("."));
+            vAttachment.display = Path.GetFileNameWithoutExtension(e.File.FileName);
+            vAttachment.fileName = vAttachment.entityId.ToString() + "_" + utils.RandomString(9, true) + Path.GetExtension(e.File.FileName);
 
             string serverFolder = Server.MapPath("~/upload/" + vAttachment.folderName + "/image/");
             string thumbFolder = Server.MapPath("~/upload/" + vAttachment.folderName + "/thumb/");

@@ -678,7 +678,7 @@ public partial class controls_surface_surface : ISurfaceBase
 		try
 		{
 			oSurfaceField dataTextFormatField = null;
-			foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence", "pal_"))
+			foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isFilter,isComparable", surface.recId + ",1,1,1", "sequence", "pal_"))
 			{
 				dataTextFormatField = f;
 				break;

@@ -464,6 +464,11 @@ public partial class controls_surface_surface : ISurfaceBase {
         {
             if (sender.GetType() == typeof(LinkButton))
             {
+                if (SurfaceApp == null)
+                {
+                    Response.Redirect("/home", false);
+                    return;
+                }
                 var surfaceFieldName = ((LinkButton)sender).ID.Replace("lnkInDel", "");
                 var surfaceId = SurfaceApp.recId;
 

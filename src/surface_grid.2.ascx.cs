@@ -831,11 +831,11 @@ public partial class controls_surface_surface_grid : controls_surface_surface
         string base64 = "/images/doc.png";
         try
         {
-            Icon i = Icon.ExtractAssociatedIcon(fileLocation);
+            using (Icon i = Icon.ExtractAssociatedIcon(fileLocation))
             if (i != null)
             {
-                System.Drawing.Image img = (System.Drawing.Image)i.ToBitmap();
                 byte[] byteImage;
+                using (System.Drawing.Image img = (System.Drawing.Image)i.ToBitmap())
                 using (var ms = new MemoryStream())
                 {
                     img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);

@@ -226,8 +226,8 @@ public partial class controls_surface_surface_grid : controls_surface_surface
     }
 
     /// <summary>
-    /// Fills one compare dropdown per column from the first active, filterable, comparable field of the
-    /// surface. If there is no such field, nothing is bound.
+    /// Fills one compare dropdown per column from the first active, filterable, comparable field of
+    /// the surface. If there is no such field, nothing is bound.
     /// </summary>
     private void BindCompareDropdowns(oSurface surface, string parentSurface="")
     {

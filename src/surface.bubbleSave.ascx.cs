@@ -37,7 +37,7 @@ public partial class controls_surface_surface : ISurfaceBase
         DataTable dataTable = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId.ToString() + "," + surfaceItem.recId.ToString(), "recId", "pal_", false);
         // Clone copies the schema only, giving an empty table with the same columns to receive
         // each field's filtered rows.
-        DataTable dataTable2 = new DataTable(); dataTable2 = dataTable.Clone();
+        DataTable fieldRows = dataTable.Clone();
 
         //Only needed for calculated fields
         oSurfaceAction oActionD = new oSurfaceAction();
@@ -74,7 +74,7 @@ public partial class controls_surface_surface : ISurfaceBase
             oSurfaceFieldData sfData = new oSurfaceFieldData();
             // The scratch table is reused for every field, so it must be emptied before copying in
             // this field's rows.
-            dataTable2.Clear();
+            fieldRows.Clear();
             EnumerableRowCollection<DataRow> query =
             from enVal in dataTable.AsEnumerable()
             where enVal.Field<int>("surfaceFieldID") == field.recId
@@ -82,9 +82,9 @@ public partial class controls_surface_surface : ISurfaceBase
 
             // CopyToDataTable into an existing table does not throw on an empty sequence, so a
             // field with no stored value simply leaves the table empty.
-            query.CopyToDataTable<DataRow>(dataTable2, LoadOption.OverwriteChanges);
+            query.CopyToDataTable<DataRow>(fieldRows, LoadOption.OverwriteChanges);
             // Only the first stored row is used; any further rows for the same field are ignored.
-            foreach (oSurfaceFieldData fData in utils.ConvertDataTableToList(dataTable2, typeof(oSurfaceFieldData)))
+            foreach (oSurfaceFieldData fData in utils.ConvertDataTableToList(fieldRows, typeof(oSurfaceFieldData)))
             {
                 sfData = fData;
                 break;
@@ -272,10 +272,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             case FieldType.Decimal:
                                             case FieldType.Number:
                                                 #region decimal
-                                                TextBox ds = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
-                                                if (ds != null)
+                                                TextBox txtNumerator = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
+                                                if (txtNumerator != null)
                                                 {
-                                                    if (decimal.TryParse(ds.Text, out tmpNum)) numerator = tmpNum;
+                                                    if (decimal.TryParse(txtNumerator.Text, out tmpNum)) numerator = tmpNum;
                                                 }
                                                 #endregion
                                                 break;
@@ -298,10 +298,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             case FieldType.Decimal:
                                             case FieldType.Number:
                                                 #region decimal
-                                                TextBox de = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
-                                                if (de != null)
+                                                TextBox txtDenominator = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
+                                                if (txtDenominator != null)
                                                 {
-                                                    if (decimal.TryParse(de.Text, out tmpNum)) denominator = tmpNum;
+                                                    if (decimal.TryParse(txtDenominator.Text, out tmpNum)) denominator = tmpNum;
                                                 }
                                                 #endregion
                                                 break;
@@ -478,10 +478,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             case FieldType.Decimal:
                                             case FieldType.Number:
                                                 #region decimal
-                                                TextBox ds = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
-                                                if (ds != null)
+                                                TextBox txtNumerator = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
+                                                if (txtNumerator != null)
                                                 {
-                                                    if (decimal.TryParse(ds.Text, out tmpNum)) numerator = tmpNum;
+                                                    if (decimal.TryParse(txtNumerator.Text, out tmpNum)) numerator = tmpNum;
                                                 }
                                                 #endregion
                                                 break;
@@ -504,10 +504,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             case FieldType.Decimal:
                                             case FieldType.Number:
                                                 #region decimal
-                                                TextBox de = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
-                                                if (de != null)
+                                                TextBox txtDenominator = (TextBox)(pnlSurfaceForm.FindControl(crField.surfaceFieldName));
+                                                if (txtDenominator != null)
                                                 {
-                                                    if (decimal.TryParse(de.Text, out tmpNum)) denominator = tmpNum;
+                                                    if (decimal.TryParse(txtDenominator.Text, out tmpNum)) denominator = tmpNum;
                                                 }
                                                 #endregion
                                                 break;
@@ -590,28 +590,28 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         // Format is "~n~text~|~" per line; a missing control contributes a bare
                         // "~|~" so later lines keep their position.
-                        string val2 = string.Empty;
-                        if (line1 != null) val2 = val2 + "~1~" + line1.Text + "~|~"; else val2 = val2 + "~|~";
-                        if (line2 != null) val2 = val2 + "~2~" + line2.Text + "~|~"; else val2 = val2 + "~|~";
-                        if (line3 != null) val2 = val2 + "~3~" + line3.Text + "~|~"; else val2 = val2 + "~|~";
-                        if (line4 != null) val2 = val2 + "~4~" + line4.Text + "~|~"; else val2 = val2 + "~|~";
+                        string addressVal = string.Empty;
+                        if (line1 != null) addressVal = addressVal + "~1~" + line1.Text + "~|~"; else addressVal = addressVal + "~|~";
+                        if (line2 != null) addressVal = addressVal + "~2~" + line2.Text + "~|~"; else addressVal = addressVal + "~|~";
+                        if (line3 != null) addressVal = addressVal + "~3~" + line3.Text + "~|~"; else addressVal = addressVal + "~|~";
+                        if (line4 != null) addressVal = addressVal + "~4~" + line4.Text + "~|~"; else addressVal = addressVal + "~|~";
                         if (line5 != null)
                         {
                             // An empty line 5 is stored as the default country text.
-                            if (line5.Text == string.Empty) val2 = val2 + "~5~South Africa~|~";
-                            else val2 = val2 + "~5~" + line5.Text + "~|~";
+                            if (line5.Text == string.Empty) addressVal = addressVal + "~5~South Africa~|~";
+                            else addressVal = addressVal + "~5~" + line5.Text + "~|~";
                         }
                         else
                         {
-                            val2 = val2 + "~|~";
+                            addressVal = addressVal + "~|~";
                         }
-                        if (line6 != null) val2 = val2 + "~6~" + line6.Text;
+                        if (line6 != null) addressVal = addressVal + "~6~" + line6.Text;
                         // Drops the trailing separator when line 6 is missing. With only line 6
                         // absent the value ends in "~|~" and those three characters are cut.
-                        if (val2.Substring(val2.Length - 3).Equals("~|~") && val2.Length > 4)
-                            val2 = val2.Substring(0, val2.Length - 3);
+                        if (addressVal.Substring(addressVal.Length - 3).Equals("~|~") && addressVal.Length > 4)
+                            addressVal = addressVal.Substring(0, addressVal.Length - 3);
 
-                        sfData.surfaceFieldValueChar = val2;
+                        sfData.surfaceFieldValueChar = addressVal;
                         #endregion
                         break;
                     case FieldType.surface_multichoice:
@@ -802,13 +802,13 @@ public partial class controls_surface_surface : ISurfaceBase
             }
         }
 
-        catch (Exception exceptionPersistProfilesAssociations)
+        catch (Exception ex)
         {
             exception.HandleException
             (
                 "surface:",
                 MethodBase.GetCurrentMethod().Name,
-                 exceptionPersistProfilesAssociations,
+                 ex,
                 Session["user"],
                 true
             );

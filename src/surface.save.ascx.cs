@@ -402,9 +402,9 @@ public partial class controls_surface_surface : ISurfaceBase
                         oSurface childSurface = new oSurface();
                         // Only the first surface with this name is used. With no match, the recId
                         // check below skips the field.
-                        foreach (oSurface surfaceItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", sField.relationalSurface, ""))
+                        foreach (oSurface namedSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", sField.relationalSurface, ""))
                         {
-                            childSurface = surfaceItem;
+                            childSurface = namedSurface;
                             break;
                         }
 
@@ -664,7 +664,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             }
 
                             oNote note = new oNote();
-                            note.moduleId = 10;
+                            note.moduleId = (int)pNums.Module.Surfaces;
                             note.typeId = (int)pNums.NoteType.SurfaceNew;
                             note.entityId = SurfaceAppItemId;
                             note.title = "Surface Item Created";
@@ -713,10 +713,10 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (success && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     ArrayList patientComplaint = (ArrayList)Session["PatientComplaintItemsNotLinked"];
-                    foreach (oMedicalPatientComplaints pDiaglinkTo in patientComplaint)
+                    foreach (oMedicalPatientComplaints pComplaintLinkTo in patientComplaint)
                     {
-                        pDiaglinkTo.surfaceItemId = surfaceItem.recId;
-                        xData.UpdateTyped("recId", pDiaglinkTo.recId.ToString(), typeof(oMedicalPatientComplaints), pDiaglinkTo);
+                        pComplaintLinkTo.surfaceItemId = surfaceItem.recId;
+                        xData.UpdateTyped("recId", pComplaintLinkTo.recId.ToString(), typeof(oMedicalPatientComplaints), pComplaintLinkTo);
                     }
                 }
                 if (success) utils.disposeSession("PatientComplaintItemsNotLinked");

@@ -30,11 +30,10 @@ public partial class controls_surface_surface : ISurfaceBase
         {
             oUser user = handler.ReturnUser();
             ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", _surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
-            DataTable surfaceData1 = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId", "pal_", false);
-            DataTable rowData = new DataTable();
+            DataTable storedFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId", "pal_", false);
             // Clone copies only the schema, giving an empty table with the right columns to
             // receive each field's rows.
-            rowData = surfaceData1.Clone();
+            DataTable rowData = storedFieldData.Clone();
             var dividefunc = new oSurfaceAction();
             var lookupFunc = new oSurfaceAction();
             var sumfunc = new oSurfaceAction();
@@ -72,7 +71,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     // rowData is reused for every field and must be emptied first, or rows from
                     // earlier fields would be read back.
                     rowData.Clear();
-                    IEnumerable<DataRow> queryRows = from enVal in surfaceData1.AsEnumerable()
+                    IEnumerable<DataRow> queryRows = from enVal in storedFieldData.AsEnumerable()
                                                      where enVal.Field<int>("surfaceFieldID") == surfaceField.recId
                                                      select enVal;
                     // This overload of CopyToDataTable copies nothing for an empty sequence
@@ -81,7 +80,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     // Only the first stored row for this field is used, so its recId and existing
                     // values carry over. Any column not written below keeps its stored value. With
                     // no stored row, objData stays the new empty object.
-                    foreach (oSurfaceFieldData o in (utils.ConvertDataTableToList(rowData, typeof(oSurfaceFieldData)) as ArrayList))
+                    foreach (oSurfaceFieldData o in utils.ConvertDataTableToList(rowData, typeof(oSurfaceFieldData)))
                     {
                         objData = o;
                         break;
@@ -183,16 +182,16 @@ public partial class controls_surface_surface : ISurfaceBase
                                         // from 0, so the first value is 1.
                                         if (surfaceField.isControlled && objData.surfaceFieldValueNum != fieldVal)//need to update the value in the surfaceFields collection for controlled values
                                         {
-                                            int fieldVal2 = 0;
-                                            int.TryParse(surfaceField.controlledValue, out fieldVal2);
-                                            fieldVal2++;
-                                            surfaceField.controlledValue = fieldVal2.ToString();
+                                            int controlledVal = 0;
+                                            int.TryParse(surfaceField.controlledValue, out controlledVal);
+                                            controlledVal++;
+                                            surfaceField.controlledValue = controlledVal.ToString();
 
 
                                             xData.UpdateTyped("recId", surfaceField.recId.ToString(), typeof(oSurfaceField), surfaceField, "pal_", false);//save new value back to surfaceField table
 
-                                            objData.surfaceFieldValueNum = fieldVal2;
-                                            txtTextNumber.Text = fieldVal2.ToString();
+                                            objData.surfaceFieldValueNum = controlledVal;
+                                            txtTextNumber.Text = controlledVal.ToString();
                                         }
                                         else
                                             objData.surfaceFieldValueNum = fieldVal;
@@ -280,10 +279,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             {
                                                 case pNums.FieldType.Textbox:
                                                 case pNums.FieldType.Number:
-                                                    TextBox lefttxttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxttxtTextNumber != null)
+                                                    TextBox lefttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (lefttxtTextNumber != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxttxtTextNumber.Text, out returnnEquation))
+                                                        if (decimal.TryParse(lefttxtTextNumber.Text, out returnnEquation))
                                                             leftEquation = returnnEquation;
                                                     }
                                                     break;
@@ -307,18 +306,18 @@ public partial class controls_surface_surface : ISurfaceBase
                                             {
                                                 case pNums.FieldType.Textbox:
                                                 case pNums.FieldType.Number:
-                                                    TextBox lefttxttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxttxtTextNumber != null)
+                                                    TextBox righttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (righttxtTextNumber != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxttxtTextNumber.Text, out returnnEquation))
+                                                        if (decimal.TryParse(righttxtTextNumber.Text, out returnnEquation))
                                                             rightEquation = returnnEquation;
                                                     }
                                                     break;
                                                 case pNums.FieldType.Decimal:
-                                                    TextBox lefttxtTextFloat = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxtTextFloat != null)
+                                                    TextBox righttxtTextFloat = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (righttxtTextFloat != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxtTextFloat.Text, out returnnEquation))
+                                                        if (decimal.TryParse(righttxtTextFloat.Text, out returnnEquation))
                                                             rightEquation = returnnEquation;
                                                     }
                                                     break;
@@ -337,7 +336,6 @@ public partial class controls_surface_surface : ISurfaceBase
                                 {
                                     #endregion
                                     decimal txtTextFloatOut;
-                                    txtTextFloatOut = 0;
                                     decimal.TryParse(txtTextFloat.Text, out txtTextFloatOut);
                                     objData.surfaceFieldValueDecimal = txtTextFloatOut;
                                 }
@@ -403,7 +401,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 if (txtDate.Text != string.Empty)
                                 {
                                     //check if year only - 1970 then set month:1 and day:1 with a resulting date 1970/01/01
-                                    if (surfaceField.surfaceDateTypeId == 3)
+                                    if (surfaceField.surfaceDateTypeId == (int)pNums.DateType.YearOnly)
                                         objData.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
                                     else
                                         objData.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
@@ -498,10 +496,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                             {
                                                 case pNums.FieldType.Textbox:
                                                 case pNums.FieldType.Number:
-                                                    TextBox lefttxttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxttxtTextNumber != null)
+                                                    TextBox lefttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (lefttxtTextNumber != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxttxtTextNumber.Text, out returnnEquation))
+                                                        if (decimal.TryParse(lefttxtTextNumber.Text, out returnnEquation))
                                                             leftEquation = returnnEquation;
                                                     }
                                                     break;
@@ -528,18 +526,18 @@ public partial class controls_surface_surface : ISurfaceBase
                                             {
                                                 case pNums.FieldType.Textbox:
                                                 case pNums.FieldType.Number:
-                                                    TextBox lefttxttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxttxtTextNumber != null)
+                                                    TextBox righttxtTextNumber = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (righttxtTextNumber != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxttxtTextNumber.Text, out returnnEquation))
+                                                        if (decimal.TryParse(righttxtTextNumber.Text, out returnnEquation))
                                                             rightEquation = returnnEquation;
                                                     }
                                                     break;
                                                 case pNums.FieldType.Decimal:
-                                                    TextBox lefttxtTextFloat = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                                    if (lefttxtTextFloat != null)
+                                                    TextBox righttxtTextFloat = (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
+                                                    if (righttxtTextFloat != null)
                                                     {
-                                                        if (decimal.TryParse(lefttxtTextFloat.Text, out returnnEquation))
+                                                        if (decimal.TryParse(righttxtTextFloat.Text, out returnnEquation))
                                                             rightEquation = returnnEquation;
                                                     }
                                                     break;
@@ -578,11 +576,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                     {
                                         if (val.recId == surfaceField.actionSource)
                                         {
-                                            TextBox lefttxttxtTextNumber =
+                                            TextBox txtLookupSource =
                                                 (TextBox)pnlSurfaceForm.FindControl(val.surfaceFieldName);
-                                            if (lefttxttxtTextNumber != null)
+                                            if (txtLookupSource != null)
                                             {
-                                                parseSucces = decimal.TryParse(lefttxttxtTextNumber.Text, out lookupEquation);
+                                                parseSucces = decimal.TryParse(txtLookupSource.Text, out lookupEquation);
                                             }
                                             break;
                                         }
@@ -765,8 +763,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         // Each file gets a new GUID name, so uploads never
                                         // overwrite each other. With several files, the field
                                         // keeps the last one's path.
-                                        Guid strGuid = Guid.NewGuid();
-                                        string strNewFileName = strGuid.ToString() + sExt;
+                                        string strNewFileName = Guid.NewGuid().ToString() + sExt;
                                         string strTempPath = Server.MapPath(tempPath) + strNewFileName;
                                         string strFilePath = Server.MapPath("~/upload/surface/" + surfaceItemId + "/");
                                         // Both folders must exist before SaveAs and the resize

@@ -39,8 +39,8 @@ public partial class controls_surface_surface : ISurfaceBase
 						if (txtDate != null) { txtDate.Text = ""; }
 						break;
 					case pNums.FieldType.Numeric:
-						TextBox txtString = (TextBox)pnlBulkUpdate.FindControl("bulk_" + f.surfaceFieldName);
-						if (txtString != null) { txtString.Text = ""; }
+						TextBox txtNumeric = (TextBox)pnlBulkUpdate.FindControl("bulk_" + f.surfaceFieldName);
+						if (txtNumeric != null) { txtNumeric.Text = ""; }
 						break;
 					case pNums.FieldType.Lookup:
 						DropDownList ddlLookup = (DropDownList)pnlBulkUpdate.FindControl("bulk_" + f.surfaceFieldName);
@@ -70,13 +70,11 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         try
         {
-            DataTable surfaceFieldData = new DataTable();
             // Loads all stored values for this item in one query so that each field can reuse its
             // existing row below.
-            surfaceFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
-            DataTable tempDataTable = new DataTable();
+            DataTable surfaceFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
             // Clone copies only the schema. The temp table is refilled for each field.
-            tempDataTable = surfaceFieldData.Clone();
+            DataTable tempDataTable = surfaceFieldData.Clone();
 
             foreach (oSurfaceField bulkField in bulkFields)
             {
@@ -428,7 +426,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
 	internal static void BuildControl(oSurface surface)
 	{
-		foreach(oModule module in xData.GetTypedByCriteriaSpecific("recId",typeof(oModule),"recId",10.ToString(),"","pal_"))
+		foreach(oModule module in xData.GetTypedByCriteriaSpecific("recId",typeof(oModule),"recId",((int)pNums.Module.Surfaces).ToString(),"","pal_"))
 		{
 			surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
 		}
@@ -454,7 +452,7 @@ public partial class controls_surface_surface : ISurfaceBase
 		oSurfaceItem surfaceItem = new oSurfaceItem();
 		surfaceItem.surfaceId = surface.recId;
 
-		bool returnValue = false;
+		bool noExamNumbersLeft = false;
 
 		//Exam Nr Check:
 		if (handler.ReturnSetup(false).code == "STUD-1")
@@ -475,10 +473,10 @@ public partial class controls_surface_surface : ISurfaceBase
 				DataTable codesLeft = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", paramList, "pal_",false);
                 
                 // No rows means no exam numbers remain. The modal is shown instead of the form,
-                // and returnValue keeps the form from opening.
+                // and noExamNumbersLeft keeps the form from opening.
                 if (codesLeft.Rows.Count == 0)
 				{
-					returnValue = true;
+					noExamNumbersLeft = true;
 
 					System.Web.UI.WebControls.Label lblHeader = (Label)FindControl("lblModCleanTitle");
 					System.Web.UI.WebControls.Literal litBody = (System.Web.UI.WebControls.Literal)FindControl("litModCleanBody");
@@ -497,7 +495,7 @@ public partial class controls_surface_surface : ISurfaceBase
 				}
 			}
 		}
-		if (!returnValue)
+		if (!noExamNumbersLeft)
 		{
 			PopulateSurfaceForm(surfaceItem, true);
 			TogglePanels("pnlSurfaceForm");
@@ -770,8 +768,7 @@ public partial class controls_surface_surface : ISurfaceBase
 					}
 					else
 					{
-						ArrayList datasource = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId + "," + dataTextFormatField.recId, "", "pal_");
-						ddlCompare.DataSource = datasource;
+						ddlCompare.DataSource = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId + "," + dataTextFormatField.recId, "", "pal_");
 						ddlCompare.DataValueField = "surfaceItemId";
 
 
@@ -837,10 +834,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 childTemplateName = dd.ID.Substring(dd.ID.LastIndexOf("__") + 2);
             }
 
-            var SurfaceItemItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selvalue, "", "pal_", false);
-            foreach (oSurfaceItem i in SurfaceItemItem)
+            foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selvalue, "", "pal_", false))
             {
-                PopulateSurfaceCompareView(i, depth, childTemplateName);
+                PopulateSurfaceCompareView(item, depth, childTemplateName);
                 break;
             }
         }

@@ -405,7 +405,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     {
                         // This threshold applies only to wizard-hidden tabs. It ignores the
                         // field's own accessLevel.
-                        if (thisUser.userType >= 2)
+                        if (thisUser.userType >= (int)pNums.UserType.SuperUser)
                             tabPanel.Attributes.Remove("style");
                         else
                         {
@@ -639,21 +639,21 @@ public partial class controls_surface_surface : ISurfaceBase
                                 {
                                     // Dynamic link boxes are numbered from 1. Clearing stops at
                                     // the first missing number or after 50 boxes.
-                                    bool unused = false;
+                                    bool boxFound = false;
                                     int t = 0;
 
                                     do
                                     {
-                                        unused = false;
+                                        boxFound = false;
                                         t++;
                                         TextBox txt = (TextBox)pnlSurfaceForm.FindControl(fldActions.surfaceFieldName + t);
                                         if (txt != null)
                                         {
                                             txt.Text = "";
-                                            unused = true;
+                                            boxFound = true;
                                         }
                                     }
-                                    while (unused == true && t < 50);
+                                    while (boxFound == true && t < 50);
                                 }
                                 break;
                             case FieldType.CheckBoxList:
@@ -771,21 +771,21 @@ public partial class controls_surface_surface : ISurfaceBase
                                 {
                                     // As in the checkbox handler, numbered boxes are cleared from
                                     // 1 up to the first gap, with at most 50.
-                                    bool unused = false;
+                                    bool boxFound = false;
                                     int t = 0;
 
                                     do
                                     {
-                                        unused = false;
+                                        boxFound = false;
                                         t++;
                                         TextBox txt = (TextBox)pnlSurfaceForm.FindControl(fldActions.surfaceFieldName + t);
                                         if (txt != null)
                                         {
                                             txt.Text = "";
-                                            unused = true;
+                                            boxFound = true;
                                         }
                                     }
-                                    while (unused == true && t < 50);
+                                    while (boxFound == true && t < 50);
                                 }
                                 break;
                             case FieldType.CheckBoxList:
@@ -906,21 +906,21 @@ public partial class controls_surface_surface : ISurfaceBase
                                 {
                                     // Numbered boxes are cleared from 1 up to the first gap, with
                                     // at most 50.
-                                    bool unused = false;
+                                    bool boxFound = false;
                                     int t = 0;
 
                                     do
                                     {
-                                        unused = false;
+                                        boxFound = false;
                                         t++;
                                         TextBox txt = (TextBox)pnlSurfaceForm.FindControl(fldActions.surfaceFieldName + t);
                                         if (txt != null)
                                         {
                                             txt.Text = "";
-                                            unused = true;
+                                            boxFound = true;
                                         }
                                     }
-                                    while (unused == true && t < 50);
+                                    while (boxFound == true && t < 50);
                                 }
                                 break;
                             case FieldType.CheckBoxList:

@@ -146,21 +146,21 @@ public partial class controls_surface_surface_form : ISurfaceBase
         {
             // This holds the one-based position of the last wizard tab the user can reach. For
             // example, with five tabs where the last reachable one sits at index 3, the value is
-            // 4. It is compared with i1, which is also one-based.
+            // 4. It is compared with tabPosition, which is also one-based.
             int fieldTabLastId = 0;
 
             for (int idx = 0; idx < fieldTabs.Count; idx++)
             {
-                oSurfaceField i = (oSurfaceField)fieldTabs[idx];
+                oSurfaceField tabField = (oSurfaceField)fieldTabs[idx];
 
-                if (!i.isHiddenFromWizzard)
+                if (!tabField.isHiddenFromWizzard)
                 {
-                    if (User.userType >= i.accessLevel && User.userType != 5 || User.mimicUserType >= i.accessLevel && User.userType == 5)
+                    if (User.userType >= tabField.accessLevel && User.userType != 5 || User.mimicUserType >= tabField.accessLevel && User.userType == 5)
                         fieldTabLastId = idx + 1;
                 }
             }
 
-            int i1 = 0;
+            int tabPosition = 0;
             // numActiveTabs counts reachable wizard tabs whether or not their li exists. curTabId
             // counts only those that were found, so the "Step x of y" figures can differ if an li
             // is missing.
@@ -182,7 +182,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
             // breaks.
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
-                i1 = i1 + 1;
+                tabPosition = tabPosition + 1;
                 HtmlGenericControl li = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + surfaceField.surfaceFieldName);
 
                 if (surfaceField.isHiddenFromWizzard)
@@ -202,12 +202,12 @@ public partial class controls_surface_surface_form : ISurfaceBase
                             li.Attributes.Remove("style"); //Make sure control is visible
 
                             ActiveTabPanel = li.ClientID;
-                            string script = "setCurrentTab(" + (i1 - 1).ToString() + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                            string script = "setCurrentTab(" + (tabPosition - 1).ToString() + ",'fsurfaceTabs" + SurfaceApp.name + "')";
                             if (Page.IsPostBack)
                                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickNextTabTrigger", script, true);
 
                             // On the last reachable step, Finish replaces Next.
-                            if (i1 == fieldTabLastId)
+                            if (tabPosition == fieldTabLastId)
                             {
                                 //Last Surface Field - Show Save Button
                                 btnFinish.Visible = true;
@@ -293,12 +293,12 @@ public partial class controls_surface_surface_form : ISurfaceBase
 
             for (int idx = fieldTabs.Count - 1; idx >= 0; idx--)
             {
-                oSurfaceField i = (oSurfaceField)fieldTabs[idx];
+                oSurfaceField tabField = (oSurfaceField)fieldTabs[idx];
 
-                if (!i.isHiddenFromWizzard)
+                if (!tabField.isHiddenFromWizzard)
                 {
                     //Reverse Order
-                    if (User.userType >= i.accessLevel && User.userType != 5 || User.mimicUserType >= i.accessLevel && User.userType == 5)
+                    if (User.userType >= tabField.accessLevel && User.userType != 5 || User.mimicUserType >= tabField.accessLevel && User.userType == 5)
                         fieldTabFirstId = idx;
                 }
             }
@@ -319,9 +319,9 @@ public partial class controls_surface_surface_form : ISurfaceBase
             // example, with 4 reachable tabs the last one found is step 4.
             curTabId = numTabs + 1;
 
-            // The list is walked in reverse, so i1 starts at Count and is decremented before use.
+            // The list is walked in reverse, so tabIndex starts at Count and is decremented before use.
             // It then holds each tab's zero-based index in the original order.
-            int i1 = fieldTabs.Count;
+            int tabIndex = fieldTabs.Count;
             bool setLiUp = false;
 
             //Reverse Order to Find Prev Tab
@@ -329,7 +329,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
 
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
-                i1 = i1 - 1;
+                tabIndex = tabIndex - 1;
                 if (!surfaceField.isHiddenFromWizzard)
                 {
                     //Only process if access to that field
@@ -344,7 +344,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
                             {
                                 //Correct tab found to show. Show tab.
                                 li.Attributes.Remove("style");
-                                string script = "setCurrentTab(" + (i1).ToString() + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                                string script = "setCurrentTab(" + (tabIndex).ToString() + ",'fsurfaceTabs" + SurfaceApp.name + "')";
                                 if (Page.IsPostBack)
                                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickPreviousTabTrigger", script, true);
 
@@ -355,7 +355,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
 
                                 // Going back to the first reachable tab restores Cancel in place
                                 // of Previous.
-                                if (i1 == fieldTabFirstId)
+                                if (tabIndex == fieldTabFirstId)
                                 {
                                     btnCancelWizzard.Visible = true;
                                     btnPrevious.Visible = false;
@@ -447,7 +447,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
                 {
                     if (surfaceField.isHiddenFromWizzard)
                     {
-                        if ((objUser.userType >= 2 && objUser.userType != 5 || objUser.mimicUserType >= 2 && objUser.userType == 5) &&
+                        if ((objUser.userType >= (int)pNums.UserType.SuperUser && objUser.userType != 5 || objUser.mimicUserType >= (int)pNums.UserType.SuperUser && objUser.userType == 5) &&
                             (objUser.userType >= surfaceField.accessLevel && objUser.userType != 5 || objUser.mimicUserType >= surfaceField.accessLevel && objUser.userType == 5))
                         {
                             li.Attributes.Remove("style"); //Make sure control is visible
@@ -509,7 +509,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
         try
         {
             string prefix = "f";
-            int i1 = 0;
+            int activeTabIndex = 0;
             string controlname = "";
             oUser objUser = new oUser();
 
@@ -530,10 +530,10 @@ public partial class controls_surface_surface_form : ISurfaceBase
             }
 
             int challengeVisible = -1;
-            int i2 = -1;
+            int tabIndex = -1;
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
-                i2 = i2 + 1;
+                tabIndex = tabIndex + 1;
                 HtmlGenericControl li = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + prefix + surfaceField.surfaceFieldName);
                 HtmlGenericControl hiddenControl = (HtmlGenericControl)pnlSurfaceForm.FindControl(prefix + surfaceField.surfaceFieldName + "Hidden" + surfaceField.recId.ToString());
                 HtmlAnchor leftAnchor = (HtmlAnchor)pnlSurfaceForm.FindControl("btn" + surfaceField.surfaceFieldName + "Left");
@@ -558,7 +558,7 @@ public partial class controls_surface_surface_form : ISurfaceBase
 
                 //Hidden field for control name rendered dynamically is being used to set value 
                 if (li.Attributes["class"].Contains("active"))
-                    i1 = i2;
+                    activeTabIndex = tabIndex;
 
                 challengeVisible++;
                 // The hidden element stores the tab's position among the visible tabs for
@@ -613,15 +613,15 @@ public partial class controls_surface_surface_form : ISurfaceBase
         {
             oSurfaceField sfield = (oSurfaceField)surfaceFieldLst[0];
 
-            string dropDownId = "";
+            string visibleActionId = "";
             // The action id used for the lookup is taken from the last matching "3,Visible" action
             // returned.
             foreach (oSurfaceAction surfaceAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", "3,Visible", "", "pal_", false))
-                dropDownId = surfaceAction.recId.ToString();
+                visibleActionId = surfaceAction.recId.ToString();
 
             // The criteria values are joined with commas in the same order as the field names:
             // surfaceId, actionType, action, actionSource.
-            ArrayList visibleActions = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + ",3," + dropDownId + "," + sfield.recId, "", "pal_", false);
+            ArrayList visibleActions = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + ",3," + visibleActionId + "," + sfield.recId, "", "pal_", false);
 
             foreach (oSurfaceField actionField in visibleActions)
             {

@@ -47,7 +47,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     if (_item.action == "Divide") _divideAction = _item;
                     else if (_item.action == "Lookup") _lkupAction = _item;
                 }
-                else if (_item.actionType == 6)
+                else if (_item.actionType == (int)pNums.SurfaceActionType.AggregationSum)
                 {
                     if (_item.action == "Sum") _sumAction = _item;
                 }
@@ -61,8 +61,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 {
                     // An id that FieldType does not define still converts without error and
                     // matches no case, so that field is skipped.
-                    pNums.FieldType i1 = (pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), _item.surfaceFieldTypeId));
-                    switch (i1)
+                    pNums.FieldType fieldType = (pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), _item.surfaceFieldTypeId));
+                    switch (fieldType)
                     {
                         case pNums.FieldType.Text:
                             Label _controlTXT = null;
@@ -603,8 +603,8 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 if (_sf.surfaceFieldTypeId != (int)pNums.FieldType.UIControl)
                 {
-                    pNums.FieldType i1 = (pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), _sf.surfaceFieldTypeId));
-                    switch (i1)
+                    pNums.FieldType fieldType = (pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), _sf.surfaceFieldTypeId));
+                    switch (fieldType)
                     {
 
                         case pNums.FieldType.Content:
@@ -689,10 +689,10 @@ public partial class controls_surface_surface : ISurfaceBase
                                 if (_childGridPanel != null)
                                 {
                                     //get the parent surface item data:
-                                    int i1 = 0;
+                                    int rowLimit = 0;
                                     // relationalValues is passed as the row limit; text that is
                                     // not an integer gives 0.
-                                    int.TryParse(_item.relationalValues, out i1);
+                                    int.TryParse(_item.relationalValues, out rowLimit);
                                     DataTable _childSurfaceRepeaterSource = new DataTable();
                                     // Controlled grids read from the summarized procedure. Both
                                     // procedures take the same three parameters: the child
@@ -710,7 +710,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         dynaParams.Add(_dynaParam2);
                                         oDynamicParam _dynaParam3 = new oDynamicParam();
                                         _dynaParam3.paramDisplayName = "RowLimit";
-                                        _dynaParam3.paramObject = i1;
+                                        _dynaParam3.paramObject = rowLimit;
                                         dynaParams.Add(_dynaParam3);
                                         _childSurfaceRepeaterSource = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceDataSummarized", dynaParams);
                                     }
@@ -727,7 +727,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         dynaParams.Add(_dynaParam2);
                                         oDynamicParam _dynaParam3 = new oDynamicParam();
                                         _dynaParam3.paramDisplayName = "RowLimit";
-                                        _dynaParam3.paramObject = i1;
+                                        _dynaParam3.paramObject = rowLimit;
                                         dynaParams.Add(_dynaParam3);
                                         _childSurfaceRepeaterSource = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", dynaParams);
                                     }
@@ -752,7 +752,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     // and the field is neither read-only nor controlled.
                                     if (_childSurfaceRepeater != null && _childSurfaceRepeater.Items.Count > 0 && !_item.isReadOnly && !_item.isControlled)
                                     {
-                                        RepeaterItem _rptCtrl = _childSurfaceRepeater.Items[0] as RepeaterItem;
+                                        RepeaterItem _rptCtrl = _childSurfaceRepeater.Items[0];
                                         LinkButton _lnk = (LinkButton)_rptCtrl.FindControl("lnkEdit");
 
                                         if (_lnk != null)
@@ -761,8 +761,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                             // the catch below then logs it and redirects to the
                                             // error page.
                                             int _val = int.Parse(_lnk.CommandArgument);
-                                            RepeaterItem _rptCtrl_ = _childSurfaceRepeater.Items[0] as RepeaterItem;
-                                            EditChild(_val, _rptCtrl_, false);
+                                            EditChild(_val, _childSurfaceRepeater.Items[0], false);
                                         }
                                     }
                                 }

@@ -159,9 +159,9 @@ public partial class controls_surface_surface : ISurfaceBase
                             // The criteria values are comma-joined in the same order as the column
                             // list: the parent surface id, active = 1, and the relational object
                             // field type.
-                            ArrayList field = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.ParentSurfaceId + ",1," + (int)surfaceFieldType.RelationalObject, "sequence", "pal_");
+                            ArrayList parentFields = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.ParentSurfaceId + ",1," + (int)surfaceFieldType.RelationalObject, "sequence", "pal_");
 
-                            foreach (oSurfaceField f in field)
+                            foreach (oSurfaceField f in parentFields)
                             {
                                 if (f.relationalSurface == s.name)
                                 {

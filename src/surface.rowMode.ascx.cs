@@ -17,28 +17,22 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
 
 	private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, bool editMode, ref ArrayList surfaceData) {
         try {
-            var fields= (ArrayList)xData.GetTypedByCriteriaSpecific("recId",
+            var fields= xData.GetTypedByCriteriaSpecific("recId",
                 typeof(oSurfaceField),
                 "surfaceId",
                 surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
 
 
-            var fieldData=(DataTable)xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId",
+            var fieldData=xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId",
                 surfaceItem.surfaceId.ToString() + "," + surfaceItem.recId.ToString(), "recId", "pal_", false);
-            DataTable dtFieldDataUnique=(DataTable)new DataTable();
-            dtFieldDataUnique=fieldData.Clone();
+            DataTable dtFieldDataUnique=fieldData.Clone();
             Label label = null;
             
-            LinkButton editLink = null;
-            LinkButton saveLink = null;
-            LinkButton deleteLink = null;
-            LinkButton cancelLink = null;
-            LinkButton viewLink=null;
-            editLink = (LinkButton)repeaterItem.FindControl("lnkEdit");
-            saveLink = (LinkButton)repeaterItem.FindControl("lnkSaveRow");
-            deleteLink = (LinkButton)repeaterItem.FindControl("lnkRemove");
-            cancelLink = (LinkButton)repeaterItem.FindControl("lnkCancel");
-            viewLink=(LinkButton)repeaterItem.FindControl("lnkView");
+            LinkButton editLink = (LinkButton)repeaterItem.FindControl("lnkEdit");
+            LinkButton saveLink = (LinkButton)repeaterItem.FindControl("lnkSaveRow");
+            LinkButton deleteLink = (LinkButton)repeaterItem.FindControl("lnkRemove");
+            LinkButton cancelLink = (LinkButton)repeaterItem.FindControl("lnkCancel");
+            LinkButton viewLink=(LinkButton)repeaterItem.FindControl("lnkView");
             HtmlTableCell thEditCell=(HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit");
             HtmlTableCell thDeleteCell=(HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete");
             if(editMode)
@@ -98,10 +92,8 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
             {
                 if (rItem != repeaterItem)
                 {
-                    LinkButton linkEdit = null;
-                    LinkButton linkRemove = null;
-                    linkEdit = (LinkButton)rItem.FindControl("lnkEdit");
-                    linkRemove = (LinkButton)rItem.FindControl("lnkRemove");
+                    LinkButton linkEdit = (LinkButton)rItem.FindControl("lnkEdit");
+                    LinkButton linkRemove = (LinkButton)rItem.FindControl("lnkRemove");
                     LinkButton viewLinkBtn=(LinkButton)rItem.FindControl("lnkView");
                     if (editMode)
                     {
@@ -126,10 +118,10 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
             foreach (oSurfaceField field in fields)
             {
               dtFieldDataUnique.Clear();
-              var qq=  fieldData.AsEnumerable().Where(enVal => enVal.Field<int>("surfaceFieldID") == field.recId);
-              qq.CopyToDataTable(dtFieldDataUnique, LoadOption.OverwriteChanges);
+              var matchingRows=  fieldData.AsEnumerable().Where(enVal => enVal.Field<int>("surfaceFieldID") == field.recId);
+              matchingRows.CopyToDataTable(dtFieldDataUnique, LoadOption.OverwriteChanges);
           
-                foreach (oSurfaceFieldData unqSurfaceFieldData in (ArrayList)utils.ConvertDataTableToList(dtFieldDataUnique, typeof(oSurfaceFieldData)))
+                foreach (oSurfaceFieldData unqSurfaceFieldData in utils.ConvertDataTableToList(dtFieldDataUnique, typeof(oSurfaceFieldData)))
                 {
                     unqSurfaceFieldData.surfaceFieldID = field.recId;
                     unqSurfaceFieldData.surfaceId = surfaceItem.surfaceId;
@@ -153,8 +145,8 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                         && field.surfaceFieldTypeId != 21 && field.surfaceFieldTypeId != 19 && field.surfaceFieldTypeId != 13
                         && field.surfaceFieldTypeId != 27) || field.surfaceFieldName == "ParentSurfaceItemId")
                     {
-                        Label label1 = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
-                        Label label2 = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+                        Label sortLabel = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
+                        Label displayLabel = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                         {
                             case pNums.FieldType.fieldTypeText:
@@ -168,136 +160,136 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             text = dtFieldDataUnique.Rows[0]["surfaceFieldValueChar"].ToString();
                                         textBox.Text = text;
-                                        label1.Text = HttpUtility.HtmlEncode(text);
-                                        label2.Text = HttpUtility.HtmlEncode(text);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(text);
+                                        displayLabel.Text = HttpUtility.HtmlEncode(text);
                                     }
                                     else
                                     {
                                         textBox.AddCssClass("noShow");
                                         unqSurfaceFieldData.surfaceFieldValueChar = textBox.Text;
-                                        label1.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
-                                        label2.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
+                                        displayLabel.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
                                     }
                                 }
 
                                 break;
                             case pNums.FieldType.fieldTypeNumber:
-                                TextBox textBox2 = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (textBox2 != null)
+                                TextBox numberTextBox = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (numberTextBox != null)
                                 {
                                     if (editMode)
                                     {
-                                        textBox2.RemoveCssClass("noShow");
+                                        numberTextBox.RemoveCssClass("noShow");
                                         string text = String.Empty;
                                     
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             text = dtFieldDataUnique.Rows[0]["surfaceFieldValueNum"].ToString();
-                                        textBox2.Text = text;
-                                        label1.Text = text;
-                                        label2.Text = text;
+                                        numberTextBox.Text = text;
+                                        sortLabel.Text = text;
+                                        displayLabel.Text = text;
                                     }
                                     else
                                     {
-                                        textBox2.AddCssClass("noShow");
-                                        int num = 0;
-                                        int.TryParse(textBox2.Text, out num);
-                                        unqSurfaceFieldData.surfaceFieldValueNum = num;
-                                        label1.Text = unqSurfaceFieldData.surfaceFieldValueNum.ToString();
-                                        label2.Text = unqSurfaceFieldData.surfaceFieldValueNum.ToString();
+                                        numberTextBox.AddCssClass("noShow");
+                                        int numberValue = 0;
+                                        int.TryParse(numberTextBox.Text, out numberValue);
+                                        unqSurfaceFieldData.surfaceFieldValueNum = numberValue;
+                                        sortLabel.Text = unqSurfaceFieldData.surfaceFieldValueNum.ToString();
+                                        displayLabel.Text = unqSurfaceFieldData.surfaceFieldValueNum.ToString();
                                     }
                                 }
 
                                 break;
                             case pNums.FieldType.fieldTypeMoney:
-                                TextBox textBox3 = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (textBox3 != null)
+                                TextBox moneyTextBox = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (moneyTextBox != null)
                                 {
                                     if (editMode)
                                     {
-                                        textBox3.RemoveCssClass("noShow");
+                                        moneyTextBox.RemoveCssClass("noShow");
                                         string text = String.Empty;
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             text = dtFieldDataUnique.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        textBox3.Text = text;
-                                        label1.Text = text;
-                                        label2.Text = text;
+                                        moneyTextBox.Text = text;
+                                        sortLabel.Text = text;
+                                        displayLabel.Text = text;
                                     }
                                     else
                                     {
-                                        textBox3.AddCssClass("noShow");
-                                        decimal num2 = 0m;
-                                        decimal.TryParse(textBox3.Text, out num2);
-                                        unqSurfaceFieldData.surfaceFieldValueDecimal = num2;
-                                        label2.Text = utils.returnFormattedDecimal(Convert.ToString(
+                                        moneyTextBox.AddCssClass("noShow");
+                                        decimal moneyValue = 0m;
+                                        decimal.TryParse(moneyTextBox.Text, out moneyValue);
+                                        unqSurfaceFieldData.surfaceFieldValueDecimal = moneyValue;
+                                        displayLabel.Text = utils.returnFormattedDecimal(Convert.ToString(
                                             unqSurfaceFieldData.surfaceFieldValueDecimal), prefix: false);
-                                        label1.Text = utils.returnFormattedDecimal(Convert.ToString(
+                                        sortLabel.Text = utils.returnFormattedDecimal(Convert.ToString(
                                            unqSurfaceFieldData.surfaceFieldValueDecimal), prefix: false);
                                     }
                                 }
 
                                 break;
                             case pNums.FieldType.fieldTypeLookup:
-                                DropDownList textBox4 = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (textBox4 != null)
+                                DropDownList lookupDropDown = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (lookupDropDown != null)
                                 {
                                     if (editMode)
                                     {
-                                        textBox4.RemoveCssClass("noShow");
+                                        lookupDropDown.RemoveCssClass("noShow");
                                         string text = String.Empty;
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             text = dtFieldDataUnique.Rows[0]["surfaceFieldLookupID"].ToString();
-                                        if (textBox4.Items.FindByValue(text) != null)
-                                            textBox4.SelectedValue = text;
-                                        label2.Text = HttpUtility.HtmlEncode(textBox4.SelectedItem.Text);
-                                        label1.Text = HttpUtility.HtmlEncode(textBox4.SelectedItem.Text);
+                                        if (lookupDropDown.Items.FindByValue(text) != null)
+                                            lookupDropDown.SelectedValue = text;
+                                        displayLabel.Text = HttpUtility.HtmlEncode(lookupDropDown.SelectedItem.Text);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(lookupDropDown.SelectedItem.Text);
 
                                     }
                                     else
                                     {
-                                        textBox4.AddCssClass("noShow");
+                                        lookupDropDown.AddCssClass("noShow");
                                         int selectedValue = 0;
-                                        int.TryParse(textBox4.SelectedValue, out selectedValue);
+                                        int.TryParse(lookupDropDown.SelectedValue, out selectedValue);
                                         unqSurfaceFieldData.surfaceFieldLookupID = selectedValue;
-                                        label2.Text = HttpUtility.HtmlEncode(textBox4.SelectedItem.Text);
-                                        label1.Text = HttpUtility.HtmlEncode(textBox4.SelectedItem.Text);
+                                        displayLabel.Text = HttpUtility.HtmlEncode(lookupDropDown.SelectedItem.Text);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(lookupDropDown.SelectedItem.Text);
                                     }
                                 }
 
                                 break;
                             case pNums.FieldType.fieldTypeLookupMulti:
-                                ListBox textBox5 = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (textBox5 != null)
+                                ListBox lookupListBox = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (lookupListBox != null)
                                 {
                                     if (editMode)
                                     {
-                                        String lbl = label2.Text; 
+                                        String lbl = displayLabel.Text; 
                                         
-                                       textBox5.ClearSelection();
+                                       lookupListBox.ClearSelection();
                                        string[] splitlbl=lbl.Split(';');
                                        foreach(string itm in splitlbl)
                                        {
-                                        foreach(ListItem nitm in textBox5.Items)
+                                        foreach(ListItem nitm in lookupListBox.Items)
                                         {
                                             if(nitm.Text.Trim()==itm.Trim())
                                                 nitm.Selected=true;
                                         }
                                        }
-                                       textBox5.Visible=true;
+                                       lookupListBox.Visible=true;
                                         
                                        
                                     }
                                     else
                                     {
-                                        textBox5.Visible=false;
+                                        lookupListBox.Visible=false;
                                     }
                                 }
 
                                 break;
                             case pNums.FieldType.fieldTypeDate:
-                                TextBox textBox6 = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (textBox6 != null)
+                                TextBox dateTextBox = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (dateTextBox != null)
                                 {
-                                    HtmlGenericControl parentControl = (HtmlGenericControl)textBox6.Parent;
+                                    HtmlGenericControl parentControl = (HtmlGenericControl)dateTextBox.Parent;
                                     if (parentControl != null)
                                     {
                                         if (editMode)
@@ -313,23 +305,23 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                                     }
                                     if (editMode)
                                     {
-                                        textBox6.RemoveCssClass("noShow");
+                                        dateTextBox.RemoveCssClass("noShow");
                                         string text = string.Empty;
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             text = Convert.ToDateTime(dtFieldDataUnique.Rows[0]["surfaceFieldValueDate"].ToString())
                                                 .ToString("dd/MM/yyyy");
-                                        textBox6.Text = text;
-                                        label2.Text = text;
-                                        label1.Text = text;
+                                        dateTextBox.Text = text;
+                                        displayLabel.Text = text;
+                                        sortLabel.Text = text;
                                     }
                                     else
                                     {
-                                        textBox6.AddCssClass("noShow");
-                                        if (textBox6.Text != string.Empty)
+                                        dateTextBox.AddCssClass("noShow");
+                                        if (dateTextBox.Text != string.Empty)
                                         {
-                                            unqSurfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(textBox6.Text);
-                                            label2.Text = unqSurfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
-                                            label1.Text = unqSurfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                            unqSurfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(dateTextBox.Text);
+                                            displayLabel.Text = unqSurfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                            sortLabel.Text = unqSurfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                         }
 
 
@@ -340,75 +332,75 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                              case pNums.FieldType.fieldTypeBoolean:
                                 if (repeaterItem.FindControl(field.surfaceFieldName)?.GetType().Name == "CheckBox")
                                 {
-                                    CheckBox textBox7 = (CheckBox) repeaterItem.FindControl(field.surfaceFieldName);
+                                    CheckBox checkBox = (CheckBox) repeaterItem.FindControl(field.surfaceFieldName);
                                     CheckBox lblchkControl = (CheckBox) repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
-                                    if (textBox7 != null && lblchkControl!=null)
+                                    if (checkBox != null && lblchkControl!=null)
                                     {
-                                        textBox7.Visible=editMode;
+                                        checkBox.Visible=editMode;
                                         if (editMode)
                                         {
                                             lblchkControl.AddCssClass("noShow");
-                                            textBox7.RemoveCssClass("noShow");
+                                            checkBox.RemoveCssClass("noShow");
                                             bool value = false;
                                             if (dtFieldDataUnique.Rows.Count > 0)
                                                 value =
                                                     Convert.ToBoolean(dtFieldDataUnique.Rows[0]["surfaceFieldValueBool"].ToString()
                                                         );
-                                            textBox7.Checked = value;
+                                            checkBox.Checked = value;
                                             lblchkControl.Checked = value;
                                             if (value)
-                                                label1.Text = "Yes";
+                                                sortLabel.Text = "Yes";
                                             else
-                                                label1.Text = "No";
+                                                sortLabel.Text = "No";
 
                                         }
                                         else
                                         {
                                             lblchkControl.RemoveCssClass("noShow");
-                                            textBox7.AddCssClass("noShow");
-                                            unqSurfaceFieldData.surfaceFieldValueBool = textBox7.Checked;
-                                            lblchkControl.Checked = textBox7.Checked;
+                                            checkBox.AddCssClass("noShow");
+                                            unqSurfaceFieldData.surfaceFieldValueBool = checkBox.Checked;
+                                            lblchkControl.Checked = checkBox.Checked;
                                             if (unqSurfaceFieldData.surfaceFieldValueBool)
-                                                label1.Text = "Yes";
+                                                sortLabel.Text = "Yes";
                                             else
-                                                label1.Text = "No";
+                                                sortLabel.Text = "No";
                                         }
                                     }
                                 }
                                 else if (repeaterItem.FindControl(field.surfaceFieldName)?.GetType().Name == "HtmlInputCheckBox")
                                 {
-                                HtmlInputCheckBox textBox7 = (HtmlInputCheckBox) repeaterItem.FindControl(field.surfaceFieldName);
+                                HtmlInputCheckBox checkBox = (HtmlInputCheckBox) repeaterItem.FindControl(field.surfaceFieldName);
                                 HtmlInputCheckBox lblchkControl = (HtmlInputCheckBox) repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
-                                if (textBox7 != null && lblchkControl != null)
+                                if (checkBox != null && lblchkControl != null)
                                 {
-                                    textBox7.Visible = editMode;
+                                    checkBox.Visible = editMode;
                                     if (editMode)
                                     {
                                         lblchkControl.Attributes.Add("class", "noShow");
-                                        textBox7.Attributes.Remove("class");
+                                        checkBox.Attributes.Remove("class");
                                         bool value = false;
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             value =
                                                 Convert.ToBoolean(dtFieldDataUnique.Rows[0]["surfaceFieldValueBool"].ToString()
                                                     );
-                                        textBox7.Checked = value;
+                                        checkBox.Checked = value;
                                         lblchkControl.Checked = value;
                                         if (value)
-                                            label1.Text = "Yes";
+                                            sortLabel.Text = "Yes";
                                         else
-                                            label1.Text = "No";
+                                            sortLabel.Text = "No";
 
                                     }
                                     else
                                     {
                                         lblchkControl.Attributes.Remove("class");
-                                        textBox7.Attributes.Add("class", "noShow");
-                                        unqSurfaceFieldData.surfaceFieldValueBool = textBox7.Checked;
-                                        lblchkControl.Checked = textBox7.Checked;
+                                        checkBox.Attributes.Add("class", "noShow");
+                                        unqSurfaceFieldData.surfaceFieldValueBool = checkBox.Checked;
+                                        lblchkControl.Checked = checkBox.Checked;
                                         if (unqSurfaceFieldData.surfaceFieldValueBool)
-                                            label1.Text = "Yes";
+                                            sortLabel.Text = "Yes";
                                         else
-                                            label1.Text = "No";
+                                            sortLabel.Text = "No";
                                     }
                                 }
                                 }
@@ -429,15 +421,15 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase 
                                         if (dtFieldDataUnique.Rows.Count > 0)
                                             htmlVal = dtFieldDataUnique.Rows[0]["surfaceFieldValueChar"].ToString();
                                         htmlText.Value = htmlVal;
-                                        label2.Text = HttpUtility.HtmlEncode(htmlVal);
-                                        label1.Text = HttpUtility.HtmlEncode(htmlVal);
+                                        displayLabel.Text = HttpUtility.HtmlEncode(htmlVal);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(htmlVal);
                                     }
                                     else
                                     {
                                         htmlText.Attributes.Add("class", "noShow");
                                         unqSurfaceFieldData.surfaceFieldValueChar =htmlText.Value;
-                                        label2.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
-                                        label1.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
+                                        displayLabel.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
+                                        sortLabel.Text = HttpUtility.HtmlEncode(unqSurfaceFieldData.surfaceFieldValueChar);
                                     }
                                 }
                                 break;

@@ -183,7 +183,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     int actionTable = 0;
                                     if (Int32.TryParse(sField.actionValue, out actionTable))
                                     {
-                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, (int)sField.actionSource, _surfaceItem.recId);
+                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, sField.actionSource, _surfaceItem.recId);
                                         fieldViewNum.Text = Math.Floor(cSum).ToString();
                                     }
                                 }
@@ -211,7 +211,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     int actionTable = 0;
                                     if (Int32.TryParse(sField.actionValue, out actionTable))
                                     {
-                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, (int)sField.actionSource, _surfaceItem.recId);
+                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, sField.actionSource, _surfaceItem.recId);
                                         fieldViewDec.Text = utils.returnFormattedDecimal(cSum.ToString());
                                     }
                                 }
@@ -340,9 +340,9 @@ public partial class controls_surface_surface : ISurfaceBase
                             break;
                         case pNums.FieldType.rcChildGrid:
                             HtmlGenericControl divChildGrid = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + cChildNum + sField.surfaceFieldName);
-                            HtmlGenericControl cDataRepeater = (HtmlGenericControl)pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + cChildNum + sField.surfaceId.ToString() + "_" + sField.surfaceFieldName);
+                            HtmlGenericControl cGridContainer = (HtmlGenericControl)pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + cChildNum + sField.surfaceId.ToString() + "_" + sField.surfaceFieldName);
 
-                            if (divChildGrid != null && cDataRepeater != null)
+                            if (divChildGrid != null && cGridContainer != null)
                             {
                                 DataTable cData = new DataTable();
                                 // Get Surface ID for Relational Surface
@@ -400,7 +400,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                         cData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", dynamicParams, "pal_", false);
                                     }
 
-                                    foreach (Control cControlItem in cDataRepeater.Controls)
+                                    foreach (Control cControlItem in cGridContainer.Controls)
                                     {
                                         if (cControlItem.GetType() == typeof(System.Web.UI.WebControls.Repeater))
                                         {
@@ -498,7 +498,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     int actionTable = 0;
                                     if (Int32.TryParse(sField.actionValue, out actionTable))
                                     {
-                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, (int)sField.actionSource, _surfaceItem.recId);
+                                        decimal cSum = xData.GetSurfaceAggregationSum(actionTable, sField.actionSource, _surfaceItem.recId);
                                         fieldViewSearch.Text = utils.returnFormattedDecimal(cSum.ToString());
                                     }
                                 }

@@ -34,12 +34,11 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
     protected void surfaceActionButton_Click(object sender, EventArgs e)
     {
         var action = (Button)sender;
-        string fieldIdTemp =  action.ID;
 
         // The first three characters of the button ID are dropped to get the field name, so
         // "btnAddress" looks up fields named "Address". An ID shorter than three characters throws
         // here.
-        string nextFieldName = fieldIdTemp.Substring(3);
+        string nextFieldName = action.ID.Substring(3);
         ArrayList fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", nextFieldName, "", "pal_", false);
         foreach (oSurfaceField field in fields)
         {
@@ -294,7 +293,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     oSetup st = handler.ReturnSetup();
 
                     //LOGIN USERS ONLY
-                    if (currentUser.userType >= 2 || handler.ReturnSetup().code == "GLOB-1")
+                    if (currentUser.userType >= (int)pNums.UserType.SuperUser || handler.ReturnSetup().code == "GLOB-1")
                     {
                         // Item, edit type and active tab are cleared before closing, so the next
                         // open starts a fresh item rather than reloading this one.
@@ -333,7 +332,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     }
 
                     //COMPLETE REGISTRATION PROCESS
-                    else if (currentUser.userType == 1 && st.code != "SHOU-1")
+                    else if (currentUser.userType == (int)pNums.UserType.Admin && st.code != "SHOU-1")
                     {
                         if (IsChildSurface)
                         {
@@ -582,7 +581,7 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     // Module 10 and type 4 file the note as a surface note against the current
                     // item, under the item creator's user ID.
                     item.moduleId = 10; //ACCS
-                    item.typeId = 4; //SURFACE NOTE
+                    item.typeId = (int)pNums.NoteType.SurfaceNew; //SURFACE NOTE
                     item.entityId = SurfaceAppItemId;
                     item.title = "Surface Item Created";
                     item.caption = "A new surface item was created.";
@@ -721,8 +720,8 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                 }
                 if (e.Item.FindControl("thView") != null)
                 {
-                    HtmlTableCell hcEdit = (HtmlTableCell)e.Item.FindControl("thView");
-                    hcEdit.Visible = gridOptions.allowView && user.userType >= gridOptions.viewAccessType;
+                    HtmlTableCell hcView = (HtmlTableCell)e.Item.FindControl("thView");
+                    hcView.Visible = gridOptions.allowView && user.userType >= gridOptions.viewAccessType;
                 }
                 if (e.Item.FindControl("thRemove") != null)
                 {
@@ -753,8 +752,8 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                 }
                 if (e.Item.FindControl("tfView") != null)
                 {
-                    HtmlTableCell hcEdit = (HtmlTableCell)e.Item.FindControl("tfView");
-                    hcEdit.Visible = gridFooter.allowView && user.userType >= gridFooter.viewAccessType;
+                    HtmlTableCell hcView = (HtmlTableCell)e.Item.FindControl("tfView");
+                    hcView.Visible = gridFooter.allowView && user.userType >= gridFooter.viewAccessType;
                 }
                 if (e.Item.FindControl("tfRemove") != null)
                 {
@@ -813,11 +812,11 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                LinkButton btnGV = (LinkButton)sender;
+                LinkButton btnCV = (LinkButton)sender;
                 // This is the mirror of the grid button. It hides the grid panel and shows the
                 // compare panel for the same suffix.
-                string gridName = btnGV.ID.Replace("btnCompareViewChild_", "pnlSurfaceGrid_");
-                string compareName = btnGV.ID.Replace("btnCompareViewChild_", "pnlSurfaceCompare_");
+                string gridName = btnCV.ID.Replace("btnCompareViewChild_", "pnlSurfaceGrid_");
+                string compareName = btnCV.ID.Replace("btnCompareViewChild_", "pnlSurfaceCompare_");
 
                 if (pnlSurfaceForm.FindControl(gridName) != null) ((Panel)pnlSurfaceForm.FindControl(gridName)).Visible = false;
                 if (pnlSurfaceForm.FindControl(compareName) != null) ((Panel)pnlSurfaceForm.FindControl(compareName)).Visible = true;

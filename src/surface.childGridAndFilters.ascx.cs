@@ -148,8 +148,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 if (go.allowEdit && go.surfaceGridEditTypeId == (int)Enums.SurfaceGridOptionsEditType.Inline)
                                                 {
                                                     int childItemId = int.Parse(dt.Rows[0]["itemId"].ToString());
-                                                     RepeaterItem editItem = rg.Items[0];
-                                                     EditChild(childItemId, editItem, false);
+                                                     EditChild(childItemId, rg.Items[0], false);
                                                 }
                                                 break;
                                             }

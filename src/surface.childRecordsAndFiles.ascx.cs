@@ -187,10 +187,10 @@ public partial class controls_surface_surface : ISurfaceBase
         LinkButton lnkBtn = ((LinkButton)sender);
         // The compare link and its drop-down share a name apart from the prefix, e.g. "lnkEdit3"
         // pairs with "ddlCompare3".
-        String compareLinkId = lnkBtn.ID.Replace("lnkEdit", "ddlCompare");
-        if (pnlSurfaceView.FindControl(compareLinkId) != null)
+        String ddlCompareId = lnkBtn.ID.Replace("lnkEdit", "ddlCompare");
+        if (pnlSurfaceView.FindControl(ddlCompareId) != null)
         {
-            DropDownList ddlCompare = (DropDownList)pnlSurfaceView.FindControl(compareLinkId);
+            DropDownList ddlCompare = (DropDownList)pnlSurfaceView.FindControl(ddlCompareId);
             // The drop-down's selected value is the id of the item to edit.
             Int32 selectedCompareId = Convert.ToInt32(ddlCompare.SelectedValue);
 
@@ -313,10 +313,10 @@ public partial class controls_surface_surface : ISurfaceBase
     protected void lnkCloneCompareChild_Click(Object sender, EventArgs e)
     {
         LinkButton lnkBtn = ((LinkButton)sender);
-        String compareLinkId = lnkBtn.ID.Replace("lnkClone", "ddlCompare");
-        if (pnlSurfaceView.FindControl(compareLinkId) != null)
+        String ddlCompareId = lnkBtn.ID.Replace("lnkClone", "ddlCompare");
+        if (pnlSurfaceView.FindControl(ddlCompareId) != null)
         {
-            DropDownList ddlCompare = (DropDownList)pnlSurfaceView.FindControl(compareLinkId);
+            DropDownList ddlCompare = (DropDownList)pnlSurfaceView.FindControl(ddlCompareId);
             Int32 selectedCompareId = Convert.ToInt32(ddlCompare.SelectedValue);
 
             EditChild(selectedCompareId, null, true);
@@ -403,15 +403,15 @@ public partial class controls_surface_surface : ISurfaceBase
                         }
                         else
                         {
-                            ArrayList deleteIds = new ArrayList();
+                            ArrayList surfaceData = new ArrayList();
                             // SaveSurfaceRow fills the item from the row's inputs and collects
-                            // field data rows in deleteIds.
-                            SaveSurfaceRow(ref item, ref deleteIds, rptItem);
+                            // field data rows in surfaceData.
+                            SaveSurfaceRow(ref item, ref surfaceData, rptItem);
                             if (xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item, "pal_", false))
                             {
                                 // Field data changes are written only after the item itself is
                                 // saved.
-                                xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), deleteIds, "pal_", false);
+                                xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), surfaceData, "pal_", false);
                                 // The row returns to display mode after a successful save.
                                 ToggleRowEdit(item.recId, item, false, rptItem);
                             }
@@ -461,7 +461,6 @@ public partial class controls_surface_surface : ISurfaceBase
                             // The cancel link sits directly inside its RepeaterItem.
                             RepeaterItem rptItem = (RepeaterItem)lb.Parent;
 
-                            ArrayList deleteIds = new ArrayList();
                             // Only an item that was found, with recId above 0, is toggled back to
                             // display.
                             if (item.recId > 0) { ToggleRowEdit(item.recId, item, false, rptItem); }
@@ -542,7 +541,7 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 // The files control reads its module, entity and field from session, so these must
                 // be set before ReloadControl.
-                Session["moduleId"] = 10;
+                Session["moduleId"] = (Int32)pNums.Module.SurfaceApp;
                 Session["entityId"] = surfaceItemId;
                 Session["fieldNameFile"] = fieldNameFile;
                 IControlBase at = (IControlBase)FindControl("files");
@@ -667,8 +666,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     String savedInfo = "(" + name + " - " + utils.fixDate(att.dateSaved) + ")";
                     string filePath = "";
                     string shareFilePath = "";
-                    string linkCalt = "";
-                    if (att.typeId == 2)
+                    string linkHtml = "";
+                    if (att.typeId == (Int32)pNums.AttachmentType.File)
                     {   //file attachment
                         filePath = Server.MapPath("~/upload/" + att.folderName + "/file/" + att.fileName);
                         shareFilePath = att.sourcePath + "/upload/" + att.folderName + "/file/" + att.fileName;
@@ -677,7 +676,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         if (!File.Exists(filePath)) { filePath = filePath.Replace("/file", ""); shareFilePath = shareFilePath.Replace("/file", ""); }                        
                         // The link, display name and caption values are HTML-encoded before they
                         // go into the markup.
-                        linkCalt = "<a class=\"list-group-item\" href=\"" + Server.HtmlEncode(shareFilePath) + "\" target=\"_blank\">"
+                        linkHtml = "<a class=\"list-group-item\" href=\"" + Server.HtmlEncode(shareFilePath) + "\" target=\"_blank\">"
                                          + "<img  height=\"20px\" width=\"20px\" src=\"" + GetFileTypeImage(filePath) + "\" />"
                                          + Server.HtmlEncode(att.display) +  "</a>";
 
@@ -687,14 +686,14 @@ public partial class controls_surface_surface : ISurfaceBase
                         filePath = Server.MapPath("~/upload/" + att.folderName + "/image/" + att.fileName);
                         shareFilePath = att.sourcePath + "/upload/" + att.folderName + "/image/" + att.fileName;
                         // Images open in the shared preview modal rather than a new tab.
-                        linkCalt = "<a class=\"palette-preview list-group-item\" href=\"#\" data-toggle=\"modal\" data-title=\"" + Server.HtmlEncode(att.display) + "\""
+                        linkHtml = "<a class=\"palette-preview list-group-item\" href=\"#\" data-toggle=\"modal\" data-title=\"" + Server.HtmlEncode(att.display) + "\""
                                        + " data-caption=\"" + Server.HtmlEncode(savedInfo) + "\""
                                        + " data-target=\"#image-preview\" data-image=\"" + Server.HtmlEncode(shareFilePath) + "\">"
                                        + "<img  height=\"20px\" width=\"20px\" src=\"" + GetFileTypeImage(filePath) + "\" />" 
                                        + Server.HtmlEncode(att.display) + "</a>";
                     }
 
-                    sbAttachments.AppendLine(linkCalt);
+                    sbAttachments.AppendLine(linkHtml);
                 }
                 sbAttachments.AppendLine("</div>");
             }

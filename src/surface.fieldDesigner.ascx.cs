@@ -169,7 +169,6 @@ public partial class controls_surface_surface : ISurfaceBase {
     /// </summary>
     protected void btnNewField_Click(object sender, EventArgs e)
     {
-        var checkSurfaceApp = new oSurface();
         try
         {
             if (SurfaceApp != null)
@@ -211,7 +210,6 @@ public partial class controls_surface_surface : ISurfaceBase {
     /// </summary>
     protected void btnNewGroupField_Click(object sender, EventArgs e)
     {
-        var checkSurfaceApp = new oSurface();
         var surfaceFields = new ArrayList();
         try
         {
@@ -544,8 +542,8 @@ public partial class controls_surface_surface : ISurfaceBase {
     protected void ddSurfaceApps_SelectedIndexChanged(object sender, EventArgs e) {
         try {
             var dd = (DropDownList)sender;
-            string id = dd.SelectedValue.ToString();
-            BindSurfaceAppFields(id);
+            string surfaceName = dd.SelectedValue.ToString();
+            BindSurfaceAppFields(surfaceName);
         } catch (Exception ex) {
             // execute exception handler
             exception.HandleException("surface:",
@@ -566,10 +564,10 @@ public partial class controls_surface_surface : ISurfaceBase {
     /// breaks this mapping. Any other text leaves the source list as it is but still shows it.
     /// </summary>
     protected void ddActions_SelectedIndexChanged(object sender, EventArgs e) {
-        string id = ddActions.SelectedItem.Text;
+        string actionName = ddActions.SelectedItem.Text;
 
         // The same lists as PopulateFieldFormValues binds on edit, so the chosen source is shown there.
-        switch (id) {
+        switch (actionName) {
             case "Copy":
                 BindActionSource(ddFieldTypes.SelectedValue);
                 break;
@@ -638,16 +636,16 @@ public partial class controls_surface_surface : ISurfaceBase {
             {
                 if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.HyperLink).ToString())
                 {
-                    int surfaceAppId = 0;
+                    int parentFieldId = 0;
                     string parentDisplay = string.Empty;
                     
                     // Looks up the selected parent field and then that field's own parent, to get
                     // the grandparent display. If no grandparent record is found, parentDisplay
                     // stays empty and the name begins with "_".
                     if (ddParentFields.SelectedValue != null) {
-                        surfaceAppId = Int32.Parse(ddParentFields.SelectedValue);
+                        parentFieldId = Int32.Parse(ddParentFields.SelectedValue);
                         var parentAppField = xData.GetTypedByCriteriaSpecific("recId", typeof (oSurfaceField),
-                            "recId", surfaceAppId.ToString());
+                            "recId", parentFieldId.ToString());
                         foreach (oSurfaceField surfaceField in parentAppField) {
                             var parentField = xData.GetTypedByCriteriaSpecific("recId", typeof (oSurfaceField),
                                 "recId", surfaceField.parentId.ToString());

@@ -170,8 +170,7 @@ public partial class controls_surface_surface : ISurfaceBase
      protected void btnfAddFile_Click(object sender, EventArgs e)
     {
         LinkButton button = (LinkButton)sender;
-        string idValue = button.ID;
-        hfFieldNameFile.Value = idValue;
+        hfFieldNameFile.Value = button.ID;
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfFileModalScroll", " $(\"#modChildApp\").scrollTop(0);", true);
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfFileModalScrollSub", " $(\"#modChildAppSub\").scrollTop(0);", true);
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfFileModal", "$('#modAddFile" + this.SurfaceApp.name + "').modal();", true);
@@ -185,8 +184,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
         radNewNote.Content = "";
         LinkButton button = (LinkButton)sender;
-        string idValue = button.ID;
-        hfFieldNameNote.Value = idValue;
+        hfFieldNameNote.Value = button.ID;
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfNoteModalScroll", " $(\"#modChildApp\").scrollTop(0);", true);
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfNoteModalScrollSub", " $(\"#modChildAppSub\").scrollTop(0);", true);
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myfNoteModal", "$('#modAddNote" + this.SurfaceApp.name + "').modal();", true);
@@ -213,29 +211,29 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (!PerformSave(false, false)) return;
             }
 
-            int itemIdInString = this.SurfaceAppItemId;
+            int itemId = this.SurfaceAppItemId;
 
-            vAttachment.entityId = itemIdInString;
+            vAttachment.entityId = itemId;
             vAttachment.fieldName = hfFieldNameFile.Value;
             vAttachment.moduleId = Convert.ToInt32(AppModule.Surface);
             vAttachment.isActive = true;
             vAttachment.typeId = e.File.ContentType.StartsWith("image") ? Convert.ToInt32(pNums.AttachmentType.Image) : Convert.ToInt32(pNums.AttachmentType.File);
 
             string fldr = "surface/";           
-            fldr += itemIdInString.ToString();
+            fldr += itemId.ToString();
 
             vAttachment.folderName = fldr;
 
-            int SessionId = CUser.recId;
+            int userId = CUser.recId;
 
             if (vAttachment.recId > 0)
             {
-                vAttachment.userIdUpdated = SessionId;
+                vAttachment.userIdUpdated = userId;
                 vAttachment.dateUpdated = DateTime.Now;
             }
             else
             {
-                vAttachment.userIdSaved = SessionId;
+                vAttachment.userIdSaved = userId;
                 vAttachment.dateSaved = DateTime.Now;
             }
 
@@ -308,7 +306,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             oNote curNote = new oNote();
 
-            int itemIdInString;
+            int itemId;
 
             if (ViewState["newNote"] == null)
             {
@@ -317,11 +315,11 @@ public partial class controls_surface_surface : ISurfaceBase
                     if (!PerformSave(false, false)) return;
                 }
 
-                itemIdInString = this.SurfaceAppItemId;
+                itemId = this.SurfaceAppItemId;
 
                 curNote.caption = radNewNote.Content;
                 curNote.dateSaved = DateTime.Now;
-                curNote.entityId = itemIdInString;
+                curNote.entityId = itemId;
                 curNote.fieldName = hfFieldNameNote.Value;
                 curNote.isActive = true;
                 curNote.moduleId = Convert.ToInt32(AppModule.Surface);
@@ -349,16 +347,16 @@ public partial class controls_surface_surface : ISurfaceBase
 
             vAttachment.folderName = fldr;
 
-            int SessionId = CUser.recId;
+            int userId = CUser.recId;
 
             if (vAttachment.recId > 0)
             {
-                vAttachment.userIdUpdated = SessionId;
+                vAttachment.userIdUpdated = userId;
                 vAttachment.dateUpdated = DateTime.Now;
             }
             else
             {
-                vAttachment.userIdSaved = SessionId;
+                vAttachment.userIdSaved = userId;
                 vAttachment.dateSaved = DateTime.Now;
             }
 
@@ -440,13 +438,13 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (!PerformSave(false, false)) return;
             }
 
-            int itemIdInString = this.SurfaceAppItemId;
+            int itemId = this.SurfaceAppItemId;
 
             oNote curNote = new oNote();
 
             curNote.caption = radNewNote.Content;
             curNote.dateSaved = DateTime.Now;
-            curNote.entityId = itemIdInString;
+            curNote.entityId = itemId;
             curNote.isActive = true;
             curNote.moduleId = Convert.ToInt32(AppModule.Surface);
             curNote.title = CUser.name + " (" + utils.fixDate(DateTime.Now) + ")";
@@ -882,9 +880,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     {
                         case "Copy":
 
-                            string selectedTypes = ddFieldTypes.SelectedValue;
-
-                            BindActionSource(selectedTypes);
+                            BindActionSource(ddFieldTypes.SelectedValue);
 
                             break;
 

@@ -106,7 +106,6 @@ public partial class controls_surface_surface : ISurfaceBase
 
     protected string getTotalFor(string field, string formatString) {
         decimal value;
-        value = 0;
         // TryGetValue sets value to 0 when the field has no total. A missing field therefore shows
         // as zero in the given format and raises no error.
         SurfaceGridTotals.TryGetValue(field, out value);
@@ -115,7 +114,6 @@ public partial class controls_surface_surface : ISurfaceBase
 
     protected string getAverageFor(string field, string formatString) {
         decimal value;
-        value = 0;
         // Same rule as for totals: a field with no average shows as 0.
         SurfaceGridAverages.TryGetValue(field, out value);
         return value.ToString(formatString);
@@ -173,7 +171,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        bool wizIsSurgeon = false;
+        bool wizardCompleted = false;
         try
         {
             oUser u = handler.ReturnUser();
@@ -185,7 +183,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             if (SurfaceApp != null)
             {
-                wizIsSurgeon = SetFormButtons(u);
+                wizardCompleted = SetFormButtons(u);
 
 
                 /* Form Build */
@@ -210,7 +208,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     if (MainGridOptions.pagingCount > 0)
                     {
                         noR = MainGridOptions.pagingCount;
-                        if (ddSurfaceEntries.Items.FindByValue(((int)MainGridOptions.pagingCount).ToString()) != null) ddSurfaceEntries.SelectedValue = ((int)MainGridOptions.pagingCount).ToString();
+                        if (ddSurfaceEntries.Items.FindByValue(MainGridOptions.pagingCount.ToString()) != null) ddSurfaceEntries.SelectedValue = MainGridOptions.pagingCount.ToString();
                     }
                     btnNew.Visible = u.userType >= MainGridOptions.addAccessType;
                     BindSurfaceGrid(startInt, noR);
@@ -351,8 +349,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     {
                         // int.Parse throws if the session value is not a number; the catch below
                         // then sends the user to the error page.
-                        int sfId = int.Parse(Session["referItem"].ToString());
-                        EditSurface(sfId);
+                        int itemId = int.Parse(Session["referItem"].ToString());
+                        EditSurface(itemId);
                         utils.disposeSession("referItem");
                     }
 
@@ -367,7 +365,7 @@ public partial class controls_surface_surface : ISurfaceBase
                     /* Wizzard Tab Persistent State Control */
                     //we no longer have viewstate on the tabs this control the tab displayed base on active tab stored in viewstate
                     //this is only relevant after post back so our first boolean check
-                    if (!wizIsSurgeon && SurfaceApp.isWizzard)
+                    if (!wizardCompleted && SurfaceApp.isWizzard)
                     {
                         // The tab panels keep no view state, so after a postback the active tab is
                         // restored from ActiveTabPanel. This only applies to an uncompleted
@@ -383,9 +381,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 // yet.
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
-                    int editTypeId = 1;
-                    editTypeId = MainGridOptions.surfaceGridEditTypeId;
-                    SurfaceAppGridEditTypeId = editTypeId;
+                    SurfaceAppGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
                 }
             }
         }
@@ -403,7 +399,7 @@ public partial class controls_surface_surface : ISurfaceBase
     /// </summary>
     private bool SetFormButtons(oUser u)
     {
-        bool wizIsSurgeon = false;
+        bool wizardCompleted = false;
         //Show only the required tabs for form processing
         if (SurfaceApp.isWizzard)
         {
@@ -413,11 +409,11 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 // A record whose wizard is completed is shown as a normal form with every
                 // tab, not step by step.
-                wizIsSurgeon = SurfaceAppItem.isWizardCompleted;
+                wizardCompleted = SurfaceAppItem.isWizardCompleted;
             }
             // Wizard step buttons are used only for an uncompleted wizard, when the user
             // is an Admin or the setup code matches.
-            if (!wizIsSurgeon && (u.userType == (int)pNums.UserType.Admin || st.code == "GLOB-1" ))
+            if (!wizardCompleted && (u.userType == (int)pNums.UserType.Admin || st.code == "GLOB-1" ))
             {
                 af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString()+",0", "sequence", "pal_", false);
                 // Step buttons appear only when the form has more than one top-level html
@@ -511,7 +507,7 @@ public partial class controls_surface_surface : ISurfaceBase
             ArrayList af = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId.ToString() + ",1,0," + ((int)pNums.SurfaceFieldType.html).ToString(), "sequence", "pal_", false);
             SetTabsVisibleNoWizard(af, true);
         }
-        return wizIsSurgeon;
+        return wizardCompleted;
     }
 
     #region Grid functions
@@ -842,8 +838,8 @@ public partial class controls_surface_surface : ISurfaceBase
                     // The user-link control reads the record id from session when it reloads, so
                     // the id must be set before ReloadControl.
                     Session["userLinkItemId"] = itemId;
-                    IControlBase patient = (IControlBase)this.FindControl("userLink");
-                    patient.ReloadControl();
+                    IControlBase userLink = (IControlBase)this.FindControl("userLink");
+                    userLink.ReloadControl();
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
             }
@@ -869,8 +865,8 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (itemId > 0)
                 {
                     Session["userLinkItemId"] = itemId;
-                    IControlBase patient = (IControlBase)this.FindControl("userLink");
-                    patient.ReloadControl();
+                    IControlBase userLink = (IControlBase)this.FindControl("userLink");
+                    userLink.ReloadControl();
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
             }

@@ -119,9 +119,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 DataTable dtblSuburbs = new DataTable();
                 // If several active "Suburbs" categories exist, only the last one's lookups are
                 // kept; with none, an empty table is returned.
-                foreach (oSurfaceLookupCategory ogi in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "lookupCategory,isActive", "Suburbs,1", "", "pal_", false))
+                foreach (oSurfaceLookupCategory category in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "lookupCategory,isActive", "Suburbs,1", "", "pal_", false))
                 {
-                    dtblSuburbs = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", ogi.recId.ToString() + ",1", "", "pal_", false);
+                    dtblSuburbs = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", category.recId.ToString() + ",1", "", "pal_", false);
                 }
                 return dtblSuburbs;
             }

@@ -6,7 +6,7 @@ using framework_business;
 using framework_library;
 
 /// <summary>
-/// The surface control's members that its code calls and the first commit does not hold.
+/// The surface control's members that its code calls.
 /// </summary>
 public partial class controls_surface_surface : ISurfaceBase
 {

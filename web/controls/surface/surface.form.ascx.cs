@@ -200,7 +200,7 @@ public partial class controls_surface_surface : ISurfaceBase
             // Questions that show or hide others (divToggleView) are applied to the loaded answers.
             foreach (oSurfaceField field in fields)
             {
-                if (!fields.Cast<oSurfaceField>().Any(f => f.actionType == 3 && f.actionSource == field.recId)) continue;
+                if (!fields.Cast<oSurfaceField>().Any(f => f.actionType == (int)Enums.ControlAction.Hide && f.actionSource == field.recId)) continue;
                 Control source = pnlSurfaceForm.FindControl(field.surfaceFieldName);
                 if (source is RadioButtonList) SetToggleViewActionVisibilityRadioButtonList((RadioButtonList)source);
                 else if (source is DropDownList) SetToggleViewActionVisibilityPicklist((DropDownList)source);

@@ -218,7 +218,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
 
     private static void BuildControl(oSurface surface)
     {
-        int modPrimary = 10;
+        int modPrimary = (int)oModule.modules.surface;
         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", modPrimary.ToString()))
         {
             surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
@@ -266,7 +266,6 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                     // parent item. Its item id column is itemID.
                     if (IsChildSurface)
                     {
-                        DataTable dtSurfaceData = new DataTable();
                         List<oDynamicParam> surfaceParams = new List<oDynamicParam>();
 
                         oDynamicParam surfaceIdParam = new oDynamicParam();
@@ -279,7 +278,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                         parentIdParam.paramObject = ParentSurfaceItemId;
                         surfaceParams.Add(parentIdParam);
 
-                        dtSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", surfaceParams);
+                        DataTable dtSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", surfaceParams);
 
                         ddlCompare.DataSource = dtSurfaceData;
                         ddlCompare.DataValueField = "itemID";
@@ -298,7 +297,6 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                         // Without a current item no source is set, and the dropdown binds empty.
                         if (SurfaceAppItem != null)
                         {
-                            DataTable dtSurfaceData = new DataTable();
                             List<oDynamicParam> surfaceParams = new List<oDynamicParam>();
 
                             oDynamicParam surfaceIdParam = new oDynamicParam();
@@ -311,7 +309,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                             parentIdParam.paramObject = SurfaceAppItem.recId;
                             surfaceParams.Add(parentIdParam);
 
-                            dtSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", surfaceParams);
+                            DataTable dtSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", surfaceParams);
 
                             ddlCompare.DataSource = dtSurfaceData;
                             ddlCompare.DataValueField = "itemID";
@@ -524,11 +522,11 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                     ActiveTabPanel = String.Empty;
 
                     int pageNum = 0;
-                    int pageCount = 50;
+                    int pageSize = (int)pNums.SurfacePageResults.R50;
 
                     if (MainGridOptions.pagingCount > 0)
                     {
-                        pageCount = MainGridOptions.pagingCount;
+                        pageSize = MainGridOptions.pagingCount;
                         if (ddSurfaceEntries.Items.FindByValue(MainGridOptions.pagingCount.ToString()) != null)
                             ddSurfaceEntries.SelectedValue = MainGridOptions.pagingCount.ToString();
                     }
@@ -540,15 +538,15 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                     BindSurfaceGridColumnFilters(false);     // Filters bound with current postback - this way all required events are fired 
 
                     #region Check for pre-set filter in STUD1 profile
-                    oSetup setup1 = handler.ReturnSetup(false);
-                    if (setup1.code == "STUD-1" && SurfaceApp.name == "Profiles")
+                    oSetup setup = handler.ReturnSetup(false);
+                    if (setup.code == "STUD-1" && SurfaceApp.name == "Profiles")
                     {
                         STUD1_PreSelectProfilesFilter();
                         BindSurfaceGridColumnFilters(true);
                     }
                     #endregion
 
-                    BindSurfaceGrid(pageNum, pageCount);
+                    BindSurfaceGrid(pageNum, pageSize);
 
                     // Get surface data
                     oSurface _surface = SurfaceApp;
@@ -578,7 +576,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                         // A type 1 user with a live, undeleted item stays on the grid. A type 1
                         // user without one has New hidden and is sent to the newest active item as
                         // a form.
-                        if (user.userType == 1)
+                        if (user.userType == (int)pNums.UserType.Admin)
                         {
                             if (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "surfaceId,isActive,isDeleted,userLink", _surface.recId + ",1,0," + user.recId, "dateCreated Desc").Count > 0)
                             {
@@ -685,8 +683,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                 // on every load.
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
-                    pNums.SurfaceGridEditType gridEditType = pNums.SurfaceGridEditType.None;
-                    gridEditType = (pNums.SurfaceGridEditType)MainGridOptions.surfaceGridEditTypeId;
+                    pNums.SurfaceGridEditType gridEditType = (pNums.SurfaceGridEditType)MainGridOptions.surfaceGridEditTypeId;
                     SurfaceAppGridEditTypeId = gridEditType.GetHashCode();
                 }
             }

@@ -24,7 +24,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
         oUser svUser = handler.ReturnUser();
 
         int startIndex = 0;
-        int pagingCount = 50;
+        int pagingCount = (int)pNums.SurfacePageResults.R50;
 
         if (MainGridOptions.pagingCount > 0) {
             pagingCount = MainGridOptions.pagingCount;
@@ -62,7 +62,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
             if (SurfaceApp != null) {
                 oSurface svSurface = SurfaceApp;
 
-                DataTable svSurfaceData = new DataTable();
+                DataTable svSurfaceData;
 
                 //build fitler
                 string svFilter = BuildSurfaceGridFilter();
@@ -73,7 +73,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                 if (utils.verifySession("user"))
                     svUser = (oUser)Session["user"];
 
-                if (svSurface.linkUser && svUser.userType == 1) linkUserId = svUser.recId;
+                if (svSurface.linkUser && svUser.userType == (int)pNums.UserType.Admin) linkUserId = svUser.recId;
 
                 //get count for page count / index
                 int svRecordCount = 0;
@@ -344,7 +344,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                         bool svIsFieldNumber = false;
 
                         // Types 4 and 5 are treated as numeric.
-                        if (svField.surfaceFieldTypeId == 4 || svField.surfaceFieldTypeId == 5)
+                        if (svField.surfaceFieldTypeId == (int)pNums.FieldType.Number || svField.surfaceFieldTypeId == (int)pNums.FieldType.Decimal)
                             svIsFieldNumber = true;
 
                         int[] selectedValues = lstFilterField.GetSelectedIndices();
@@ -356,7 +356,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                             // values, so it is turned back into an empty string here.
                             if (svRawValue == "(blank)") svRawValue = "";
                             // Year-only dates are listed by their year and stored as 1 January.
-                            if (svRawValue != "" && svField.surfaceFieldTypeId == 7 && svField.surfaceDateTypeId == 3) svRawValue += "/01/01";
+                            if (svRawValue != "" && svField.surfaceFieldTypeId == (int)pNums.FieldType.Date && svField.surfaceDateTypeId == (int)pNums.DateType.YearOnly) svRawValue += "/01/01";
 
                             //numbers go in as they are, anything else as a quoted literal
                             double svNumber;
@@ -423,7 +423,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
             if (utils.verifySession("user"))
                 user = (oUser)Session["user"];
 
-            if (SurfaceApp.linkUser && user.userType == 1) linkUserId = user.recId;
+            if (SurfaceApp.linkUser && user.userType == (int)pNums.UserType.Admin) linkUserId = user.recId;
 
             //get count for the number of rows in the query
             int svRecordCount = 0;
@@ -433,7 +433,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
             else svRecordCount = xData.GetSurfaceQueryDataCount(SurfaceApp.recId, linkUserId, searchString, filter);
 
             //get filter data
-            DataTable svFilteringData = new DataTable();
+            DataTable svFilteringData;
 
             if (SurfaceApp.isPublished) svFilteringData = xData.GetPublishedSurfaceDataPaged(SurfaceApp.recId, 0, svRecordCount, "", searchString, User.recId, linkUserId, filter);
             else svFilteringData = xData.GetSurfaceQueryDataPaged(SurfaceApp.recId, 0, svRecordCount, "", searchString, User.recId, linkUserId, filter);
@@ -441,7 +441,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
             //check for add button
             int surfaceActionId = 0;
             // With several matching actions the last one read is used; with none the id stays 0.
-            foreach (oSurfaceAction svAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", 3 + ",Visible")) {
+            foreach (oSurfaceAction svAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", (int)Enums.ControlAction.Hide + ",Visible")) {
                 surfaceActionId = svAction.recId;
             }
 
@@ -460,7 +460,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
 
                 #region check surface action
                 //check for visibility, to start block
-                if (svField.actionType == 3 && svField.action == surfaceActionId) {
+                if (svField.actionType == (int)Enums.ControlAction.Hide && svField.action == surfaceActionId) {
                     visible = false;
 
                     //check source is in value list
@@ -525,10 +525,10 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
                     // Empty values become "(blank)" so they can be picked; the filter builder
                     // turns them back into empty strings.
                     if (dr[0].ToString().Trim() == string.Empty) dr[0] = "(blank)";
-                    if (svField.surfaceFieldTypeId == 7) {
+                    if (svField.surfaceFieldTypeId == (int)pNums.FieldType.Date) {
                         // Type 7 fields with date type 3 are listed by year only, so several dates
                         // in the same year collapse into one visible entry.
-                        if (svField.surfaceDateTypeId == 3) {
+                        if (svField.surfaceDateTypeId == (int)pNums.DateType.YearOnly) {
                             DateTime dtValue = new DateTime();
                             if (DateTime.TryParse(dr[0].ToString(), out dtValue))
                                 dr[0] = dtValue.Year.ToString();
@@ -602,8 +602,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface {
     }
 
     private void TogglePanels(string panelName) {
-        string action = panelName;
-        switch (action) {
+        switch (panelName) {
             case "pnlSurfaceGrid":
                 ToggleHeadingButtonVisibility(true, btnNew);
                 ToggleHeadingButtonVisibility(true, btnBulkUpdate);

@@ -329,19 +329,19 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                     int SurfaceItemRecID = Convert.ToInt32(lnkUserLink.CommandArgument.ToString());
 
 
-                    var SurfaceItemItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", SurfaceItemRecID.ToString(), "", "pal_", false);
-                    foreach (oSurfaceItem i in SurfaceItemItem)
+                    var surfaceItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", SurfaceItemRecID.ToString(), "", "pal_", false);
+                    foreach (oSurfaceItem surfaceItem in surfaceItems)
                     {
                         bool userFound = false;
                         // The old title is removed first so each row carries at most one title. If
                         // several users match, the last email wins.
                         lnkUserLink.Attributes.Remove("title");
 
-                        var UserIDLinkItem = xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", i.userLink.ToString(), "", "pal_", false);
-                        foreach (ovUserShared j in UserIDLinkItem)
+                        var linkedUsers = xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", surfaceItem.userLink.ToString(), "", "pal_", false);
+                        foreach (ovUserShared linkedUser in linkedUsers)
                         {
                             userFound = true;
-                            lnkUserLink.Attributes.Add("title", j.email);
+                            lnkUserLink.Attributes.Add("title", linkedUser.email);
                         }
 
                         // With no linked user, the link gets the "no link found" title and the
@@ -441,13 +441,12 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                 {
                     // Edit type 3 saves every row of the repeater at once; other types save only
                     // the current item.
-                    if (SurfaceAppGridEditTypeId == 3)//table
+                    if (SurfaceAppGridEditTypeId == (int)pNums.SurfaceGridEditType.GridEdit)//table
                     {
                         SaveSurfaceGrid((Repeater)ri.Parent, SurfaceApp.recId, 0);
                     }
                     else
                     {
-                        oSurface SurApp = SurfaceApp;
                         if (SurfaceAppItem != null)
                         {
                             SurItem = SurfaceAppItem;
@@ -506,7 +505,7 @@ public partial class controls_surface_surface_grid : controls_surface_surface
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                if (SurfaceAppGridEditTypeId == 3)//table
+                if (SurfaceAppGridEditTypeId == (int)pNums.SurfaceGridEditType.GridEdit)//table
                 {
                     int pageNumber = 0;
                     Int32.TryParse(txbPageNumber.Value, out pageNumber);
@@ -527,7 +526,6 @@ public partial class controls_surface_surface_grid : controls_surface_surface
                     {
 
 
-                        oSurface SurApp = SurfaceApp;
                         if (SurfaceAppItem != null)
                         {
                             SurItem = SurfaceAppItem;
@@ -568,12 +566,12 @@ public partial class controls_surface_surface_grid : controls_surface_surface
             string notesSurfaceFieldName = "";
             // The criteria columns and their values are parallel comma lists: app recId, the notes
             // field type, and isActive 1.
-            var surfaceItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId.ToString() + "," + ((int)surfaceFieldType.notes).ToString() + ",1", "", "pal_", false);
-            foreach (oSurfaceField i in surfaceItem)
+            var notesFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId.ToString() + "," + ((int)surfaceFieldType.notes).ToString() + ",1", "", "pal_", false);
+            foreach (oSurfaceField notesField in notesFields)
             {
 
                 // Only the first active notes field is used; with none, an empty name is stored.
-                notesSurfaceFieldName = i.surfaceFieldName;
+                notesSurfaceFieldName = notesField.surfaceFieldName;
                 break;
             }
             Session["noteSurfaceFieldName"] = notesSurfaceFieldName;
@@ -595,14 +593,14 @@ public partial class controls_surface_surface_grid : controls_surface_surface
             int surfaceItemId = Int32.Parse(((LinkButton)sender).CommandArgument);
             string surfaceName = string.Empty;
             // The button ID doubles as the surface field name used for the lookup.
-            var surfaceItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ((LinkButton)sender).ID, "", "pal_", false);
-            foreach (oSurfaceField i in surfaceItem)
+            var surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ((LinkButton)sender).ID, "", "pal_", false);
+            foreach (oSurfaceField field in surfaceFields)
             {
-                var surfaceCanvas = xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "recId", i.contentId.ToString(), "", "pal_", false);
-                foreach (oCanvas j in surfaceCanvas)
+                var surfaceCanvas = xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "recId", field.contentId.ToString(), "", "pal_", false);
+                foreach (oCanvas canvas in surfaceCanvas)
                 {
                     // If several canvases match, the last name wins.
-                    surfaceName = j.name;
+                    surfaceName = canvas.name;
                 }
             }
             Session["surfaceItemId"] = surfaceItemId;
@@ -749,13 +747,13 @@ public partial class controls_surface_surface_grid : controls_surface_surface
             oSurfaceFieldData note = new oSurfaceFieldData();
             int surfaceItemId = 0;
             int fieldId = 0;
-            string childName = "lnkNote_";
+            string noteIdPrefix = "lnkNote_";
             if (sender.GetType() == typeof(LinkButton))
             {
                 Int32.TryParse(((LinkButton)sender).CommandArgument, out surfaceItemId);
                 // The ID text after "lnkNote_" is the field id. For example, "lnkNote_42" gives
                 // 42; a non-numeric suffix leaves 0.
-                Int32.TryParse(((LinkButton)sender).ID.Substring(childName.Length), out fieldId);
+                Int32.TryParse(((LinkButton)sender).ID.Substring(noteIdPrefix.Length), out fieldId);
             }
             if (surfaceItemId == 0)
             {
@@ -831,11 +829,11 @@ public partial class controls_surface_surface_grid : controls_surface_surface
         string base64 = "/images/doc.png";
         try
         {
-            using (Icon i = Icon.ExtractAssociatedIcon(fileLocation))
-            if (i != null)
+            using (Icon icon = Icon.ExtractAssociatedIcon(fileLocation))
+            if (icon != null)
             {
                 byte[] byteImage;
-                using (System.Drawing.Image img = (System.Drawing.Image)i.ToBitmap())
+                using (System.Drawing.Image img = (System.Drawing.Image)icon.ToBitmap())
                 using (var ms = new MemoryStream())
                 {
                     img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);

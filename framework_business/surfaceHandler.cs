@@ -593,7 +593,7 @@ namespace framework_business
             }
 
             StringBuilder sb = new StringBuilder();
-            bool toggled = f.actionType == 3;
+            bool toggled = f.actionType == (int)Enums.ControlAction.Hide;
             if (toggled)
             {
                 sb.AppendLine("<div id=\"divToggleView" + n + "\" runat=\"server\">");

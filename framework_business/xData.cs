@@ -311,7 +311,7 @@ namespace framework_business
                         int typeId = r.GetInt32(2);
                         // Types 4 and 5 are the numeric ones (as the grid filter treats them): blank reads 0.
                         selects.Add("COALESCE(MAX(IF(v.surfaceFieldID = " + r.GetInt32(0).ToString(CultureInfo.InvariantCulture) + ", v.fieldText, NULL)), '"
-                            + (typeId == 4 || typeId == 5 ? "0" : "") + "') AS " + Quote(name));
+                            + (typeId == (int)pNums.FieldType.Number || typeId == (int)pNums.FieldType.Decimal ? "0" : "") + "') AS " + Quote(name));
                         columns.Add(name);
                     }
                 }

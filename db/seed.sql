@@ -173,7 +173,7 @@ INSERT INTO `surfaceaction` (`recId`, `actionType`, `action`, `isActive`) VALUES
 (701, 700, 'Age', 1),
 (702, 700, 'Gender', 1);
 
--- Jobs on records (bulk update, notes, attachments, images, user links): the surface "casefiles"
+-- Bulk update, notes, attachments, images and user links on records: the surface "casefiles"
 -- (its own control at /pages/casefiles, the grid control at /pages/casefilesgrid) links records to
 -- users and has bulk-update fields, a notes field, a file field, an upload field, an image field and
 -- the child grid "casetasks", which links users too. The demo users appear in the user-link list.
@@ -434,7 +434,7 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (4040, 44, 440, 440, 'Parent Pat', 0, 0, '1900-01-01');
 INSERT INTO `surfaceitemcode` (`recId`, `userId`, `status`, `lastUsed`) VALUES (40, 1, 'Active', 0);
 
--- Grid jobs (list, paging, search, filters, totals, tabs, compare): "gridjobs" has twelve records
+-- The grid (list, paging, search, filters, totals, tabs, compare): "gridjobs" has twelve records
 -- in pages of 10, filters on a picklist, on a text with blanks, on a year-only date and on a text
 -- that shows only when the picklist filter has "Fruit" chosen, and totals of two number columns;
 -- "gridtabs" is a tabbed grid edited in the row; "gridcompare" opens in two compare columns;
@@ -684,7 +684,7 @@ INSERT INTO `surfacefielddata` (`recId`, `surfaceId`, `surfaceItemId`, `surfaceF
 (3010, 31, 310, 321, 'Tess Tabs', 0, 0),
 (3011, 31, 310, 322, '', 0, 303);
 
--- Record jobs (create, save, edit, view, clone, delete) on a surface with a field of every type the
+-- Records (create, save, edit, view, clone, delete) on a surface with a field of every type the
 -- form offers: /pages/alltypes in its own control, /pages/alltypesgrid in the grid control. Its child
 -- surface alltypeskids hangs under the first record. The start modes each have a small surface:
 -- startform (opens on the form), startcompare (opens on the compare columns), startview (its Open

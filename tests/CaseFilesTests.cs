@@ -17,7 +17,7 @@ namespace Tests
     /// Bulk update, notes, attachments, images and user links on the seeded surface "casefiles"
     /// (surface 60: /pages/casefiles in its own control, /pages/casefilesgrid in the grid control).
     /// </summary>
-    public class RecordJobsTests
+    public class CaseFilesTests
     {
         private static readonly Random random = new Random();
 

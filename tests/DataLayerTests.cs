@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The data-layer rules the jobs rest on, run against MariaDB (connection string "surface").
+    /// The data-layer rules the controls rest on, run against MariaDB (connection string "surface").
     /// Each test makes its own rows under a surface id no seed uses.
     /// </summary>
     public class DataLayerTests

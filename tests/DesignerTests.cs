@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The field designer as Ann Admin uses it, each job on its own bare seeded surface (71-76, at
+    /// The field designer as Ann Admin uses it, each test on its own bare seeded surface (71-76, at
     /// /pages/designer…). Fields are named after the run, so a run never meets an earlier run's fields.
     /// </summary>
     public class DesignerTests

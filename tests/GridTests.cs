@@ -7,11 +7,11 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The record grid's jobs on the seeded surfaces "gridjobs" (twelve records, 10 a page, filters and
+    /// The record grid on the seeded surfaces "gridjobs" (twelve records, 10 a page, filters and
     /// totals), "gridtabs" (a tabbed grid edited in the row), "gridcompare" (two compare columns) and
     /// "gridempty" (no records), each in the surface's own control and in the grid control ("…grid").
     /// </summary>
-    public class GridJobsTests
+    public class GridTests
     {
         private static readonly string[] produce = { "Apple", "Pear", "Carrot", "Plum", "Leek", "Cherry", "Onion", "Grape", "Beet", "Mango", "Kale", "Lime" };
 
